@@ -1,0 +1,65 @@
+using UnityEngine;
+
+using System;
+
+/// <summary>
+/// Component-wide access goes through Static, which is set in Awake and cleared in OnDestroy. If
+/// several instances exist, the last one to wake wins.
+/// </summary>
+public class LsAdHelper : MonoBehaviour {
+	public static LsAdHelper Static = null;
+
+	void Awake() {
+		Static = this;
+	}
+
+	void OnDestroy() {
+		Static = null;
+	}
+
+	// Use this for initialization
+	void Start () {
+    }
+
+   	/// <summary>
+   	/// This always reports no ads available.
+   	/// </summary>
+   	public bool IsThereAds()
+   	{
+   		return false;
+    }
+
+    public void PlayAds(Action<bool> inCallback) {
+    }
+
+    public void PlayAdsAdMob(Action<bool> inCallback) {
+    }
+
+    private void Play_Vungle() {
+    }
+
+    private void Play_UnityAds() {
+    }
+
+	private void EventAdmobClosed(object sender, System.EventArgs args)
+	{
+	}
+
+	public void LoadBanner() {
+	}
+
+	public void ShowBanner() {
+	}
+
+	public void HideBanner() {
+	}
+
+	public void DestroyBanner() {
+	}
+
+	public void RequestAdmob() {
+	}
+
+	public void ShowAdmob(Action<bool> inCallback) {
+	}
+}
