@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Each state needs a coroutine named "&lt;state&gt;_STATE", which is started by that string name.
 /// </summary>
-public class LsState<T> : MonoBehaviour
+public partial class LsState<T> : MonoBehaviour
 {
 	protected T m_State;
 	public T State

@@ -1,10 +1,10 @@
 using UnityEngine;
 
 // Used for ingame state.
-public abstract class LsState<StateType> : MonoBehaviour where StateType : class
+public partial class LsState<T> : MonoBehaviour
 {
     // ### public propertys ###
-    public LsStateMachine<StateType> stateMachine
+    public LsStateMachine<T> stateMachine
     {
         // The state machine that drives this state, assigned from outside; null until set.
         get{return _stateMachine;}
@@ -12,7 +12,7 @@ public abstract class LsState<StateType> : MonoBehaviour where StateType : class
     }
 
     // ### private variables ###
-    private LsStateMachine<StateType> _stateMachine;    
+    private LsStateMachine<T> _stateMachine;    
 }
 
 // Used for UI state.

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-public partial class N5GameMaster : LsState<N5GameMaster.State> 
+public partial class N5GameMaster : LsState<N5GameMaster.Status> 
 {
 	private void EVENT_SPELL_END( N5Spell.Type inType )
 	{
@@ -352,7 +352,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		// princessHP has already been clamped and assigned synchronously inside CoroutineAddHp
 		// before its first yield, so this zero check sees the post-damage value. The END check
 		// keeps the end-of-game event from being broadcast twice.
-		if( m_State != State.END && princessHP == 0 )
+		if( m_State != Status.END && princessHP == 0 )
 			LsEventListener.Broadcast( "EVENT_END_OF_GAME" ); 
 		
 		GameObject objectDigit = LsObjectPool.Static.Take( "DIGIT_EFFECT_RED" );
@@ -434,7 +434,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 	
 	void EVENT_UI_SET_MOBMOVE_TIMER( float inTime, float inDuration )
 	{
-		if( m_State == State.ON_GAME )
+		if( m_State == Status.ON_GAME )
 		{
 			Vector3 localPosition = imageTimerMark.transform.localPosition; 
 
@@ -542,7 +542,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 	
 	void EVENT_END_OF_GAME()
 	{
-		SetNextState( State.END );
+		SetNextState( Status.END );
 	}
 	
 	void EVENT_MONSTER_APPROACH_WARNING( bool inEnable )
@@ -608,7 +608,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		
 		haveReachedFinalWave = alreadyFinal;
 		
-		SetNextState( State.BREAK );
+		SetNextState( Status.BREAK );
 	}
 	
 	void EVENT_NEXT_STAGE( int inStage )
@@ -638,14 +638,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 	{
 		objectSmokeRoot.SetActive( false );
 		
-		SetNextState( State.GOTO_READY );
+		SetNextState( Status.GOTO_READY );
 	}
 	
 	void EVENT_GOTO_IDLE()
 	{
 		objectSmokeRoot.SetActive( false );
 		
-		SetNextState( State.GOTO_IDLE );
+		SetNextState( Status.GOTO_IDLE );
 	}
 	
 	void EVENT_ALL_CLEAR()
@@ -678,7 +678,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		
 	void EVENT_PLAYER_STATE( N5UnitPlayer.State inState )
 	{
-		if( m_State != State.ON_GAME )
+		if( m_State != Status.ON_GAME )
 			return;
 		
 		if( inState == N5UnitPlayer.State.IDLE )

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using RalreVio;
 
-public partial class N5GameMaster : LsState<N5GameMaster.ad>
+public partial class N5GameMaster : LsState<N5GameMaster.Status>
 {
     public void EVENT_SHARING_WITH_SHARESCREEN(N5UIDialogShareScreen.Content inConent) {
         StopCoroutine("CoroutineShareWithSahreScreen");
@@ -29,7 +29,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 
     public void StartGame() {
         StopAllCoroutines();
-        SetNextState(ad.PREFARE);
+        SetNextState(Status.PREFARE);
         NextState();
     }
 
@@ -42,7 +42,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
         if (spellManager.OnSpell())
             return;
 
-        if( m_State != ad.ON_GAME) {
+        if( m_State != Status.ON_GAME) {
              return;
         }
 
@@ -70,7 +70,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 
         Vector3 releaseDeltaPos = clickPosition - movePosition;
 
-        if( playerScript.GetState() == N5UnitPlayer.aj.WAIT || playerScript.GetState() == N5UnitPlayer.aj.ATTACK) {
+        if( playerScript.GetState() == N5UnitPlayer.State.WAIT || playerScript.GetState() == N5UnitPlayer.State.ATTACK) {
             if( releaseDirect && Mathf.Abs(releaseDeltaPos.y) > Mathf.Abs(releaseDeltaPos.x) && releaseDeltaPos.y > 160.0f && playerScript.IsHitGround( movePosition)) {
                 LsEventListener.Broadcast("EVENT_UNIT_RETREAT");
             }
@@ -222,7 +222,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 
         mainCamera.enabled = true;
 
-        SetNextState(ad.GOTO_IDLE);
+        SetNextState(Status.GOTO_IDLE);
         NextState();
 
         yield return null;	
@@ -237,7 +237,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
         }
 
         playerScript.transform.position = transformSpawnPlayer.position;
-        while( m_State == ad.IDLE) {
+        while( m_State == Status.IDLE) {
             if (!buttonContinue.gameObject.activeSelf) {
                 buttonContinue.gameObject.SetActive(true);
             }
@@ -297,7 +297,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
         Resources.UnloadUnusedAssets();
         GC.Collect();
 		
-		Goto(ad.IDLE);
+		Goto(Status.IDLE);
 	}
 
 	private IEnumerator GOTO_READY_STATE() {
@@ -344,12 +344,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 
 		N5Application.Static.saveData.playTime++;
 		
-		Goto(ad.READY);
+		Goto(Status.READY);
 	}
 
 	private IEnumerator READY_STATE() {
 		yield return new WaitForSeconds(0.5f);
-		SetNextState(ad.ON_GAME);
+		SetNextState(Status.ON_GAME);
 		playerScript.StartGame();
 
         if (IsActiveAimTutorial()) {
@@ -376,7 +376,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 
 	private IEnumerator BREAK_STATE() {
 
-		while(playerScript.GetState() != N5UnitPlayer.aj.IDLE || playerScript.IsThereAddUnitInField()) {
+		while(playerScript.GetState() != N5UnitPlayer.State.IDLE || playerScript.IsThereAddUnitInField()) {
 			yield return null;
 		}
 
@@ -482,7 +482,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 			yield return null;
 		}
 
-		while (m_State == ad.BREAK) {
+		while (m_State == Status.BREAK) {
 			yield return null;
 		}
 
@@ -519,8 +519,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 		LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
 		
 		enemyForce.SetNextState(N5EnemyForce.ab.SPAWN);
-		playerScript.SetNextState(N5UnitPlayer.aj.IDLE);
-		SetNextState(ad.ON_GAME);
+		playerScript.SetNextState(N5UnitPlayer.State.IDLE);
+		SetNextState(Status.ON_GAME);
 		NextState();
 	}
 
@@ -678,9 +678,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 		StartCoroutine("CoroutineCheckSkillButton");
 		StartCoroutine("CoroutineKnaightManageButton");
 
-		EVENT_PLAYER_STATE( N5UnitPlayer.aj.IDLE);
+		EVENT_PLAYER_STATE( N5UnitPlayer.State.IDLE);
 
-        while( m_State == ad.ON_GAME) {
+        while( m_State == Status.ON_GAME) {
 			if(!testFxMode)
 				UpdateTouch();
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-public partial class N5GameMaster : LsState<N5GameMaster.ad>
+public partial class N5GameMaster : LsState<N5GameMaster.Status>
 {
     private int currentStage { get { return secureCurrentStage.Get(); } set { secureCurrentStage.Set(value); } }
     private int currentWave { get { return secureCurrentWave.Get(); } set { secureCurrentWave.Set(value); } }
@@ -65,7 +65,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 
         LsEventListener.Broadcast("EVENT_UI_PRINCESS_ANIMATION", "idle");
         
-        SetNextState(ad.GOTO_IDLE);
+        SetNextState(Status.GOTO_IDLE);
 
         NextState();
     }
@@ -561,7 +561,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
         imageBossAlert.sprite = alertSprite;
         imageBossAlert.SetNativeSize();
 
-        if(GetState() == ad.ON_GAME)
+        if(GetState() == Status.ON_GAME)
         {            
             float zoomOriginal = 0.0f;           
             OrbitCamera orbitCamera = Camera.main.GetComponent<OrbitCamera>();   
@@ -713,7 +713,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
         return (enemyForce.IsThereAnyMonsterOnSpearTrap(x)
 		&& canSkillSpearPerWave
 		&& N5Application.Static.CanUseSpear()
-		&& playerScript.GetState() == N5UnitPlayer.aj.IDLE
+		&& playerScript.GetState() == N5UnitPlayer.State.IDLE
 		&& spellManager.CanSpell(N5Spell.Type.SPEAR_TRAP))
 		|| rootGuideSkillSpear.activeSelf;
     }
@@ -733,11 +733,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
 
     private bool CanManageKnight()
     {
-        bool canIdle = playerScript.GetState() == N5UnitPlayer.aj.IDLE;
+        bool canIdle = playerScript.GetState() == N5UnitPlayer.State.IDLE;
         return canIdle
 		&& N5Application.Static.CanUseManageKnight()
 		&& !tipObject.activeSelf
-		&& m_State == ad.ON_GAME
+		&& m_State == Status.ON_GAME
 		&& !spellManager.OnSpell();        
     }
 

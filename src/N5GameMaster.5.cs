@@ -7,12 +7,12 @@ using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.ad>
+public partial class N5GameMaster : LsState<N5GameMaster.Status>
 {
     private IEnumerator CoroutineCheckSkillButton()
     {
         N5EnemyForce.ab preStateEnemy = N5EnemyForce.ab.END;
-        N5UnitPlayer.aj preStatePlayer = N5UnitPlayer.aj.END;
+        N5UnitPlayer.State preStatePlayer = N5UnitPlayer.State.END;
 
         GameSaveData saveData = N5Application.Static.saveData;
         while (true)
@@ -1031,7 +1031,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.ad>
     public void ON_CLICK_NEXT_WAVE()
     {
         clearRoot.SetActive(false);
-        SetNextState(ad.ON_GAME);
+        SetNextState(Status.ON_GAME);
     }
 
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.Analytics;
 
-public partial class N5GameMaster : LsState<N5GameMaster.ad>
+public partial class N5GameMaster : LsState<N5GameMaster.Status>
 {
     // public methods
     public void ON_CLICK_AD()

@@ -6,7 +6,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.ad>
+public partial class N5GameMaster : LsState<N5GameMaster.Status>
 {
 	/// <summary>
 	/// Sell one copy of the knight with table id inId from the manager view. This updates the

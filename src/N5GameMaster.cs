@@ -11,7 +11,7 @@ using PelvovelGuard;
 
 
 
-public partial class N5GameMaster : LsState<N5GameMaster.ad>
+public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
 {
 

@@ -9,6 +9,15 @@ using UnityEngine.UI;
 //=========================================================================================================
 public class N5GameServerIf : MonoBehaviour
 {
+	// Tutorial steps (userInfo.TutorialStep): 0 aim guide, 3 meteor guide, 4 meteor used.
+	public static class TutorialStepCondition
+	{
+		public const int DIRECTION_SKILL_SPEAR	= 1;
+		public const int IS_USED_SKILL_SPEAR	= 2;
+		public const int DIRECTION_KNIGHT_SELL	= 4;
+		public const int IS_SOLD_KNIGHT			= 5;
+	}
+
 	public bool onRequestUpdate					= true;
 	public bool doneGameServerAuth				= false;
 	public bool waitGameServerAuth				= false;

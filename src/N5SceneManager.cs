@@ -124,7 +124,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
             // In game, the back key closes the topmost dialog or else opens pause. In IDLE or
             // READY it closes the topmost dialog or else broadcasts EVENT_UI_EXIT. Other states
             // ignore it.
-            if (N5GameMaster.Static.GetState() == N5GameMaster.ad.ON_GAME)
+            if (N5GameMaster.Static.GetState() == N5GameMaster.Status.ON_GAME)
             {
 
                 // Pause
@@ -143,7 +143,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
                 }
             }
             
-            else if (N5GameMaster.Static.GetState() == N5GameMaster.ad.IDLE || N5GameMaster.Static.GetState() == N5GameMaster.ad.READY)
+            else if (N5GameMaster.Static.GetState() == N5GameMaster.Status.IDLE || N5GameMaster.Static.GetState() == N5GameMaster.Status.READY)
             {
                 if (listCloseFunction.Count > 0)
                 {

@@ -17,7 +17,7 @@ public class N5SpellHeal : N5Spell {
 	}
 
 	IEnumerator READY_STATE() {
-		SetNextState (ag.ACTIVE);
+		SetNextState (SpellState.ACTIVE);
 		NextState();
 		yield return null;
 	}
@@ -34,12 +34,12 @@ public class N5SpellHeal : N5Spell {
 
 		LsEventListener.Broadcast ("EVENT_RECOVER_HP");
 
-		SetNextState (ag.END);
+		SetNextState (SpellState.END);
 		NextState();
 	}
 
 	IEnumerator END_STATE() {
-		Goto (ag.DEACTIVE);
+		Goto (SpellState.DEACTIVE);
 		// EVENT_SPELL_END clears the manager's onSpell lock.
 		LsEventListener.Broadcast ("EVENT_SPELL_END", Type.HEAL);
 		yield return null;

@@ -36,7 +36,7 @@ public class N5SpellSpearTrap : N5Spell {
 	}
 	
 	IEnumerator READY_STATE() {
-		SetNextState (ag.ACTIVE);
+		SetNextState (SpellState.ACTIVE);
 		NextState();
 		yield return null;
 	}
@@ -70,13 +70,13 @@ public class N5SpellSpearTrap : N5Spell {
 		orbitCamera.enabled = true;
 		// Makes the "level" layer visible again after the spell.
 		Camera.main.cullingMask = Camera.main.cullingMask | (1 << LayerMask.NameToLayer("level"));
-		SetNextState (ag.END);
+		SetNextState (SpellState.END);
 		NextState();
 	}
 
 	
 	IEnumerator END_STATE() {
-		Goto (ag.DEACTIVE);
+		Goto (SpellState.DEACTIVE);
 		yield return null;
 	}
 }

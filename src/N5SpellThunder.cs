@@ -15,7 +15,7 @@ public class N5SpellThunder : N5Spell {
 	}
 	
 	IEnumerator READY_STATE() {
-		Goto (ag.ACTIVE);
+		Goto (SpellState.ACTIVE);
 		yield return null;
 	}
 
@@ -69,9 +69,9 @@ public class N5SpellThunder : N5Spell {
 		float timeAccum = 0;
 		// Holds the active state for duration seconds; an outside state change ends the wait
 		// early.
-		while (m_State == ag.ACTIVE) {
+		while (m_State == SpellState.ACTIVE) {
 			if (timeAccum > duration) {
-				SetNextState (ag.END);
+				SetNextState (SpellState.END);
 				break;
 			}
 			timeAccum += Time.deltaTime;
@@ -83,7 +83,7 @@ public class N5SpellThunder : N5Spell {
 	}
 	
 	IEnumerator END_STATE() {
-		Goto (ag.DEACTIVE);
+		Goto (SpellState.DEACTIVE);
 		yield return null;
 	}
 }

@@ -110,7 +110,7 @@ public class N5UIAnimationPrincess : MonoBehaviour
 
         LsEventListener.Broadcast(N5EventMessage.EVENT_PRINCESS_SKILL, true, inSpell);
 
-        if(inSpell == N5Spell.Type.Meteor)
+        if(inSpell == N5Spell.Type.METHO)
         {
             // Only Meteor hides the "level" layer; the end of the sequence always turns it back
             // on, whatever the spell.

@@ -223,20 +223,20 @@ public class N5UIDialogAchieve : MonoBehaviour
 
             string desc              = LsUtil.StringFormat(aAchieve.desc, aAchieve.value);
 
-            listItem.textDesc.text = desc;
+            listItem.textContent.text = desc;
 
             // Items at or below the claimed progress count as complete, and their count sets the
             // scroll focus.
             if(curProgress >= aAchieve.progress)
             {
                 ++indexClear;
-                listItem.SetComplete(GetRewardSprite(aAchieve.reward_type, aAchieve.reward_value), aAchieve.reward_value);
+                listItem.SetComplete();
             }
             else
             {
                 // Unclaimed items are shown as claimable when the current value already meets the
                 // target.
-                listItem.SetProgress((curValue >= aAchieve.value), GetRewardSprite(aAchieve.reward_type, aAchieve.reward_value), aAchieve.reward_value);
+                listItem.SetProgress(curValue >= aAchieve.value);
             }
 
             listItem.achieveData            = aAchieve;

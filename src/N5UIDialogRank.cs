@@ -109,8 +109,8 @@ public class N5UIDialogRank : MonoBehaviour {
 	//--------------------------------
 	public IEnumerator CoroutineInitialize(RankingInfo[] inArray, Type inType) {
 		// Items from the previous tab are destroyed first so tabs never stack their rows.
-		foreach( var item in listItem ) {
-			Destroy(item.gameObject);
+		foreach( var old_item in listItem ) {
+			Destroy(old_item.gameObject);
 		}
 		listItem.Clear();
 

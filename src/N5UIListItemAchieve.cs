@@ -35,6 +35,40 @@ public class N5UIListItemAchieve : MonoBehaviour {
 	public int						rewardValue1;
 	[HideInInspector]
 	public int						rewardValue2;
+	[HideInInspector]
+	public int						posIndexInList;
+
+	N5CSVParserAchieve.Data			data;
+
+	// Fills the row from a table entry: title, both rewards, and the player's current progress of
+	// both kinds, which Reward sends back with the claimed kind advanced.
+	public N5CSVParserAchieve.Data achieveData {
+		get { return data; }
+		set {
+			data = value;
+			typeAchieve = value.type;
+			stageProgress = N5GameServerIf.Static.userInfoReceived.AchievementStage;
+			levelProgress = N5GameServerIf.Static.userInfoReceived.AchievementLevel;
+			rewardType1 = value.reward_type1;
+			rewardValue1 = value.reward_value1;
+			rewardType2 = value.reward_type2;
+			rewardValue2 = value.reward_value2;
+			textTitle.text = value.title;
+			SetRewardInfo(rewardType1, rewardValue1, 0);
+			SetRewardInfo(rewardType2, rewardValue2, 1);
+		}
+	}
+
+	//--------------------------------
+	public void SetComplete() {
+		imageOver.gameObject.SetActive(true);
+		buttonReceive.interactable = false;
+	}
+
+	public void SetProgress(bool canReceive) {
+		imageOver.gameObject.SetActive(false);
+		buttonReceive.interactable = canReceive;
+	}
 
 	//--------------------------------
 	public void SetRewardInfo(Reward_Type type, int value, int layer) {

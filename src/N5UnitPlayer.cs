@@ -631,7 +631,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
     private void EVENT_PRINCESS_SKILL(bool enableSkill, N5Spell.Type inSpell)
     {
         if(enableSkill == true) {
-            if(inSpell == N5Spell.Type.THUNDER) {
+            if(inSpell == N5Spell.Type.METHO) {
                 onSkillThunder = true;
 
                 // Thunder recalls units already in flight. In IDLE it only blocks aiming.

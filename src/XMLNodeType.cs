@@ -1,0 +1,5 @@
+public enum XMLNodeType
+{
+    Text,
+    Element
+}
