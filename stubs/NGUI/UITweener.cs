@@ -144,6 +144,6 @@ public class TweenColor : UITweener
     protected override void OnUpdate(float t)
     {
         Graphic g = GetComponent<Graphic>();
-        if (g) g.color = from + (to - from) * t;
+        if (g) g.color = new Color(from.r + (to.r - from.r) * t, from.g + (to.g - from.g) * t, from.b + (to.b - from.b) * t, from.a + (to.a - from.a) * t);
     }
 }
