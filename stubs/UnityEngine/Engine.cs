@@ -56,6 +56,11 @@ namespace UnityEngine
         public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
     }
 
+    public static class SystemInfo
+    {
+        public static int processorCount => Environment.ProcessorCount;
+    }
+
     public static class Screen
     {
         public static int width = 720, height = 1280;

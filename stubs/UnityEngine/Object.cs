@@ -138,6 +138,7 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public string tag = "Untagged";
         public int layer;
+        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, typeof(Transform)) { }

@@ -46,12 +46,15 @@ namespace UnityEngine
         FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
 
+    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
+
     public class Rigidbody : Component
     {
         public Vector3 velocity, angularVelocity;
         public bool isKinematic, useGravity = true;
         public float maxAngularVelocity = 7, mass = 1;
         public RigidbodyConstraints constraints;
+        public CollisionDetectionMode collisionDetectionMode;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
     }
