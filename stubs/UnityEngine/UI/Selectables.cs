@@ -42,5 +42,6 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
+        public Vector2 velocity;
     }
 }
