@@ -53,7 +53,12 @@ public class iTween : MonoBehaviour
     {
         // A new tween replaces any running tween of the same kind on the object.
         foreach (iTween old in target.GetComponents<iTween>())
-            if (Same(old.kind, kind)) Destroy(old);
+            if (Same(old.kind, kind))
+            {
+                if (kind == Kind.Shake) target.transform.localRotation = old.start;
+                old.enabled = false;
+                Destroy(old);
+            }
         iTween t = target.AddComponent<iTween>();
         t.kind = kind; t.from = from; t.to = to; t.start = target.transform.localRotation;
         t.duration = args.ContainsKey("time") ? Convert.ToSingle(args["time"]) : 1f;
