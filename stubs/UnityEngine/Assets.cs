@@ -89,7 +89,7 @@ namespace UnityEngine
                 foreach (string ext in new[] { ".txt", ".csv", ".json", ".bytes", ".xml" })
                     if (File.Exists(Path.Combine(Root, path + ext))) return new TextAsset(File.ReadAllText(Path.Combine(Root, path + ext))) { name = Path.GetFileName(path) };
             if (type.IsAssignableFrom(typeof(GameObject))) return PlayerLoop.prefabs.TryGetValue(path, out GameObject g) && g ? g : null;
-            if (type == typeof(Object) || type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
+            if (type == typeof(TextAsset) || type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
             if (!placeholders.TryGetValue((type, path), out Object o))
             {
                 o = (Object)Activator.CreateInstance(type, true);

@@ -154,9 +154,9 @@ namespace UnityEngine
         // One fixed step: bodies move by their velocity, then touching colliders bounce and get their messages.
         internal static void Simulate(float dt)
         {
-            var all = Colliders();
+            var all = Colliders().ToDictionary(c => c, c => c.attachedRigidbody);
             var now = new HashSet<(Collider, Collider)>();
-            foreach (Rigidbody body in all.Select(c => c.attachedRigidbody).Where(b => b != null && !b.isKinematic).Distinct().ToList())
+            foreach (Rigidbody body in all.Values.Where(b => b != null && !b.isKinematic).Distinct().ToList())
             {
                 if (body.useGravity) body.velocity += gravity * dt;
                 var k = body.constraints;
@@ -167,9 +167,9 @@ namespace UnityEngine
                 float w = Math.Min(body.angularVelocity.magnitude, body.maxAngularVelocity);
                 if (w > 0 && (k & RigidbodyConstraints.FreezeRotation) != RigidbodyConstraints.FreezeRotation)
                     body.transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, body.angularVelocity) * body.transform.rotation;
-                foreach (Collider mine in all.Where(c => c.attachedRigidbody == body))
-                    foreach (Collider other in all.Where(c => c.attachedRigidbody != body))
-                        if (Touch(body, mine, other, out ContactPoint contact)) now.Add(Key(mine, other, contact, body));
+                foreach (Collider mine in all.Keys.Where(c => all[c] == body))
+                    foreach (Collider other in all.Keys.Where(c => all[c] != body))
+                        if (Touch(body, mine, other, out ContactPoint contact) && !now.Contains((other, mine))) now.Add(Key(mine, other, contact, body));
             }
             touching.RemoveWhere(p => !now.Contains(p));
         }

@@ -18,11 +18,14 @@ namespace UnityEngine
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         internal static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static float fixedTime;
+        static bool inFrame;
+        static Action sceneLoad;
 
         // Runs a frame: posted actions, Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate),
         // Update, coroutines, WaitForEndOfFrame, then the destroys that are due.
         public static void Frame()
         {
+            inFrame = true;
             Time.frameCount++;
             Time.unscaledDeltaTime = Step;
             Time.deltaTime = Step * Time.timeScale;
@@ -50,7 +53,17 @@ namespace UnityEngine
             foreach (var d in destroys.ToList())
                 if (d.at <= Time.time) { destroys.Remove(d); DestroyNow(d.obj); }
             Input.EndFrame();
+            inFrame = false;
+            Action load = sceneLoad;
+            sceneLoad = null;
+            load?.Invoke();
         }
+
+        // A scene load asked for during a frame happens at its end, as in Unity; outside a frame (the host) at once.
+        internal static void LoadScene(Action load) { if (inFrame) sceneLoad = load; else load(); }
+
+        // The app going to the background (true) and coming back (false).
+        public static void ApplicationPause(bool paused) => Send("OnApplicationPause", paused);
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) Frame(); }
         public static void Run(float gameSeconds)
@@ -68,6 +81,7 @@ namespace UnityEngine
             foreach (GameObject g in objects.ToList()) if (g.transform.parent == null) DestroyNow(g);
             objects.Clear(); coroutines.Clear(); destroys.Clear(); prefabs.Clear(); scenes.Clear();
             while (posted.TryDequeue(out _)) { }
+            sceneLoad = null; inFrame = false;
             Time.Reset(); fixedTime = 0;
             Input.Reset(); Screen.width = 720; Screen.height = 1280;
             LayerMask.Reset(); Physics.Reset(); SceneManager.Reset(); PlayerPrefs.Reload();

@@ -27,7 +27,8 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string name) => LoadScene(Index(name));
-        public static void LoadScene(int index)
+        public static void LoadScene(int index) => PlayerLoop.LoadScene(() => Load(index));
+        static void Load(int index)
         {
             PlayerLoop.ClearScene();
             active = new Scene { name = PlayerLoop.scenes[index].name, buildIndex = index };
@@ -35,11 +36,11 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(Index(name));
-        // Completes at the end of the next frame.
+        // Loads at the start of the next frame.
         public static AsyncOperation LoadSceneAsync(int index)
         {
             var op = new AsyncOperation { doneFrame = int.MaxValue };
-            PlayerLoop.Post(() => { LoadScene(index); op.doneFrame = Time.frameCount; });
+            PlayerLoop.Post(() => { Load(index); op.doneFrame = Time.frameCount; });
             return op;
         }
     }
