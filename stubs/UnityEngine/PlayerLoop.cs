@@ -66,11 +66,8 @@ namespace UnityEngine
         public static void ApplicationPause(bool paused) => Send("OnApplicationPause", paused);
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) Frame(); }
-        public static void Run(float gameSeconds)
-        {
-            float end = Time.time + gameSeconds;
-            while (Time.time < end - 1e-5f) Frame();
-        }
+        // As many frames as the seconds take at the fixed step (so a paused game, timeScale 0, still runs them).
+        public static void Run(float seconds) => RunFrames((int)Math.Ceiling(seconds / Step - 1e-3));
 
         // Queues an action onto the loop from any thread; it runs at the start of the next frame.
         public static void Post(Action action) => posted.Enqueue(action);
