@@ -12,7 +12,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
         public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
         public override string ToString() => text;

@@ -76,8 +76,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in PlayerLoop.coroutines.ToArray()) if (c.owner == this && match(c)) c.done = true;
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -103,8 +101,6 @@ namespace UnityEngine
     {
         internal int doneFrame = int.MaxValue;
         public bool isDone => Time.frameCount >= doneFrame;
-        public float progress => isDone ? 1 : 0.9f;
-        public bool allowSceneActivation = true;
     }
 
     // A running coroutine: a stack of enumerators (nested IEnumerators run inside their parent) and

@@ -24,7 +24,6 @@ namespace UnityEngine
 
         public static void Destroy(Object o) => PlayerLoop.QueueDestroy(o, 0);
         public static void Destroy(Object o, float t) => PlayerLoop.QueueDestroy(o, t);
-        public static void DestroyImmediate(Object o) => PlayerLoop.DestroyNow(o);
         public static void DontDestroyOnLoad(Object o)
         {
             if (o is Component c) o = c.gameObject;
@@ -124,8 +123,6 @@ namespace UnityEngine
             return own ?? v;
         }
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type) => PlayerLoop.objects.Where(g => !g.destroyed && g.activeInHierarchy)
             .SelectMany(g => type == typeof(GameObject) ? new Object[] { g } : g.components.Where(c => type.IsInstanceOfType(c)).ToArray<Object>()).ToArray();
@@ -156,7 +153,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && activeSelfValue && (transform.parent == null ? !asset : transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -247,7 +243,6 @@ namespace UnityEngine
         public Transform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
         public string tag { get => owner.tag; set => owner.tag = value; }
-        public bool CompareTag(string t) => owner.tag == t;
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
         public T[] GetComponents<T>() => owner.GetComponents<T>();

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float d) => origin + direction * d;
     }
 
     public struct RaycastHit
@@ -52,7 +51,7 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity;
         public bool isKinematic, useGravity = true;
-        public float maxAngularVelocity = 7, mass = 1;
+        public float maxAngularVelocity = 7;
         public RigidbodyConstraints constraints;
         public CollisionDetectionMode collisionDetectionMode;
         public Vector3 position { get => transform.position; set => transform.position = value; }
@@ -88,7 +87,7 @@ namespace UnityEngine
             Vector3 oc = r.origin - World;
             float b = Vector3.Dot(oc, r.direction), c = oc.sqrMagnitude - rad * rad, disc = b * b - c;
             distance = -b - (float)Math.Sqrt(Math.Max(disc, 0));
-            normal = (r.GetPoint(distance) - World).normalized;
+            normal = ((r.origin + r.direction * distance) - World).normalized;
             return disc >= 0 && c > 0 && distance >= 0;
         }
     }
@@ -147,7 +146,7 @@ namespace UnityEngine
             hit = default; hit.distance = float.MaxValue;
             foreach (Collider c in Colliders())
                 if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, radius, out float d, out Vector3 n) && d <= maxDistance && d < hit.distance)
-                    hit = new RaycastHit { distance = d, normal = n, point = ray.GetPoint(d) - n * radius, collider = c };
+                    hit = new RaycastHit { distance = d, normal = n, point = (ray.origin + ray.direction * d) - n * radius, collider = c };
             return hit.collider != null;
         }
 
@@ -250,7 +249,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+        public float fieldOfView = 60;
         public int cullingMask = -1;
         public float aspect => (float)Screen.width / Screen.height;
         public static Camera main => PlayerLoop.objects.Where(g => g.activeInHierarchy && g.tag == "MainCamera")
@@ -263,7 +262,6 @@ namespace UnityEngine
             return new Vector3((screen.x / Screen.width * 2 - 1) * th * aspect, (screen.y / Screen.height * 2 - 1) * th, 1);
         }
         public Ray ScreenPointToRay(Vector3 screen) => new Ray(transform.position, transform.rotation * ViewDir(screen));
-        public Vector3 ScreenToWorldPoint(Vector3 screen) => transform.position + transform.rotation * (ViewDir(screen) * screen.z);
         public Vector3 WorldToScreenPoint(Vector3 world)
         {
             Vector3 l = Quaternion.Inverse(transform.rotation) * (world - transform.position);
