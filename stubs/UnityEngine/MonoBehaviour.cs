@@ -149,6 +149,8 @@ namespace UnityEngine
                 return;
             }
             done = true;
+            // Whoever waits for this coroutine goes on in the same frame.
+            foreach (Coroutine c in PlayerLoop.coroutines.ToArray()) if (c.wait == this && !c.done) c.Step();
         }
     }
 }

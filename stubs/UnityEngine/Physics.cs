@@ -130,6 +130,8 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        // Colliders this close count as touching, so a body resting on another stays in contact.
+        const float ContactOffset = 0.01f;
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         internal static void Reset() { touching.Clear(); gravity = new Vector3(0, -9.81f, 0); }
 
@@ -210,7 +212,7 @@ namespace UnityEngine
                 (p, _) = other.Closest(centre);
                 var (q, face) = box.Closest(p);
                 float inside = -Vector3.Dot(p - q, face);
-                if (inside < 0) return false;
+                if (inside < -ContactOffset) return false;
                 contact = new ContactPoint { point = p, normal = -face };
                 n = -face; r = inside;
             }
@@ -218,10 +220,10 @@ namespace UnityEngine
             {
                 (p, n) = other.Closest(centre);
                 r -= Vector3.Dot(centre - p, n);
-                if (r <= 0) return false;
+                if (r <= -ContactOffset) return false;
                 contact = new ContactPoint { point = p, normal = n };
             }
-            if (!mine.isTrigger && !other.isTrigger) body.transform.position += n * r;
+            if (!mine.isTrigger && !other.isTrigger && r > 0) body.transform.position += n * r;
             if (!mine.isTrigger && !other.isTrigger)
             {
                 float vn = Vector3.Dot(body.velocity, contact.normal);
