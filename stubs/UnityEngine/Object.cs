@@ -76,7 +76,7 @@ namespace UnityEngine
             return go;
         }
 
-        // The value types the clone copies by value; everything else the object graph holds is remapped.
+        // The engine's own classes, whose fields a clone does not copy (their state is set up above).
         static readonly HashSet<Type> core = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(GameObject) };
 
         static void CopyFields(object from, object to, Dictionary<object, object> map, int depth = 0)
