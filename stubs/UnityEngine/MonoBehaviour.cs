@@ -123,14 +123,16 @@ namespace UnityEngine
         }
 
         // Whether the coroutine may go on in the normal resume point of this frame.
-        internal bool Ready => frame < Time.frameCount && (wait switch
+        // Any other yield (null, a number) waits one frame.
+        internal bool Ready => frame < Time.frameCount && wait switch
         {
-            null => true,
             WaitForSeconds _ => Time.time >= until,
             Coroutine c => c.done,
             AsyncOperation a => a.isDone,
-            _ => false,
-        });
+            WaitForFixedUpdate _ => false,
+            WaitForEndOfFrame _ => false,
+            _ => true,
+        };
 
         internal void Step()
         {
@@ -142,7 +144,7 @@ namespace UnityEngine
                 catch (Exception e) { Debug.LogException(e); done = true; break; }
                 if (!more) { stack.Pop(); continue; }
                 object y = stack.Peek().Current;
-                if (y is IEnumerator e2 && !(y is YieldInstruction)) { stack.Push(e2); continue; }
+                if (y is IEnumerator e2) { stack.Push(e2); continue; }
                 wait = y;
                 frame = Time.frameCount;
                 if (y is WaitForSeconds w) until = Time.time + w.seconds;
