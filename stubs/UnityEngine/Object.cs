@@ -123,6 +123,7 @@ namespace UnityEngine
             return own ?? v;
         }
 
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type) => PlayerLoop.objects.Where(g => !g.destroyed && g.activeInHierarchy)
             .SelectMany(g => type == typeof(GameObject) ? new Object[] { g } : g.components.Where(c => type.IsInstanceOfType(c)).ToArray<Object>()).ToArray();
