@@ -58,15 +58,15 @@ namespace UnityEngine
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
     }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool isTrigger, enabled = true;
         public Vector3 center;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         // Where the collider is nearest to p, and the outward normal there (world space).
-        internal virtual (Vector3 point, Vector3 normal) Closest(Vector3 p) => (p, Vector3.up);
-        internal virtual bool Raycast(Ray r, float inflate, out float distance, out Vector3 normal) { distance = 0; normal = default; return false; }
+        internal abstract (Vector3 point, Vector3 normal) Closest(Vector3 p);
+        internal abstract bool Raycast(Ray r, float inflate, out float distance, out Vector3 normal);
         internal virtual float Radius => 0;
     }
 
