@@ -80,7 +80,7 @@ namespace UnityEngine
             while (posted.TryDequeue(out _)) { }
             sceneLoad = null; inFrame = false;
             Time.Reset(); fixedTime = 0;
-            Input.Reset(); Screen.width = 720; Screen.height = 1280;
+            Input.Reset(); Screen.width = 720; Screen.height = 1280; Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             LayerMask.Reset(); Physics.Reset(); SceneManager.Reset(); PlayerPrefs.Reload();
         }
 
