@@ -75,7 +75,7 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    // Touches, mouse and keys are set by the host or a test and hold for one frame.
+    // Touches and keys are set by the host or a test, for the next frame.
     public static class Input
     {
         static readonly List<Touch> touchList = new List<Touch>();
@@ -87,13 +87,16 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => up.Contains(k);
 
-        // Stand-in setters: a touch for the next frame; a key pressed and released over the next frame.
+        // Stand-in setters: a touch for the next frame; a key goes down in the next frame and up in the one after.
         public static void SetTouch(TouchPhase phase, float x, float y) => touchList.Add(new Touch { position = new Vector2(x, y), phase = phase });
-        public static void PressKey(KeyCode k) { down.Add(k); up.Add(k); }
-        public static void KeyDown(KeyCode k) { held.Add(k); down.Add(k); }
-        public static void KeyUp(KeyCode k) { held.Remove(k); up.Add(k); }
-        internal static void EndFrame() { touchList.Clear(); down.Clear(); up.Clear(); }
-        internal static void Reset() { EndFrame(); held.Clear(); }
+        public static void PressKey(KeyCode k) { held.Add(k); down.Add(k); }
+        internal static void EndFrame()
+        {
+            touchList.Clear(); up.Clear();
+            foreach (KeyCode k in down) { held.Remove(k); up.Add(k); }
+            down.Clear();
+        }
+        internal static void Reset() { touchList.Clear(); held.Clear(); down.Clear(); up.Clear(); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
