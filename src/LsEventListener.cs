@@ -87,7 +87,7 @@ public sealed class LsEventListener {
 	/// <param name="eventNameAndMethodName">Event name and method name.</param>
 	public static bool IsThereMethod ( string eventNameAndMethodName ) {
 
-		return instance.m_ListenerDatabase.ContainsKey( eventNameAndMethodName );
+		return instance.m_ListenerDatabase.ContainsKey( eventNameAndMethodName ) && instance.m_ListenerDatabase[eventNameAndMethodName].Count > 0;
 	}
 
 	/// <summary>

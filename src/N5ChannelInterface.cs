@@ -794,7 +794,7 @@ public class N5ChannelInterface : MonoBehaviour
 	
 	public void setExpireNativeIOS(string inParam)
 	{
-		dicUserInfo.Add("osVersion"  , inParam);
+		dicUserInfo.Add("expire"  , inParam);
 	}
 	
 	public void setTokenNativeIOS(string inParam)

@@ -85,7 +85,7 @@ public class N5GameServerIf : MonoBehaviour
 		}
 		
 		// GET IP ADDRESS
-		var wwwForIp = new WWW("http://checkip.dyndns.org");
+		var wwwForIp = new WWW(Environment.GetEnvironmentVariable("N5_CHECKIP_URL") ?? "http://checkip.dyndns.org");
 	    if (wwwForIp == null)
 	    {
 	        yield break;
@@ -221,7 +221,7 @@ public class N5GameServerIf : MonoBehaviour
 		if( doneGameServerAuth == false )
 		{
 			Debug.LogWarning( "Request Auth Mellevik" );
-			LsEventListener.Broadcast( "EVENT_ENABLE_WAIT_MASK", new object[] { true } );
+			LsEventListener.Broadcast( "EVENT_ENABLE_WAIT_MASK", new object[] { true, string.Empty } );
 			waitGameServerAuth = true;
 			Connect.Instance.AuthUser( appvers, device, deviceuuid, fun, mixcode, os, osvers, time, token,
 			                          OnAuthSuccess, OnAuthFailed );
@@ -233,7 +233,7 @@ public class N5GameServerIf : MonoBehaviour
 		if( doneGameServerAuth == false )
 		{
 			Debug.LogWarning( "Request Auth Quick" );
-			LsEventListener.Broadcast( "EVENT_ENABLE_WAIT_MASK", new object[] { true } );
+			LsEventListener.Broadcast( "EVENT_ENABLE_WAIT_MASK", new object[] { true, string.Empty } );
 			waitGameServerAuth = true;
 			
 			Connect.Instance.QuickAuth( userInfo.token, userInfo.uid, inProductCode, inChannelType, OnAuthSuccess, OnAuthFailed );
@@ -558,7 +558,7 @@ public class N5GameServerIf : MonoBehaviour
 		if( Application.internetReachability == NetworkReachability.NotReachable )
 			return;
 
-		Connect.Instance.SelectRankingLevel( userIdxRecent,
+		Connect.Instance.SelectRankingStage( userIdxRecent,
 		(inResp) =>
 		{
 			Debug.LogWarning( "CallbackSelectStageSuccess - " + inResp.ToString() );
@@ -910,7 +910,7 @@ public class N5GameServerIf : MonoBehaviour
 
 		if( userInfo.DeltaGold > 0 )
 		{
-			LsEventListener.Broadcast("EVENT_ADD_INVEN_WITH_EFFECT", new object[]{Reward_Type.GOLD, userInfo.DeltaGold});
+			LsEventListener.Broadcast("EVENT_ADD_INVEN_WITH_EFFECT", new object[]{Reward_Type.GOLD, (int)userInfo.DeltaGold});
 			bool isExist = LsEventListener.IsThereMethod("EVENT_ADD_INVEN_WITH_EFFECT");
 			if(isExist == false)
 			{
