@@ -244,12 +244,17 @@ public class LsGPGS : MonoBehaviour {
 
   public void OpenGame( string filename, Action<byte[]> callback ) {
 
+	delegateCallbackOnOpen = callback;
+	SavedGames.SavedGameStore.Open( filename, data => { arrayLoadData = data; delegateCallbackOnOpen( arrayLoadData ); } );
   }
 
 
   
   	public void SavedGame(string filename, byte[] arrayData, Action<bool> callback) {
 
+	arraySaveData = arrayData;
+	delegateCallbackOnSave = callback;
+	SavedGames.SavedGameStore.Commit( filename, arraySaveData, delegateCallbackOnSave );
   	}
   
  private byte[] arrayLoadData;
@@ -259,6 +264,7 @@ public class LsGPGS : MonoBehaviour {
 
 
 	void Awake() {
+		Static = this;
 		Initialize();
 	}
 
