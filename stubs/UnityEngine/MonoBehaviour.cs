@@ -76,8 +76,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in PlayerLoop.coroutines.ToArray()) if (c.owner == this && match(c)) c.done = true;
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -103,8 +101,6 @@ namespace UnityEngine
     {
         internal int doneFrame = int.MaxValue;
         public bool isDone => Time.frameCount >= doneFrame;
-        public float progress => isDone ? 1 : 0.9f;
-        public bool allowSceneActivation = true;
     }
 
     // A running coroutine: a stack of enumerators (nested IEnumerators run inside their parent) and
@@ -127,14 +123,16 @@ namespace UnityEngine
         }
 
         // Whether the coroutine may go on in the normal resume point of this frame.
-        internal bool Ready => frame < Time.frameCount && (wait switch
+        // Any other yield (null, a number) waits one frame.
+        internal bool Ready => frame < Time.frameCount && wait switch
         {
-            null => true,
             WaitForSeconds _ => Time.time >= until,
             Coroutine c => c.done,
             AsyncOperation a => a.isDone,
-            _ => false,
-        });
+            WaitForFixedUpdate _ => false,
+            WaitForEndOfFrame _ => false,
+            _ => true,
+        };
 
         internal void Step()
         {
@@ -146,13 +144,15 @@ namespace UnityEngine
                 catch (Exception e) { Debug.LogException(e); done = true; break; }
                 if (!more) { stack.Pop(); continue; }
                 object y = stack.Peek().Current;
-                if (y is IEnumerator e2 && !(y is YieldInstruction)) { stack.Push(e2); continue; }
+                if (y is IEnumerator e2) { stack.Push(e2); continue; }
                 wait = y;
                 frame = Time.frameCount;
                 if (y is WaitForSeconds w) until = Time.time + w.seconds;
                 return;
             }
             done = true;
+            // Whoever waits for this coroutine goes on in the same frame.
+            foreach (Coroutine c in PlayerLoop.coroutines.ToArray()) if (c.wait == this && !c.done) c.Step();
         }
     }
 }
