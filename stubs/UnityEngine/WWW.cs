@@ -1,5 +1,5 @@
 // Stands in for the engine's WWW: a real GET over System.Net.Http. Yielded in a coroutine, it finishes on the player
-// loop: the loop holds the frame until the answer (or the error) is in, so game time does not run out meanwhile.
+// loop's next frame: that frame waits until the answer (or the error) is in, so game time does not run out meanwhile.
 using System;
 using System.Net.Http;
 using System.Text;
@@ -12,6 +12,7 @@ namespace UnityEngine
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
         readonly string url;
         readonly Task<byte[]> request;
+        int polledFrame = -1;
 
         public WWW(string url)
         {
@@ -22,7 +23,13 @@ namespace UnityEngine
 
         public override bool keepWaiting
         {
-            get { try { request.Wait(); } catch (AggregateException) { } return false; }
+            get
+            {
+                if (polledFrame < 0) polledFrame = Time.frameCount;
+                if (polledFrame == Time.frameCount) return true;
+                try { request.Wait(); } catch (AggregateException) { }
+                return false;
+            }
         }
 
         bool done { get { return request.IsCompleted; } }
