@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float d) => origin + direction * d;
     }
 
     public struct RaycastHit
@@ -52,22 +51,22 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity;
         public bool isKinematic, useGravity = true;
-        public float maxAngularVelocity = 7, mass = 1;
+        public float maxAngularVelocity = 7;
         public RigidbodyConstraints constraints;
         public CollisionDetectionMode collisionDetectionMode;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
     }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool isTrigger, enabled = true;
         public Vector3 center;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         // Where the collider is nearest to p, and the outward normal there (world space).
-        internal virtual (Vector3 point, Vector3 normal) Closest(Vector3 p) => (p, Vector3.up);
-        internal virtual bool Raycast(Ray r, float inflate, out float distance, out Vector3 normal) { distance = 0; normal = default; return false; }
+        internal abstract (Vector3 point, Vector3 normal) Closest(Vector3 p);
+        internal abstract bool Raycast(Ray r, float inflate, out float distance, out Vector3 normal);
         internal virtual float Radius => 0;
     }
 
@@ -88,7 +87,7 @@ namespace UnityEngine
             Vector3 oc = r.origin - World;
             float b = Vector3.Dot(oc, r.direction), c = oc.sqrMagnitude - rad * rad, disc = b * b - c;
             distance = -b - (float)Math.Sqrt(Math.Max(disc, 0));
-            normal = (r.GetPoint(distance) - World).normalized;
+            normal = ((r.origin + r.direction * distance) - World).normalized;
             return disc >= 0 && c > 0 && distance >= 0;
         }
     }
@@ -131,6 +130,8 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        // Colliders this close count as touching, so a body resting on another stays in contact.
+        const float ContactOffset = 0.01f;
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         internal static void Reset() { touching.Clear(); gravity = new Vector3(0, -9.81f, 0); }
 
@@ -147,7 +148,7 @@ namespace UnityEngine
             hit = default; hit.distance = float.MaxValue;
             foreach (Collider c in Colliders())
                 if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, radius, out float d, out Vector3 n) && d <= maxDistance && d < hit.distance)
-                    hit = new RaycastHit { distance = d, normal = n, point = ray.GetPoint(d) - n * radius, collider = c };
+                    hit = new RaycastHit { distance = d, normal = n, point = (ray.origin + ray.direction * d) - n * radius, collider = c };
             return hit.collider != null;
         }
 
@@ -211,7 +212,7 @@ namespace UnityEngine
                 (p, _) = other.Closest(centre);
                 var (q, face) = box.Closest(p);
                 float inside = -Vector3.Dot(p - q, face);
-                if (inside < 0) return false;
+                if (inside < -ContactOffset) return false;
                 contact = new ContactPoint { point = p, normal = -face };
                 n = -face; r = inside;
             }
@@ -219,10 +220,10 @@ namespace UnityEngine
             {
                 (p, n) = other.Closest(centre);
                 r -= Vector3.Dot(centre - p, n);
-                if (r <= 0) return false;
+                if (r <= -ContactOffset) return false;
                 contact = new ContactPoint { point = p, normal = n };
             }
-            if (!mine.isTrigger && !other.isTrigger) body.transform.position += n * r;
+            if (!mine.isTrigger && !other.isTrigger && r > 0) body.transform.position += n * r;
             if (!mine.isTrigger && !other.isTrigger)
             {
                 float vn = Vector3.Dot(body.velocity, contact.normal);
@@ -250,7 +251,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+        public float fieldOfView = 60;
         public int cullingMask = -1;
         public float aspect => (float)Screen.width / Screen.height;
         public static Camera main => PlayerLoop.objects.Where(g => g.activeInHierarchy && g.tag == "MainCamera")
@@ -263,7 +264,6 @@ namespace UnityEngine
             return new Vector3((screen.x / Screen.width * 2 - 1) * th * aspect, (screen.y / Screen.height * 2 - 1) * th, 1);
         }
         public Ray ScreenPointToRay(Vector3 screen) => new Ray(transform.position, transform.rotation * ViewDir(screen));
-        public Vector3 ScreenToWorldPoint(Vector3 screen) => transform.position + transform.rotation * (ViewDir(screen) * screen.z);
         public Vector3 WorldToScreenPoint(Vector3 world)
         {
             Vector3 l = Quaternion.Inverse(transform.rotation) * (world - transform.position);
