@@ -16,7 +16,7 @@ namespace RalreVio
     #region 싱글톤(B), 변수
     private Connect() { }
 
-    static private string SERVER_URL = System.Environment.GetEnvironmentVariable("N5_SERVER_URL") ?? "https://api.example/game/hero";
+    static private string SERVER_URL => System.Environment.GetEnvironmentVariable("N5_SERVER_URL") ?? "https://api.example/game/hero";
     private static Connect instance = null; // 싱글톤 영역
     private static readonly object padlock = new object();
 
