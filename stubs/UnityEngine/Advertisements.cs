@@ -3,6 +3,6 @@ namespace UnityEngine.Advertisements
 {
     public static class Advertisement
     {
-        public static bool IsReady() { return false; }
+        public static bool IsReady() => false;
     }
 }

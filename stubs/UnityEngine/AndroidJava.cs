@@ -18,14 +18,14 @@ namespace UnityEngine
         public static bool testPaid;
         readonly string name;
 
-        public AndroidJavaObject(string className, params object[] args) { name = className; }
+        public AndroidJavaObject(string className, params object[] args) => name = className;
         public void Dispose() { }
 
-        public void Call(string method, params object[] args) { Answer<object>(method, args); }
-        public T Call<T>(string method, params object[] args) { return Answer<T>(method, args); }
-        public T CallStatic<T>(string method, params object[] args) { return Answer<T>(method, args); }
-        public T Get<T>(string field) { return Answer<T>(field, null); }
-        public T GetStatic<T>(string field) { return Answer<T>(field, null); }
+        public void Call(string method, params object[] args) => Answer<object>(method, args);
+        public T Call<T>(string method, params object[] args) => Answer<T>(method, args);
+        public T CallStatic<T>(string method, params object[] args) => Answer<T>(method, args);
+        public T Get<T>(string field) => Answer<T>(field, null);
+        public T GetStatic<T>(string field) => Answer<T>(field, null);
 
         T Answer<T>(string member, object[] args)
         {
@@ -59,7 +59,7 @@ namespace UnityEngine
         }
 
         // UnitySendMessage's part: on the next frame the message goes to each live object whose script handles it.
-        static void Send(string method, string param) { PlayerLoop.Post(() => Deliver(method, param)); }
+        static void Send(string method, string param) => PlayerLoop.Post(() => Deliver(method, param));
 
         static void Deliver(string method, string param)
         {

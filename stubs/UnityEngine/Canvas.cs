@@ -8,7 +8,7 @@ namespace UnityEngine
         // The anchors are not modelled: the anchored position is the local position.
         public Vector2 anchoredPosition
         {
-            get { return new Vector2(localPosition.x, localPosition.y); }
+            get => new Vector2(localPosition.x, localPosition.y);
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
     }

@@ -9,14 +9,14 @@ namespace UnityEngine.Events
     public class UnityEvent
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
-        public void AddListener(UnityAction call) { calls.Add(call); }
+        public void AddListener(UnityAction call) => calls.Add(call);
         public void Invoke() { foreach (var call in calls.ToArray()) call(); }
     }
 
     public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void Invoke(T0 arg0) { foreach (var call in calls.ToArray()) call(arg0); }
     }
 }

@@ -8,7 +8,7 @@ namespace UnityEngine
         public bool loop = true;
         public bool isPlaying { get; private set; }
 
-        public void Play(bool withChildren) { isPlaying = true; }
+        public void Play(bool withChildren) => isPlaying = true;
         public void Clear(bool withChildren = true) { }
         public void Simulate(float t, bool withChildren, bool restart) { }
     }

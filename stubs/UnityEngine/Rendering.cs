@@ -20,7 +20,7 @@ namespace UnityEngine
         // As in the engine, each renderer gets its own material.
         public Material material
         {
-            get { return instance ?? (instance = new Material()); }
+            get => instance ?? (instance = new Material());
             set { instance = value; }
         }
     }
@@ -32,7 +32,7 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         readonly Vector3[] positions = new Vector3[2];
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        public void SetPosition(int index, Vector3 position) => positions[index] = position;
     }
 
     public class Material : Object

@@ -16,9 +16,9 @@ namespace UnityEngine.SocialPlatforms
     public class LocalUser
     {
         public bool authenticated { get; private set; }
-        public string userName { get { return authenticated ? "Local user" : ""; } }
-        public Texture2D image { get { return null; } }
-        public void Authenticate(Action<bool> callback) { PlayerLoop.Post(() => { authenticated = true; callback(true); }); }
+        public string userName => authenticated ? "Local user" : "";
+        public Texture2D image => null;
+        public void Authenticate(Action<bool> callback) => PlayerLoop.Post(() => { authenticated = true; callback(true); });
     }
 }
 
@@ -30,14 +30,14 @@ namespace UnityEngine
         {
             public string id { get; set; }
             public double percentCompleted;
-            public bool completed { get { return percentCompleted >= 100; } }
+            public bool completed => percentCompleted >= 100;
         }
 
         static readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
         static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
         public static readonly LocalUser localUser = new LocalUser();
 
-        public static void LoadAchievements(Action<IAchievement[]> callback) { PlayerLoop.Post(() => callback(achievements.Values.ToArray<IAchievement>())); }
+        public static void LoadAchievements(Action<IAchievement[]> callback) => PlayerLoop.Post(() => callback(achievements.Values.ToArray<IAchievement>()));
 
         // A board keeps the best score reported to it.
         public static void ReportScore(long score, string board, Action<bool> callback)
@@ -59,7 +59,7 @@ namespace UnityEngine
             PlayerLoop.Post(() => callback(ok));
         }
 
-        public static void ShowLeaderboardUI() { Debug.Log("[Social] leaderboards: " + string.Join(", ", scores.Select(p => p.Key + "=" + p.Value))); }
-        public static void ShowAchievementsUI() { Debug.Log("[Social] achievements: " + string.Join(", ", achievements.Values.Select(a => a.id + "=" + a.percentCompleted + "%"))); }
+        public static void ShowLeaderboardUI() => Debug.Log("[Social] leaderboards: " + string.Join(", ", scores.Select(p => p.Key + "=" + p.Value)));
+        public static void ShowAchievementsUI() => Debug.Log("[Social] achievements: " + string.Join(", ", achievements.Values.Select(a => a.id + "=" + a.percentCompleted + "%")));
     }
 }

@@ -32,14 +32,14 @@ namespace UnityEngine
             }
         }
 
-        bool done { get { return request.IsCompleted; } }
+        bool done => request.IsCompleted;
 
         // Empty until the request is done, like the engine's.
-        public byte[] bytes { get { return done && request.IsCompletedSuccessfully ? request.Result : new byte[0]; } }
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public string error { get { return done && !request.IsCompletedSuccessfully ? request.Exception?.GetBaseException().Message ?? "cancelled" : null; } }
+        public byte[] bytes => done && request.IsCompletedSuccessfully ? request.Result : new byte[0];
+        public string text => Encoding.UTF8.GetString(bytes);
+        public string error => done && !request.IsCompletedSuccessfully ? request.Exception?.GetBaseException().Message ?? "cancelled" : null;
 
         // Images are not decoded: a blank texture named after the address.
-        public Texture2D texture { get { return new Texture2D(1, 1) { name = url }; } }
+        public Texture2D texture => new Texture2D(1, 1) { name = url };
     }
 }

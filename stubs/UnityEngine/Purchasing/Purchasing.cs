@@ -20,9 +20,9 @@ namespace UnityEngine.Purchasing
     public class IDs : IEnumerable<KeyValuePair<string, string>>
     {
         readonly Dictionary<string, string> ids = new Dictionary<string, string>();
-        public void Add(string id, string store) { ids[store] = id; }
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return ids.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        public void Add(string id, string store) => ids[store] = id;
+        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() => ids.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public interface IPurchasingModule { }
@@ -32,13 +32,13 @@ namespace UnityEngine.Purchasing
 
     public class StandardPurchasingModule : IPurchasingModule
     {
-        public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
+        public static StandardPurchasingModule Instance() => new StandardPurchasingModule();
     }
 
     public class ConfigurationBuilder
     {
         internal readonly List<Product> products = new List<Product>();
-        public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
+        public static ConfigurationBuilder Instance(IPurchasingModule module) => new ConfigurationBuilder();
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
@@ -68,7 +68,7 @@ namespace UnityEngine.Purchasing
     public class ProductCollection
     {
         internal List<Product> all;
-        public Product WithID(string id) { return all.FirstOrDefault(p => p.definition.id == id); }
+        public Product WithID(string id) => all.FirstOrDefault(p => p.definition.id == id);
     }
 
     public interface IStoreController
@@ -102,8 +102,8 @@ namespace UnityEngine.Purchasing
         {
             public IStoreListener listener;
             public ProductCollection products { get; set; }
-            public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
-            public void RestoreTransactions(Action<bool> callback) { callback(true); }
+            public T GetExtension<T>() where T : IStoreExtension => (T)(object)this;
+            public void RestoreTransactions(Action<bool> callback) => callback(true);
 
             public void InitiatePurchase(Product product)
             {

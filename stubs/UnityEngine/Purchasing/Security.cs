@@ -25,12 +25,12 @@ namespace UnityEngine.Purchasing.Security
         public int quantity;
     }
 
-    public static class GooglePlayTangle { public static byte[] Data() { return new byte[0]; } }
-    public static class AppleTangle { public static byte[] Data() { return new byte[0]; } }
+    public static class GooglePlayTangle { public static byte[] Data() => new byte[0]; }
+    public static class AppleTangle { public static byte[] Data() => new byte[0]; }
 
     public class CrossPlatformValidator
     {
         public CrossPlatformValidator(byte[] googlePublicKey, byte[] appleRootCert, string appBundleId) { }
-        public IPurchaseReceipt[] Validate(string unityIAPReceipt) { throw new IAPSecurityException("no key: no receipt is valid"); }
+        public IPurchaseReceipt[] Validate(string unityIAPReceipt) => throw new IAPSecurityException("no key: no receipt is valid");
     }
 }

@@ -24,7 +24,7 @@ namespace UnityEngine.UI
         // Like the engine's, a changed value raises onValueChanged.
         public bool isOn
         {
-            get { return on; }
+            get => on;
             set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
         }
     }
