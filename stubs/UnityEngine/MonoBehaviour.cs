@@ -8,6 +8,7 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
+        public static void print(object message) { Debug.Log(message); }
         internal bool awoken, enableCalled, started;
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 

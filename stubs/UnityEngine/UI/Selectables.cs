@@ -42,6 +42,7 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
+        public float verticalNormalizedPosition;
         public Vector2 velocity;
     }
 }
