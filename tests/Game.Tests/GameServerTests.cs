@@ -11,15 +11,13 @@ using Xunit;
 // global object joins them, against the game-server stand-in started in-process on a loopback port.
 public class GameServerTests
 {
-    static readonly Server server = StartServer();
+    static readonly Server server = new Server();
 
-    static Server StartServer()
+    static GameServerTests()
     {
-        var s = new Server();
-        s.Start(0);
-        Environment.SetEnvironmentVariable("N5_SERVER_URL", s.Url + "/game/hero");
-        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", s.Url + "/checkip");
-        return s;
+        server.Start(0);
+        Environment.SetEnvironmentVariable("N5_SERVER_URL", server.Url + "/game/hero");
+        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", server.Url + "/checkip");
     }
 
     static User Account(string device) { lock (server.Data) return server.Data.Users.Find(u => u.Device == device); }
@@ -104,7 +102,7 @@ public class GameServerTests
     {
         Boot("device-nick");
         var serverIf = Login();
-        Assert.True(serverIf.canvasNickname.activeSelf);
+        Until(() => serverIf.canvasNickname.activeSelf);
         var box = N5SceneManager.Static.objectMessage.GetComponent<N5UIDialogMessage>();
         int calls = CallsTo("_updateNickName.php");
 
