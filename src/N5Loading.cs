@@ -175,6 +175,7 @@ public class N5Loading : MonoBehaviour
 				yield break;
 			}
 		}
+		yield return StartCoroutine(CoroutinePlayMode());
 		while (isWaitModeSelection)
 		{
 			yield return null;

@@ -1,0 +1,191 @@
+// The game's scenes and prefabs, built in code as the plainest objects holding the project's
+// components (the engine's scene and prefab files are not here). Inspector fields no job reads
+// specially get blank placeholders of their type, found by reflection, as children named after
+// the field; GameObject panels start hidden, components shown.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+    public const string First = "S1_Load", Play = "S2_Play", Lobby = "S0_LOBBY";
+
+    // Arrays, sized as the code indexes them (others stay empty).
+    static readonly Dictionary<string, int> sizes = new Dictionary<string, int> {
+        ["arrayLevelGrahpic"] = 5, ["arrayLevelFoothold"] = 5, ["arrayTipOnClear"] = 3, ["arrayFont"] = 2, ["arrayTiles"] = 5,
+        ["arrayBGM"] = (int)SOUND_BGM.SOUND_BGM_LENGTH, ["arrayFx"] = (int)SOUND_FX.SOUND_FX_LENGTH, ["arrayToggle"] = 31,
+        ["arraySpecial"] = 4, ["arrayBG"] = 2, ["arrayKnightTexture"] = 5, ["arrayDamageDigit"] = 10, ["arrayRigidBody"] = 4,
+        ["arrayImageRewardGem"] = 3, ["arrayTextRewardGem"] = 3, ["arrayImageRewardGold"] = 3, ["arrayTextRewardGold"] = 3,
+        ["arrayImageRewardKnight"] = 3, ["arrayTextRewardKnight"] = 3 };
+    // Placeholders shown (GameObjects) or hidden (components) at the start, unlike the default.
+    static readonly Regex flipped = new Regex("^(topRoot|bottomRoot|princessRoot|knightContents|arrayLevelGrahpic0|buttonPlay|buttonLogin|rawLogoBG|scriptDataSelection|.*Templ.*)$");
+    // What else sits on a placeholder's object (by field name, or by the field's type).
+    static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]> {
+        ["objectMessage"] = new[] { typeof(N5UIDialogMessage) }, ["pauseRoot"] = new[] { typeof(N5UIPopupPause) },
+        ["prefabCanvasPlay"] = new[] { typeof(N5UIDialogPlay) }, ["knightTemplate"] = new[] { typeof(N5UIListItemKnight) },
+        ["knightTemplateSpecial"] = new[] { typeof(N5UIListItemKnight) }, ["knightArriveTip"] = new[] { typeof(TweenPosition) },
+        ["imageGameStart"] = new[] { typeof(LsUIFadein) }, [nameof(N5UIDamageDigit)] = new[] { typeof(Text) },
+        [nameof(N5UIDigitEffect)] = new[] { typeof(Text), typeof(TweenAlpha), typeof(TweenPosition) } };
+    // The panel each of N5GameMaster's placeholders sits in, so that hiding a panel hides them.
+    static readonly (string panel, Regex names)[] panels = {
+        ("startRoot", new Regex("^(text(Account|Nickname|HaveGem|HaveGold|WatchAdReward|AdWatchReward)|imageGameLogo.*|imageGoldBG|imageAdWatchRewardBG|button(Continue|Coupon|ShopGem|WatchAd|LeaderBoard.*|Achievement.*)|objectNotiAchieveReward)$")),
+        ("clearRoot", new Regex("Clear")), ("resultRoot", new Regex("Result")), ("levelupRoot", new Regex("Levelup")),
+        ("storeGemRoot", new Regex("StoreGem")), ("storeGoldRoot", new Regex("StoreGold")), ("rootGC", new Regex("GC")),
+        ("knightObject", new Regex("^(knight[A-Z].*|textKnight(Power|Number|Special).*|imageKnightSpecial.*|scrollRectKnightManage|tipKnightManageRemove|buttonKnightManageDelete|textKnightManage(Gold|Gem)Have)$")),
+        ("canvasSetting", new Regex("Setting|^toggle|buttonLogout|buttonData|backup|imageBackup|imageRestore|dropDownLanguage")),
+        ("reviewRoot", new Regex("^(reviewIcon|reviewOK|textReviewMessage)$")), ("bossAlertRoot", new Regex("^imageBossAlert$")),
+        ("tipObject", new Regex("^imagetip")), ("objectMesssageOK", new Regex("^textMessageOK")), ("eventPopupRoot", new Regex("^rawImagePopup$")),
+        ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("objectFade", new Regex("^imageFade$")), ("canvasNickname", new Regex("^inputNickname$")),
+        ("gameRoot", new Regex("^(text(Gold|Have|HaveSlash|HaveMax|Wave|Line|WaveLine.*|Best|PrincessLevel|Exp.*|PricessHP.*|Skill.*|KnightManagePower|KnightNew|.*InGame)|image(GaugeExp|PricessHP|MobMoveTimer|TimerMark.*|KnightManage.|Ready|GameStart|GameOver|MsgGood|MsgNice|WarningMobApproach)|button(Pause|Skill.|KnightManage)|tip.*|objectTimerHurryUp)$")) };
+    static readonly Assembly game = typeof(N5GameMaster).Assembly;
+
+    // Registers the layers, the prefabs and the scenes (the first scene first).
+    public static void Register()
+    {
+        string[] layers = { "unit", "enemy", "wall", "wall_far", "level", "ground", "ground_touch" };
+        for (int i = 0; i < layers.Length; i++) LayerMask.SetLayerName(8 + i, layers[i]);
+        LayerMask.SetLayerName(20, "none_collider");
+        Prefab("PLAYER", typeof(Animator), typeof(N5UnitPlayer));
+        Prefab("KNIGHT", typeof(Animator), typeof(Rigidbody), typeof(SphereCollider), typeof(N5UnitMyBase)).layer = 8;
+        foreach (string name in new[] { "MOB", "BOSS", "BOMB" }) Prefab(name, typeof(Rigidbody), typeof(BoxCollider), typeof(N5UnitBlock)).layer = 9;
+        Prefab("ADD_KNIGHT", typeof(Rigidbody), typeof(BoxCollider), typeof(N5UnitKnightJail)).layer = 9;
+        Prefab("REDIRECTOR", typeof(Rigidbody), typeof(BoxCollider), typeof(N5UnitRedirector)).layer = 9;
+        Prefab("crash_piece", typeof(N5Crash));
+        Prefab("SCORE_N", typeof(N5UIScore));
+        Prefab("ADD_UNIT", typeof(N5UIFlyto));
+        Prefab("AD_DIGIT", typeof(N5UIFlyto));
+        foreach (string name in new[] { "DIGIT_EFFECT_RED", "DIGIT_EFFECT_YELLOW", "DIGIT_EFFECT_YELLOW_NORMAL" }) Prefab(name, typeof(N5UIDigitEffect));
+        foreach (string name in new[] { "CFXM_Spell_Fire", "tile_over" }) Prefab(name, typeof(ParticleSystem));
+        GameObject global = PlayerLoop.NewPrefab("01.Global");
+        // Woken in this order: each Awake reads the ones before it.
+        foreach (Type t in new[] { typeof(N5Config), typeof(N5Data), typeof(N5Inven), typeof(N5GameServerIf), typeof(N5ChannelInterface), typeof(N5SoundManager),
+            typeof(N5SceneManager), typeof(N5Application), typeof(LsObjectPool), typeof(LsAdHelper), typeof(LsIApManager), typeof(LsGPGS), typeof(N5QuickListener) })
+            Add(Child(t.Name, global.transform, true), t);
+        Add(Add(Child(nameof(N5ShareInterface), global.transform, true), typeof(cn.sharesdk.unity3d.ShareSDK)).gameObject, typeof(N5ShareInterface));
+
+        PlayerLoop.RegisterScene(First, () => Build(
+            Root("SceneStarter", typeof(N5SceneStarter), s => ((N5SceneStarter)s).prefabGlobal = global), Root("Loading", typeof(N5Loading))));
+        PlayerLoop.RegisterScene(Play, () => Build(Master(), Camera(), Root("LightControl", typeof(N5LightControl)), Ground()));
+        PlayerLoop.RegisterScene(Lobby, () => Build(Root("Lobby", typeof(N5Lobby)), Camera()));
+    }
+
+    static GameObject Prefab(string name, params Type[] types)
+    {
+        GameObject prefab = PlayerLoop.NewPrefab(name);
+        // Saved hidden: the pool wakes a copy when it hands it out, in the scene that uses it.
+        prefab.SetActive(false);
+        foreach (Type t in types) Add(prefab, t);
+        PlayerLoop.RegisterPrefab("Prefab/" + name, prefab);
+        return prefab;
+    }
+
+    // A scene's objects are built hidden and woken together once every field is set.
+    static void Build(params GameObject[] roots) { foreach (GameObject g in roots) g.SetActive(true); }
+
+    static GameObject Root(string name, params Type[] types) => Root(name, types, null);
+    static GameObject Root(string name, Type type, Action<Component> set) => Root(name, new[] { type }, set);
+    static GameObject Root(string name, Type[] types, Action<Component> set)
+    {
+        var g = new GameObject(name);
+        g.SetActive(false);
+        foreach (Type t in types) { if (set != null) set(g.AddComponent(t)); Add(g, t); }
+        return g;
+    }
+
+    // N5GameMaster with the enemy force, the spell manager and the four spells, each set to its spell.
+    static GameObject Master()
+    {
+        GameObject g = Root("GameMaster", typeof(N5EnemyForce), typeof(N5SpellThunder), typeof(N5SpellSpearTrap), typeof(N5SpellHeal), typeof(N5SpellFireball), typeof(N5SpellManager), typeof(N5GameMaster));
+        g.GetComponent<N5SpellSpearTrap>().typeSpell = N5Spell.Type.SPEAR_TRAP;
+        g.GetComponent<N5SpellHeal>().typeSpell = N5Spell.Type.HEAL;
+        g.GetComponent<N5SpellFireball>().typeSpell = N5Spell.Type.FIREBALL;
+        return g;
+    }
+
+    static GameObject Camera()
+    {
+        GameObject g = Root("Main Camera", typeof(Camera), typeof(OrbitCamera));
+        g.tag = "MainCamera";
+        return g;
+    }
+
+    // The field the knights are aimed on: a wide flat box on ground_touch, which the aim's raycast hits.
+    static GameObject Ground()
+    {
+        GameObject g = Root("Ground", typeof(BoxCollider));
+        g.layer = LayerMask.NameToLayer("ground_touch");
+        var box = g.GetComponent<BoxCollider>();
+        box.size = new Vector3(1000, 1, 1000); box.center = new Vector3(0, -0.5f, 0); box.isTrigger = true;
+        return g;
+    }
+
+    static GameObject Child(string name, Transform parent, bool active)
+    {
+        var g = new GameObject(name);
+        g.AddComponent<RectTransform>();
+        g.transform.SetParent(parent, false);
+        g.SetActive(active);
+        return g;
+    }
+
+    static Component Add(GameObject g, Type t)
+    {
+        Component c = g.GetComponent(t) ?? g.AddComponent(t);
+        foreach (Type p in parts.GetValueOrDefault(t.Name, Type.EmptyTypes)) Add(g, p);
+        if (t.Assembly == game) Fill(c, c.transform);
+        return c;
+    }
+
+    // Fills each serialized field left empty (null, or an empty array given a size) with a placeholder.
+    static void Fill(object o, Transform at)
+    {
+        foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+        {
+            if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(HideInInspector)) || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
+            object v = f.GetValue(o);
+            if (v == null || v is Array a && a.Length == 0 && sizes.ContainsKey(f.Name))
+                f.SetValue(o, Make(f.FieldType, f.Name, at) ?? v);
+        }
+        if (!(o is Component)) return;
+        List<Transform> placed = at.Cast<Transform>().ToList();
+        foreach (var (panel, names) in panels)
+            if (placed.FirstOrDefault(t => t.name == panel) is Transform p)
+                foreach (Transform t in placed) if (t != p && t.parent == at && names.IsMatch(t.name)) t.SetParent(p, false);
+    }
+
+    static object Make(Type t, string name, Transform at)
+    {
+        if (t == typeof(string)) return "";
+        if (t.IsArray)
+        {
+            Type e = t.GetElementType();
+            var a = Array.CreateInstance(e, sizes.GetValueOrDefault(name));
+            for (int i = 0; i < a.Length; i++) a.SetValue(Make(e, name + i, at), i);
+            return a;
+        }
+        if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+        if (t.IsAbstract) return null;
+        if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+        {
+            GameObject g = name.StartsWith("prefab") ? PlayerLoop.NewPrefab(name) : Child(name, at, (t == typeof(GameObject)) == flipped.IsMatch(name));
+            foreach (Type p in parts.GetValueOrDefault(name, Type.EmptyTypes)) Add(g, p);
+            if (name.StartsWith("dialog") && game.GetType("N5UIDialog" + name.Substring(6)) is Type d) Add(g, d);
+            return t == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(t) ? g.transform : Add(g, t);
+        }
+        if (typeof(UnityEngine.Object).IsAssignableFrom(t))
+        {
+            var asset = (UnityEngine.Object)Activator.CreateInstance(t, true);
+            asset.name = name;
+            return asset;
+        }
+        if (t.Assembly != game || !t.IsClass || !t.IsDefined(typeof(SerializableAttribute))) return null;
+        // As the engine's serializer makes it: without a constructor when the class has no plain one.
+        object o = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+        Fill(o, at);
+        return o;
+    }
+}
