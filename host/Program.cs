@@ -1,6 +1,8 @@
 // The start: loads the first scene, runs the player loop and reads commands from standard input,
 // one a line (see Commands); prints the game's log and what `show` finds on screen.
 using System;
+using System.Diagnostics;
+using System.Threading;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -26,8 +28,8 @@ public static class Program
                 switch (w[0])
                 {
                     case "quit": return;
-                    case "wait": PlayerLoop.Run(float.Parse(w[1])); break;
-                    case "frames": PlayerLoop.RunFrames(int.Parse(w[1])); break;
+                    case "wait": Run((int)Math.Ceiling(float.Parse(w[1]) / PlayerLoop.Step - 1e-3)); break;
+                    case "frames": Run(int.Parse(w[1])); break;
                     case "click": Click(w[1], w.Skip(2).ToArray()); PlayerLoop.Frame(); break;
                     case "touch": Input.SetTouch(w[1] == "down" ? TouchPhase.Began : w[1] == "up" ? TouchPhase.Ended : TouchPhase.Moved, float.Parse(w[2]), float.Parse(w[3])); PlayerLoop.Frame(); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); PlayerLoop.RunFrames(2); break;
@@ -38,6 +40,19 @@ public static class Program
                 }
             }
             catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }
+        }
+    }
+
+    // Frames at the device's pace (the loop's step in real time), so that the servers' answers come
+    // in the game time they would.
+    static void Run(int frames)
+    {
+        var clock = Stopwatch.StartNew();
+        for (int i = 1; i <= frames; i++)
+        {
+            PlayerLoop.Frame();
+            long ahead = (long)(i * PlayerLoop.Step * 1000) - clock.ElapsedMilliseconds;
+            if (ahead > 0) Thread.Sleep((int)ahead);
         }
     }
 
@@ -72,11 +87,24 @@ public static class Program
         foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) Show(root, "");
     }
 
-    static void Show(Transform at, string path)
+    // Returns whether anything under the object was printed; a shown panel with nothing in it is printed by its name.
+    static bool Show(Transform at, string path)
     {
         path += at.name;
-        foreach (Behaviour c in at.GetComponents<Behaviour>().Where(c => c.enabled && (c is Text t && t.text != "" || c is Selectable)))
-            Console.WriteLine("  " + path + (c is Text x ? ": " + x.text.Replace("\n", " ") : c is InputField f ? " [" + f.text + "]" : " (" + c.GetType().Name + ")"));
-        foreach (Transform t in at) if (t.gameObject.activeSelf) Show(t, path + "/");
+        bool any = false;
+        foreach (Behaviour c in at.GetComponents<Behaviour>().Where(c => c.enabled && (c is Text t && t.text != "" || (c is Toggle o ? o.isOn : c is Selectable))))
+        {
+            Console.WriteLine("  " + path + (c is Text x ? ": " + x.text.Replace("\n", " ") : c is InputField f ? " [" + f.text + "]" : " (" + c.GetType().Name + (c is Toggle ? " on)" : ")")));
+            any = true;
+        }
+        // A body on the field (knight, block), at the point of the screen it shows on.
+        if (at.GetComponent<Rigidbody>() && Camera.main)
+        {
+            Console.WriteLine("  " + path + " @ " + Camera.main.WorldToScreenPoint(at.position));
+            any = true;
+        }
+        foreach (Transform t in at) if (t.gameObject.activeSelf) any |= Show(t, path + "/");
+        if (!any && Scenes.Panels.Contains(at.gameObject)) Console.WriteLine("  " + path);
+        return any || Scenes.Panels.Contains(at.gameObject);
     }
 }

@@ -22,7 +22,7 @@ public static class Scenes
         ["arrayImageRewardGem"] = 3, ["arrayTextRewardGem"] = 3, ["arrayImageRewardGold"] = 3, ["arrayTextRewardGold"] = 3,
         ["arrayImageRewardKnight"] = 3, ["arrayTextRewardKnight"] = 3 };
     // Placeholders shown (GameObjects) or hidden (components) at the start, unlike the default.
-    static readonly Regex flipped = new Regex("^(topRoot|bottomRoot|princessRoot|knightContents|arrayLevelGrahpic0|buttonPlay|buttonLogin|rawLogoBG|scriptDataSelection|.*Templ.*)$");
+    static readonly Regex flipped = new Regex("^(topRoot|bottomRoot|princessRoot|knightContents|arrayLevelGrahpic0|buttonPlay|buttonLogin|rawLogoBG|scriptDataSelection|image(Ready|GameStart|GameOver|Msg.*|WarningMobApproach|TileChange|TimerMarkRed)|.*Templ.*)$");
     // What else sits on a placeholder's object (by field name, or by the field's type).
     static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]> {
         ["objectMessage"] = new[] { typeof(N5UIDialogMessage) }, ["pauseRoot"] = new[] { typeof(N5UIPopupPause) },
@@ -42,6 +42,8 @@ public static class Scenes
         ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("objectFade", new Regex("^imageFade$")), ("canvasNickname", new Regex("^inputNickname$")),
         ("gameRoot", new Regex("^(text(Gold|Have|HaveSlash|HaveMax|Wave|Line|WaveLine.*|Best|PrincessLevel|Exp.*|PricessHP.*|Skill.*|KnightManagePower|KnightNew|.*InGame)|image(GaugeExp|PricessHP|MobMoveTimer|TimerMark.*|KnightManage.|Ready|GameStart|GameOver|MsgGood|MsgNice|WarningMobApproach)|button(Pause|Skill.|KnightManage)|tip.*|objectTimerHurryUp)$")) };
     static readonly Assembly game = typeof(N5GameMaster).Assembly;
+    // The GameObject placeholders (panels, roots, markers), for the host's show.
+    public static readonly HashSet<GameObject> Panels = new HashSet<GameObject>();
 
     // Registers the layers, the prefabs and the scenes (the first scene first).
     public static void Register()
@@ -49,17 +51,25 @@ public static class Scenes
         string[] layers = { "unit", "enemy", "wall", "wall_far", "level", "ground", "ground_touch" };
         for (int i = 0; i < layers.Length; i++) LayerMask.SetLayerName(8 + i, layers[i]);
         LayerMask.SetLayerName(20, "none_collider");
-        Prefab("PLAYER", typeof(Animator), typeof(N5UnitPlayer));
-        Prefab("KNIGHT", typeof(Animator), typeof(Rigidbody), typeof(SphereCollider), typeof(N5UnitMyBase)).layer = 8;
-        foreach (string name in new[] { "MOB", "BOSS", "BOMB" }) Prefab(name, typeof(Rigidbody), typeof(BoxCollider), typeof(N5UnitBlock)).layer = 9;
-        Prefab("ADD_KNIGHT", typeof(Rigidbody), typeof(BoxCollider), typeof(N5UnitKnightJail)).layer = 9;
-        Prefab("REDIRECTOR", typeof(Rigidbody), typeof(BoxCollider), typeof(N5UnitRedirector)).layer = 9;
+        // The launcher; knights called back head for its retreat point on the ground strip behind it.
+        Prefab("PLAYER", typeof(Animator), typeof(N5UnitPlayer)).GetComponent<N5UnitPlayer>().retreatPoint.localPosition = new Vector3(0, 0, -4);
+        // A knight flies flat on the field, turned only by its own code.
+        GameObject knight = Prefab("KNIGHT", typeof(Animator), typeof(Rigidbody), typeof(SphereCollider), typeof(N5UnitMyBase));
+        knight.layer = LayerMask.NameToLayer("unit");
+        knight.GetComponent<Rigidbody>().useGravity = false;
+        knight.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
+        foreach (var (name, type) in new[] { ("MOB", typeof(N5UnitBlock)), ("BOSS", typeof(N5UnitBlock)), ("BOMB", typeof(N5UnitBlock)), ("ADD_KNIGHT", typeof(N5UnitKnightJail)) })
+        {
+            GameObject block = Prefab(name, typeof(Rigidbody), typeof(BoxCollider), type);
+            block.layer = LayerMask.NameToLayer("enemy");
+            block.GetComponent<BoxCollider>().size = new Vector3(3.6f, 4, 3.6f);
+        }
         Prefab("crash_piece", typeof(N5Crash));
         Prefab("SCORE_N", typeof(N5UIScore));
         Prefab("ADD_UNIT", typeof(N5UIFlyto));
         Prefab("AD_DIGIT", typeof(N5UIFlyto));
         foreach (string name in new[] { "DIGIT_EFFECT_RED", "DIGIT_EFFECT_YELLOW", "DIGIT_EFFECT_YELLOW_NORMAL" }) Prefab(name, typeof(N5UIDigitEffect));
-        foreach (string name in new[] { "CFXM_Spell_Fire", "tile_over" }) Prefab(name, typeof(ParticleSystem));
+        foreach (string name in new[] { "CFXM_Spell_Fire", "CFXM_Hit_NormalMob", "CFXM_JumpOver", "CFXM_Clone", "tile_over" }) Prefab(name, typeof(ParticleSystem));
         GameObject global = PlayerLoop.NewPrefab("01.Global");
         // Woken in this order: each Awake reads the ones before it.
         foreach (Type t in new[] { typeof(N5Config), typeof(N5Data), typeof(N5Inven), typeof(N5GameServerIf), typeof(N5ChannelInterface), typeof(N5SoundManager),
@@ -68,9 +78,9 @@ public static class Scenes
         Add(Add(Child(nameof(N5ShareInterface), global.transform, true), typeof(cn.sharesdk.unity3d.ShareSDK)).gameObject, typeof(N5ShareInterface));
 
         PlayerLoop.RegisterScene(First, () => Build(
-            Root("SceneStarter", typeof(N5SceneStarter), s => ((N5SceneStarter)s).prefabGlobal = global), Root("Loading", typeof(N5Loading))));
-        PlayerLoop.RegisterScene(Play, () => Build(Master(), Camera(), Root("LightControl", typeof(N5LightControl)), Ground()));
-        PlayerLoop.RegisterScene(Lobby, () => Build(Root("Lobby", typeof(N5Lobby)), Camera()));
+            Root("SceneStarter", g => g.GetComponent<N5SceneStarter>().prefabGlobal = global, typeof(N5SceneStarter)), Root("Loading", null, typeof(N5Loading))));
+        PlayerLoop.RegisterScene(Play, () => Build(Field()));
+        PlayerLoop.RegisterScene(Lobby, () => Build(Root("Lobby", null, typeof(N5Lobby)), Camera(null)));
     }
 
     static GameObject Prefab(string name, params Type[] types)
@@ -86,41 +96,56 @@ public static class Scenes
     // A scene's objects are built hidden and woken together once every field is set.
     static void Build(params GameObject[] roots) { foreach (GameObject g in roots) g.SetActive(true); }
 
-    static GameObject Root(string name, params Type[] types) => Root(name, types, null);
-    static GameObject Root(string name, Type type, Action<Component> set) => Root(name, new[] { type }, set);
-    static GameObject Root(string name, Type[] types, Action<Component> set)
+    // An object with its components; set gives fields their scene values before the rest get placeholders.
+    static GameObject Root(string name, Action<GameObject> set, params Type[] types)
     {
         var g = new GameObject(name);
         g.SetActive(false);
-        foreach (Type t in types) { if (set != null) set(g.AddComponent(t)); Add(g, t); }
+        foreach (Type t in types) g.AddComponent(t);
+        set?.Invoke(g);
+        foreach (Type t in types) Add(g, t);
         return g;
     }
 
-    // N5GameMaster with the enemy force, the spell manager and the four spells, each set to its spell.
-    static GameObject Master()
+    static GameObject Camera(Transform target)
     {
-        GameObject g = Root("GameMaster", typeof(N5EnemyForce), typeof(N5SpellThunder), typeof(N5SpellSpearTrap), typeof(N5SpellHeal), typeof(N5SpellFireball), typeof(N5SpellManager), typeof(N5GameMaster));
-        g.GetComponent<N5SpellSpearTrap>().typeSpell = N5Spell.Type.SPEAR_TRAP;
-        g.GetComponent<N5SpellHeal>().typeSpell = N5Spell.Type.HEAL;
-        g.GetComponent<N5SpellFireball>().typeSpell = N5Spell.Type.FIREBALL;
-        return g;
-    }
-
-    static GameObject Camera()
-    {
-        GameObject g = Root("Main Camera", typeof(Camera), typeof(OrbitCamera));
+        GameObject g = Root("Main Camera", c => { c.GetComponent<OrbitCamera>().target = target; c.GetComponent<Camera>().fieldOfView = 12; }, typeof(Camera), typeof(OrbitCamera));
         g.tag = "MainCamera";
         return g;
     }
 
-    // The field the knights are aimed on: a wide flat box on ground_touch, which the aim's raycast hits.
-    static GameObject Ground()
+    // S2_Play: the field (4 units a tile, 6 columns from leftTop, far rows at +z), its thick walls, the
+    // ground strip the knights land on (layer 13) behind the launcher, the wide ground_touch plane
+    // the aim's raycast hits; N5GameMaster with the enemy force, the spell manager and the four
+    // spells; the camera orbiting the field's centre; the light.
+    static GameObject[] Field()
     {
-        GameObject g = Root("Ground", typeof(BoxCollider));
-        g.layer = LayerMask.NameToLayer("ground_touch");
-        var box = g.GetComponent<BoxCollider>();
-        box.size = new Vector3(1000, 1, 1000); box.center = new Vector3(0, -0.5f, 0); box.isTrigger = true;
-        return g;
+        GameObject Box(string name, string layer, Vector3 at, Vector3 size, bool trigger, params Type[] types)
+        {
+            GameObject g = Root(name, null, types.Prepend(typeof(BoxCollider)).ToArray());
+            g.layer = LayerMask.NameToLayer(layer);
+            g.transform.position = at;
+            var box = g.GetComponent<BoxCollider>();
+            box.size = size; box.isTrigger = trigger;
+            return g;
+        }
+        Transform Spot(string name, Vector3 at) => Box(name, "Default", at, Vector3.zero, true).transform;
+        Transform leftTop = Spot("leftTop", new Vector3(-12, 0, 20)), spawn = Spot("spawnPlayer", new Vector3(0, 0, -28)), centre = Spot("centre", new Vector3(0, 0, -5));
+        GameObject master = Root("GameMaster", g =>
+        {
+            g.GetComponent<N5EnemyForce>().leftTop = leftTop;
+            g.GetComponent<N5GameMaster>().transformSpawnPlayer = spawn;
+            g.GetComponent<N5SpellSpearTrap>().typeSpell = N5Spell.Type.SPEAR_TRAP;
+            g.GetComponent<N5SpellHeal>().typeSpell = N5Spell.Type.HEAL;
+            g.GetComponent<N5SpellFireball>().typeSpell = N5Spell.Type.FIREBALL;
+        }, typeof(N5EnemyForce), typeof(N5SpellThunder), typeof(N5SpellSpearTrap), typeof(N5SpellHeal), typeof(N5SpellFireball), typeof(N5SpellManager), typeof(N5GameMaster));
+        return new[] { leftTop.gameObject, spawn.gameObject, centre.gameObject, master, Camera(centre), Root("LightControl", null, typeof(N5LightControl)),
+            Box("groundTouch", "ground_touch", new Vector3(0, -2, 0), new Vector3(1000, 1, 1000), true),
+            Box("ground", "ground", new Vector3(0, 0, -36), new Vector3(44, 4, 12), false),
+            Box("wallLeft", "wall", new Vector3(-17, 0, -4), new Vector3(10, 4, 80), false, typeof(N5CollideWall)),
+            Box("wallRight", "wall", new Vector3(17, 0, -4), new Vector3(10, 4, 80), false, typeof(N5CollideWall)),
+            Box("wallFar", "wall_far", new Vector3(0, 0, 29), new Vector3(44, 4, 10), false, typeof(N5CollideWall)),
+            Box("wallNear", "Default", new Vector3(0, 0, -22), new Vector3(24, 4, 1), true, typeof(N5CollideWallNear)) };
     }
 
     static GameObject Child(string name, Transform parent, bool active)
@@ -172,6 +197,7 @@ public static class Scenes
         if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
         {
             GameObject g = name.StartsWith("prefab") ? PlayerLoop.NewPrefab(name) : Child(name, at, (t == typeof(GameObject)) == flipped.IsMatch(name));
+            if (t == typeof(GameObject)) Panels.Add(g);
             foreach (Type p in parts.GetValueOrDefault(name, Type.EmptyTypes)) Add(g, p);
             if (name.StartsWith("dialog") && game.GetType("N5UIDialog" + name.Substring(6)) is Type d) Add(g, d);
             return t == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(t) ? g.transform : Add(g, t);
