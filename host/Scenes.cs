@@ -29,8 +29,8 @@ public static class Scenes
         ["prefabCanvasPlay"] = new[] { typeof(N5UIDialogPlay) }, ["knightTemplate"] = new[] { typeof(N5UIListItemKnight) },
         ["knightTemplateSpecial"] = new[] { typeof(N5UIListItemKnight) }, ["knightArriveTip"] = new[] { typeof(TweenPosition) },
         ["imageGameStart"] = new[] { typeof(LsUIFadein) }, [nameof(N5UIDamageDigit)] = new[] { typeof(Text) },
-        [nameof(N5UIDigitEffect)] = new[] { typeof(Text), typeof(TweenAlpha), typeof(TweenPosition) } };
-    // The panel each of N5GameMaster's placeholders sits in, so that hiding a panel hides them.
+        [nameof(N5UIDigitEffect)] = new[] { typeof(Text), typeof(TweenAlpha), typeof(TweenPosition) }, [nameof(N5ShareInterface)] = new[] { typeof(cn.sharesdk.unity3d.ShareSDK) } };
+    // The panel a placeholder sits in when its owner has that panel too, so that hiding the panel hides it.
     static readonly (string panel, Regex names)[] panels = {
         ("startRoot", new Regex("^(text(Account|Nickname|HaveGem|HaveGold|WatchAdReward|AdWatchReward)|imageGameLogo.*|imageGoldBG|imageAdWatchRewardBG|button(Continue|Coupon|ShopGem|WatchAd|LeaderBoard.*|Achievement.*)|objectNotiAchieveReward)$")),
         ("clearRoot", new Regex("Clear")), ("resultRoot", new Regex("Result")), ("levelupRoot", new Regex("Levelup")),
@@ -73,9 +73,8 @@ public static class Scenes
         GameObject global = PlayerLoop.NewPrefab("01.Global");
         // Woken in this order: each Awake reads the ones before it.
         foreach (Type t in new[] { typeof(N5Config), typeof(N5Data), typeof(N5Inven), typeof(N5GameServerIf), typeof(N5ChannelInterface), typeof(N5SoundManager),
-            typeof(N5SceneManager), typeof(N5Application), typeof(LsObjectPool), typeof(LsAdHelper), typeof(LsIApManager), typeof(LsGPGS), typeof(N5QuickListener) })
+            typeof(N5SceneManager), typeof(N5Application), typeof(LsObjectPool), typeof(LsAdHelper), typeof(LsIApManager), typeof(LsGPGS), typeof(N5QuickListener), typeof(N5ShareInterface) })
             Add(Child(t.Name, global.transform, true), t);
-        Add(Add(Child(nameof(N5ShareInterface), global.transform, true), typeof(cn.sharesdk.unity3d.ShareSDK)).gameObject, typeof(N5ShareInterface));
 
         PlayerLoop.RegisterScene(First, () => Build(
             Root("SceneStarter", g => g.GetComponent<N5SceneStarter>().prefabGlobal = global, typeof(N5SceneStarter)), Root("Loading", null, typeof(N5Loading))));
@@ -129,7 +128,7 @@ public static class Scenes
             box.size = size; box.isTrigger = trigger;
             return g;
         }
-        Transform Spot(string name, Vector3 at) => Box(name, "Default", at, Vector3.zero, true).transform;
+        Transform Spot(string name, Vector3 at) { var g = new GameObject(name); g.transform.position = at; return g.transform; }
         Transform leftTop = Spot("leftTop", new Vector3(-12, 0, 20)), spawn = Spot("spawnPlayer", new Vector3(0, 0, -28)), centre = Spot("centre", new Vector3(0, 0, -5));
         GameObject master = Root("GameMaster", g =>
         {
