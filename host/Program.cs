@@ -59,7 +59,7 @@ public static class Program
     static MonoBehaviour[] Live() => UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.isActiveAndEnabled).ToArray();
 
     // A UI handler on the live component that has it, as a button wired in the scene would call it;
-    // else a Button field (or a shown object) of that name, whose onClick is invoked.
+    // else a shown Button of that name (a field's or an object's), whose onClick is invoked.
     static void Click(string name, string[] args)
     {
         foreach (MonoBehaviour b in Live())
@@ -77,7 +77,7 @@ public static class Program
     }
 
     static T Field<T>(string name) where T : Component =>
-        Live().SelectMany(b => b.GetType().GetFields().Where(f => f.Name == name).Select(f => f.GetValue(b) as T)).FirstOrDefault(x => x)
+        Live().SelectMany(b => b.GetType().GetFields().Where(f => f.Name == name).Select(f => f.GetValue(b) as T)).FirstOrDefault(x => x && x.gameObject.activeInHierarchy)
         ?? GameObject.Find(name)?.GetComponent<T>() ?? throw new ArgumentException("no " + typeof(T).Name + " " + name);
 
     // The scene, then each shown object holding a text or a control, with its path and text.

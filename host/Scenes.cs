@@ -32,7 +32,7 @@ public static class Scenes
         [nameof(N5UIDigitEffect)] = new[] { typeof(Text), typeof(TweenAlpha), typeof(TweenPosition) }, [nameof(N5ShareInterface)] = new[] { typeof(cn.sharesdk.unity3d.ShareSDK) } };
     // The panel a placeholder sits in when its owner has that panel too, so that hiding the panel hides it.
     static readonly (string panel, Regex names)[] panels = {
-        ("startRoot", new Regex("^(text(Account|Nickname|HaveGem|HaveGold|WatchAdReward|AdWatchReward)|imageGameLogo.*|imageGoldBG|imageAdWatchRewardBG|button(Continue|Coupon|ShopGem|WatchAd|LeaderBoard.*|Achievement.*)|objectNotiAchieveReward)$")),
+        ("startRoot", new Regex("^(text(Account|Nickname|HaveGem|HaveGold|WatchAdReward|AdWatchReward|PrincessLevelStart)|imageGameLogo.*|imageGoldBG|imageAdWatchRewardBG|button(Continue|Coupon|ShopGem|WatchAd|LeaderBoard.*|Achievement.*)|objectNotiAchieveReward)$")),
         ("clearRoot", new Regex("Clear")), ("resultRoot", new Regex("Result")), ("levelupRoot", new Regex("Levelup")),
         ("storeGemRoot", new Regex("StoreGem")), ("storeGoldRoot", new Regex("StoreGold")), ("rootGC", new Regex("GC")),
         ("knightObject", new Regex("^(knight[A-Z].*|textKnight(Power|Number|Special).*|imageKnightSpecial.*|scrollRectKnightManage|tipKnightManageRemove|buttonKnightManageDelete|textKnightManage(Gold|Gem)Have)$")),
