@@ -43,7 +43,7 @@ public class StartTests
             // The Play and Login buttons come once the tables and the server's setting are loaded.
             Until(() => loading.buttonLogin.gameObject.activeSelf);
             Assert.True(N5Data.Static.GetWaveLength(1) > 0);
-            Assert.Contains("_selectSetting.php", server.Calls);
+            lock (server.Data) Assert.Contains("_selectSetting.php", server.Calls);
             Assert.Equal(Scenes.First, SceneManager.GetActiveScene().name);
 
             loading.buttonLogin.onClick.Invoke();
