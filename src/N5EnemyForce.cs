@@ -193,7 +193,10 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
         bombPrefab = N5Data.Static.GetBombPrefabName(wave);
 
         // The formation's rows from row 0 down, the wave's first stage lowest.
-        for (int z = System.Math.Min(N5Data.Static.GetStartSpawnCount(wave), H) - 1; z >= 0 && N5Data.Static.IsThereStageInWave(wave, nextStage); z--)
+        int count = 0;
+        while (count < System.Math.Min(N5Data.Static.GetStartSpawnCount(wave), H) && N5Data.Static.IsThereStageInWave(wave, nextStage + count))
+            count++;
+        for (int z = count - 1; z >= 0; z--)
             SpawnRow(z);
     }
 
