@@ -416,7 +416,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         if ( tipClearCount < arrayTipOnClear.Length ) {
             arrayTipOnClear[tipClearCount++].gameObject.SetActive(true);
 	    } else {
-            arrayTipOnClear[UnityEngine.Random.Range(0, arrayTipOnClear.Length - 1)].gameObject.SetActive(true);
+            arrayTipOnClear[UnityEngine.Random.Range(0, arrayTipOnClear.Length)].gameObject.SetActive(true);
 		}
 
 		if ((prevWaveNo) > N5Application.Static.saveData.maxWave || N5Application.Static.saveData.maxWave == 0) {

@@ -159,11 +159,7 @@ public class N5UIDialogAchieve : MonoBehaviour
         {
             N5UIListItemAchieve aListItem = enumerator.Current;
 
-            // Old items are set aside inactive and only dropped from the list; they are not
-            // destroyed.
-            aListItem.transform.parent = null;
-            aListItem.gameObject.transform.parent = transform;
-            aListItem.gameObject.SetActive(false);            
+            Destroy(aListItem.gameObject);
         }
 
         listAchieve.Clear();

@@ -49,6 +49,7 @@ public class N5UIDialogAttendance : MonoBehaviour {
 		});
 
 		buttonClose.onClick.AddListener (() => {
+			Confirm();
 		});
 		textDay.text = "1";
 	}

@@ -61,10 +61,9 @@ public class N5UIDialogRank : MonoBehaviour {
 				string subject = type + " " + itemPlayerRank.textPlayerRank.text + " 等位 " + N5Data.Static.GetString(10207);
 				LsEventListener.Broadcast("EVENT_SHARING_WITH_SHARESCREEN", new N5UIDialogShareScreen.Content(subject , N5GameServerIf.Static.userInfoReceived.NickName));
 			});
-		// The handler fires for both on and off, so switching tabs broadcasts once for the tab
-		// turned off and once for the one turned on.
 		togglStage.onValueChanged.AddListener(
 			( isOn ) => {
+				if( !isOn ) return ;
 				// Offline, the tab changes visually but no data request is sent and the old list
 				// stays shown.
 				if( Application.internetReachability == NetworkReachability.NotReachable ) {
@@ -75,6 +74,7 @@ public class N5UIDialogRank : MonoBehaviour {
 			});
 		togglLevel.onValueChanged.AddListener(
 			( isOn ) => {
+				if( !isOn ) return ;
 				if( Application.internetReachability == NetworkReachability.NotReachable ) {
 					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001) ,N5Data.Static.GetString(20012));
 					return ;
@@ -83,6 +83,7 @@ public class N5UIDialogRank : MonoBehaviour {
 			});
 		togglPower.onValueChanged.AddListener(
 			( isOn ) => {
+				if( !isOn ) return ;
 				if( Application.internetReachability == NetworkReachability.NotReachable ) {
 					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001) ,N5Data.Static.GetString(20012));
 					return ;

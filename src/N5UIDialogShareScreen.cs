@@ -25,9 +25,7 @@ public class N5UIDialogShareScreen : MonoBehaviour {
 
 	//--------------------------------
 	void Awake() {
-		// Random.Range with ints excludes the upper bound, so the last background is never the
-		// starting one; with 3 textures the start is 0 or 1.
-		textureTurn				= Random.Range(0, arrayBG.Length - 1);
+		textureTurn				= Random.Range(0, arrayBG.Length);
 	}
 
 
