@@ -59,7 +59,7 @@ public static class Program
     static MonoBehaviour[] Live() => UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.isActiveAndEnabled).ToArray();
 
     // A UI handler on the live component that has it, as a button wired in the scene would call it;
-    // else a shown Button of that name (a field's or an object's), whose onClick is invoked.
+    // else a shown Button of that name (a field's or an object's), whose onClick is invoked, or a Toggle, turned on.
     static void Click(string name, string[] args)
     {
         foreach (MonoBehaviour b in Live())
@@ -73,11 +73,12 @@ public static class Program
             if (r is System.Collections.IEnumerator co) b.StartCoroutine(co);
             return;
         }
-        Field<Button>(name).onClick.Invoke();
+        Selectable s = Field<Selectable>(name);
+        if (s is Toggle t) t.isOn = true; else ((Button)s).onClick.Invoke();
     }
 
     static T Field<T>(string name) where T : Component =>
-        Live().SelectMany(b => b.GetType().GetFields().Where(f => f.Name == name).Select(f => f.GetValue(b) as T)).FirstOrDefault(x => x && x.gameObject.activeInHierarchy)
+        Live().SelectMany(b => b.GetType().GetFields().Where(f => f.Name == name).Select(f => f.GetValue(b) as T)).FirstOrDefault(x => x && x.gameObject.activeInHierarchy && (x as Selectable)?.interactable != false)
         ?? GameObject.Find(name)?.GetComponent<T>() ?? throw new ArgumentException("no " + typeof(T).Name + " " + name);
 
     // The scene, then each shown object holding a text or a control, with its path and text.
@@ -94,7 +95,7 @@ public static class Program
         bool any = false;
         foreach (Behaviour c in at.GetComponents<Behaviour>().Where(c => c.enabled && (c is Text t && t.text != "" || (c is Toggle o ? o.isOn : c is Selectable))))
         {
-            Console.WriteLine("  " + path + (c is Text x ? ": " + x.text.Replace("\n", " ") : c is InputField f ? " [" + f.text + "]" : " (" + c.GetType().Name + (c is Toggle ? " on)" : ")")));
+            Console.WriteLine("  " + path + (c is Text x ? ": " + x.text.Replace("\n", " ") : c is InputField f ? " [" + f.text + "]" : " (" + c.GetType().Name + (c is Toggle ? " on" : "") + (((Selectable)c).interactable ? ")" : " off)")));
             any = true;
         }
         // A body on the field (knight, block), at the point of the screen it shows on.

@@ -39,7 +39,7 @@ public static class Scenes
         ("canvasSetting", new Regex("Setting|^toggle|buttonLogout|buttonData|backup|imageBackup|imageRestore|dropDownLanguage")),
         ("reviewRoot", new Regex("^(reviewIcon|reviewOK|textReviewMessage)$")), ("bossAlertRoot", new Regex("^imageBossAlert$")),
         ("tipObject", new Regex("^imagetip")), ("objectMesssageOK", new Regex("^textMessageOK")), ("eventPopupRoot", new Regex("^rawImagePopup$")),
-        ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("objectFade", new Regex("^imageFade$")), ("canvasNickname", new Regex("^inputNickname$")),
+        ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("rootGem", new Regex("^textRewardGem$")), ("rootGold", new Regex("^textRewardGold$")), ("rootKnight", new Regex("^textRewardKnight")), ("objectFade", new Regex("^imageFade$")), ("canvasNickname", new Regex("^inputNickname$")),
         ("gameRoot", new Regex("^(text(Gold|Have|HaveSlash|HaveMax|Wave|Line|WaveLine.*|Best|PrincessLevel|Exp.*|PricessHP.*|Skill.*|KnightManagePower|KnightNew|.*InGame)|image(GaugeExp|PricessHP|MobMoveTimer|TimerMark.*|KnightManage.|Ready|GameStart|GameOver|MsgGood|MsgNice|WarningMobApproach)|button(Pause|Skill.|KnightManage)|tip.*|objectTimerHurryUp)$")) };
     static readonly Assembly game = typeof(N5GameMaster).Assembly;
     // The GameObject placeholders (panels, roots, markers), for the host's show.
@@ -159,9 +159,20 @@ public static class Scenes
     static Component Add(GameObject g, Type t)
     {
         Component c = g.GetComponent(t) ?? g.AddComponent(t);
+        if (c is ScrollRect s && !s.content) s.content = (RectTransform)Child("content", g.transform, true).transform;
         foreach (Type p in parts.GetValueOrDefault(t.Name, Type.EmptyTypes)) Add(g, p);
         if (t.Assembly == game) Fill(c, c.transform);
         return c;
+    }
+
+    // A dialog's tabs (its Toggle fields) share one group, the first one on, as the scene saves them.
+    static void Tabs(Component dialog)
+    {
+        Toggle[] tabs = dialog.GetType().GetFields().Where(f => f.FieldType == typeof(Toggle)).Select(f => (Toggle)f.GetValue(dialog)).ToArray();
+        if (tabs.Length == 0) return;
+        var group = dialog.gameObject.AddComponent<ToggleGroup>();
+        foreach (Toggle t in tabs) t.group = group;
+        tabs[0].isOn = true;
     }
 
     // Fills each serialized field left empty (null, or an empty array given a size) with a placeholder.
@@ -198,7 +209,7 @@ public static class Scenes
             GameObject g = name.StartsWith("prefab") ? PlayerLoop.NewPrefab(name) : Child(name, at, (t == typeof(GameObject)) == flipped.IsMatch(name));
             if (t == typeof(GameObject)) Panels.Add(g);
             foreach (Type p in parts.GetValueOrDefault(name, Type.EmptyTypes)) Add(g, p);
-            if (name.StartsWith("dialog") && game.GetType("N5UIDialog" + name.Substring(6)) is Type d) Add(g, d);
+            if (name.StartsWith("dialog") && game.GetType("N5UIDialog" + name.Substring(6)) is Type d) Tabs(Add(g, d));
             return t == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(t) ? g.transform : Add(g, t);
         }
         if (typeof(UnityEngine.Object).IsAssignableFrom(t))

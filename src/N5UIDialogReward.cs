@@ -70,7 +70,7 @@ public class N5UIDialogReward : MonoBehaviour {
 			textRewardKnightName.text = N5Data.Static.GetString(name);
 			textRewardKnight.text = N5Data.Static.GetString(desc);
 		} else {
-			this.gameObject.SetActive(false);
+			Close();
 		}
 	}
 }

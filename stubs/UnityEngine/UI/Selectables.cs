@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI's controls (Selectable, Button, Toggle, InputField, Dropdown, ScrollRect): they keep their
+// Stands in for UnityEngine.UI's controls (Selectable, Button, Toggle, ToggleGroup, InputField, Dropdown, ScrollRect): they keep their
 // state and raise their events; the host clicks a Button by invoking its onClick and types into an InputField's text.
 using UnityEngine.Events;
 
@@ -20,14 +20,18 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
         bool on;
+        ToggleGroup g;
+        public ToggleGroup group { get => g; set { g?.toggles.Remove(this); g = value; g?.toggles.Add(this); } }
 
-        // Like the engine's, a changed value raises onValueChanged.
+        // Like the engine's, a changed value raises onValueChanged; one turned on turns the others of its group off first.
         public bool isOn
         {
             get => on;
-            set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
+            set { if (on == value) return; on = value; if (on && g) foreach (Toggle t in g.toggles.ToArray()) if (t != this) t.isOn = false; onValueChanged.Invoke(value); }
         }
     }
+
+    public class ToggleGroup : MonoBehaviour { internal readonly System.Collections.Generic.List<Toggle> toggles = new System.Collections.Generic.List<Toggle>(); }
 
     public class InputField : Selectable
     {
