@@ -1,0 +1,165 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Attendance, achievements, coupons, rankings and sharing as the player meets them: the host's scenes, sign-in
+// on the game-server stand-in (in-process on loopback) with a user it already knows, then the play scene.
+public class MetaTests : IDisposable
+{
+    readonly Server server = new Server();
+    static N5GameMaster GM => N5GameMaster.Static;
+    static string Today => DateTime.Now.ToString("yyyy-MM-dd");
+
+    public void Dispose() => server.Stop();
+
+    static void Until(Func<bool> done)
+    {
+        var end = DateTime.UtcNow.AddSeconds(30);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            PlayerLoop.Frame();
+            Thread.Sleep(2);
+        }
+    }
+
+    // Signs the user's device in from the first scene and runs the play scene until the title screen (or state).
+    User Start(User u, N5GameMaster.Status until = N5GameMaster.Status.IDLE)
+    {
+        server.Start(0);
+        Environment.SetEnvironmentVariable("N5_SERVER_URL", server.Url + "/game/hero");
+        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", server.Url + "/checkip");
+        Environment.SetEnvironmentVariable("N5_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
+        Environment.SetEnvironmentVariable("N5_DEVICE_ACCOUNT", u.Device = "meta-" + u.UserIdx);
+        u.NickName = "P" + u.UserIdx; u.RegistDate = "0"; u.LastDay ??= Today;
+        lock (server.Data) server.Data.Users.Add(u);
+        PlayerLoop.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene(0);
+        var loading = UnityEngine.Object.FindObjectOfType<N5Loading>();
+        Until(() => loading.buttonLogin.gameObject.activeSelf);
+        loading.buttonLogin.onClick.Invoke();
+        Until(() => GM && GM.GetState() == until);
+        return u;
+    }
+
+    // Closes each reward dialog as it comes, until the run of them is over.
+    static void CloseRewards(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Until(() => GM.dialogReward.activeSelf);
+            GM.dialogReward.GetComponent<N5UIDialogReward>().buttonClose.onClick.Invoke();
+        }
+        PlayerLoop.RunFrames(30);
+    }
+
+    int Calls(string path) { lock (server.Data) return server.Calls.Count(c => c == path); }
+
+    [Fact]
+    public void AttendanceOnTheDaysFirstLoginGrantsThatDaysRow()
+    {
+        // Five days come before: today is day 6 (10 gems, 1000 gold).
+        Start(new User { UserIdx = "4001", Days = 5, LastDay = "2020-01-01" }, N5GameMaster.Status.PREFARE);
+        var attendance = GM.dialogAttendance.GetComponent<N5UIDialogAttendance>();
+        Until(() => attendance.textDay.text == "6" && attendance.buttonConfirm.interactable);
+        Assert.Equal(6, attendance.arrayToggle.Count(t => t.isOn));
+        // Closing the dialog grants the day as confirming does.
+        attendance.buttonClose.onClick.Invoke();
+        CloseRewards(2);
+        Until(() => GM.GetState() == N5GameMaster.Status.IDLE);
+        Assert.Equal(10, N5Inven.Static.haveGem);
+        Assert.Equal(1000, N5Inven.Static.haveGold);
+        Assert.Equal("10", GameSaveData.GetString("_HAVE_GEM", ""));
+    }
+
+    [Fact]
+    public void AnAchievementClaimSendsTheNextProgressAndGrantsBothRewards()
+    {
+        // Wave 12 reached, the first stage row (wave 3) claimed: the second (wave 5: 1000 gold, 5 gems) is claimable.
+        User u = Start(new User { UserIdx = "4002", Level = 5, RecentWave = 12, AchievementStage = 1, AchievementLevel = 2 });
+        Assert.True(GM.objectNotiAchieveReward.activeSelf);
+        GM.ON_CLICK_ACHIEVEMENT();
+        var dialog = GM.dialogAchieve.GetComponent<N5UIDialogAchieve>();
+        Until(() => dialog.GetComponentsInChildren<N5UIListItemAchieve>().Length == 2);
+        dialog.GetComponentsInChildren<N5UIListItemAchieve>().Single(r => r.buttonReceive.interactable).buttonReceive.onClick.Invoke();
+        CloseRewards(2);
+        lock (server.Data) Assert.Equal((2, 2), (u.AchievementStage, u.AchievementLevel));
+        Assert.Equal((1000, 5), (N5Inven.Static.haveGold, N5Inven.Static.haveGem));
+        // The list is built again, the old rows gone; nothing is left to claim, so the title's dot goes out.
+        Assert.Equal(2, dialog.GetComponentsInChildren<N5UIListItemAchieve>(true).Count(r => r != dialog.listItemTemplete));
+        Assert.DoesNotContain(dialog.GetComponentsInChildren<N5UIListItemAchieve>(), r => r.buttonReceive.interactable);
+        Assert.False(GM.objectNotiAchieveReward.activeSelf);
+    }
+
+    [Fact]
+    public void ACouponGrantsOnceThroughTheServerAndIsRefusedWhenUsedOrUnknown()
+    {
+        Start(new User { UserIdx = "4003" });
+        GM.ON_CLICK_COUPON();
+        var coupon = GM.dialogCoupon.GetComponent<N5UIDialogCoupon>();
+        var box = N5SceneManager.Static.objectMessage.GetComponent<N5UIDialogMessage>();
+        string Use(string code)
+        {
+            coupon.inputField.text = code;
+            coupon.buttonOK.onClick.Invoke();
+            Until(() => coupon.buttonClose.interactable && (box.gameObject.activeSelf || GM.dialogReward.activeSelf));
+            if (!box.gameObject.activeSelf) return null;
+            string message = box.textMessage.text;
+            box.buttonOK_OK.onClick.Invoke();
+            return message;
+        }
+        Assert.Null(Use("WELCOME"));
+        CloseRewards(2);
+        // Shown, then credited by the server's deltas (1000 gold, 10 gems).
+        Until(() => N5Inven.Static.haveGem == 10);
+        Assert.Equal(1000, N5Inven.Static.haveGold);
+        Assert.Equal(N5Data.Static.GetString(20009), Use("WELCOME"));
+        Assert.Equal("Invalid Coupon!", Use("NOSUCH"));
+        PlayerLoop.RunFrames(30);
+        Assert.Equal((1000, 10), (N5Inven.Static.haveGold, N5Inven.Static.haveGem));
+    }
+
+    [Fact]
+    public void TheRankingDialogListsTheServersOrderWithTheOwnRowApart()
+    {
+        // Seeded: Alice (level 5, wave 12), Bob (level 3, wave 20).
+        Start(new User { UserIdx = "4004", RankDate = "2026-02-03 04:05:06", RankLevel = 4, Stage = 15, Att = 1 });
+        var rank = GM.dialogRank.GetComponent<N5UIDialogRank>();
+        string[] Rows() => rank.transformContent.GetComponentsInChildren<N5UIListItemRank>().Select(r => r.textPlayerName.text).ToArray();
+        GM.ON_CLICK_LEADERBOARD();
+        Until(() => rank.itemPlayerRank.textPlayerName.text != "");
+        Assert.Equal(new[] { "Bob", "P4004", "Alice" }, Rows());
+        Assert.Equal(("P4004", "15"), (rank.itemPlayerRank.textPlayerName.text, rank.itemPlayerRank.textPlayerRankValue.text));
+        // Another tab asks once, for itself.
+        rank.togglLevel.isOn = true;
+        Until(() => Rows()[0] == "Alice");
+        PlayerLoop.RunFrames(30);
+        Assert.Equal(new[] { "Alice", "P4004", "Bob" }, Rows());
+        Assert.Equal("4", rank.itemPlayerRank.textPlayerRankValue.text);
+        Assert.Equal(2, Calls("_selectRanking.php"));
+    }
+
+    [Fact]
+    public void AShareOfTheScreenPaysTheDailyRewardOnce()
+    {
+        User u = Start(new User { UserIdx = "4005" });
+        var share = GM.dialogShare.GetComponent<N5UIDialogShare>();
+        for (int i = 0; i < 2; i++)
+        {
+            GM.ON_CLICK_SHARE();
+            Until(() => GM.dialogShare.activeSelf);
+            share.buttonWechat.onClick.Invoke();
+            if (i == 0) CloseRewards(1); else PlayerLoop.RunFrames(60);
+            Assert.False(GM.dialogReward.activeSelf);
+            Assert.Equal(N5Config.Static.dailyShareRewardGem, N5Inven.Static.haveGem);
+        }
+        Assert.Equal(1, Calls("_updateShareReward.php"));
+        lock (server.Data) Assert.Equal(Today, u.ShareDay);
+    }
+}
