@@ -135,6 +135,13 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type t) => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField))).Where(f => !f.IsDefined(typeof(NonSerializedAttribute))).Cast<MemberInfo>().ToList();
+            // As in the engine, no constructor runs for a class without a parameterless one (RalreVio.UserInfo).
+            protected override JsonObjectContract CreateObjectContract(Type t)
+            {
+                JsonObjectContract c = base.CreateObjectContract(t);
+                if (!t.IsValueType && t.GetConstructor(Type.EmptyTypes) == null) c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                return c;
+            }
             protected override JsonProperty CreateProperty(MemberInfo m, MemberSerialization ms)
             {
                 JsonProperty p = base.CreateProperty(m, ms);
