@@ -13,12 +13,7 @@ public class GameServerTests
 {
     static readonly Server server = new Server();
 
-    static GameServerTests()
-    {
-        server.Start(0);
-        Environment.SetEnvironmentVariable("N5_SERVER_URL", server.Url + "/game/hero");
-        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", server.Url + "/checkip");
-    }
+    static GameServerTests() => server.Start(0);
 
     static User Account(string device) { lock (server.Data) return server.Data.Users.Find(u => u.Device == device); }
     static int CallsTo(string path) { lock (server.Data) return server.Calls.Count(c => c == path); }
@@ -43,6 +38,8 @@ public class GameServerTests
         if (freshSave)
             Environment.SetEnvironmentVariable("N5_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
         Environment.SetEnvironmentVariable("N5_DEVICE_ACCOUNT", device);
+        Environment.SetEnvironmentVariable("N5_SERVER_URL", server.Url + "/game/hero");
+        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", server.Url + "/checkip");
         PlayerLoop.Reset();
         var global = new GameObject("01.Global");
         global.AddComponent<N5Config>();
