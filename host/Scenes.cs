@@ -69,7 +69,7 @@ public static class Scenes
         Prefab("ADD_UNIT", typeof(N5UIFlyto));
         Prefab("AD_DIGIT", typeof(N5UIFlyto));
         foreach (string name in new[] { "DIGIT_EFFECT_RED", "DIGIT_EFFECT_YELLOW", "DIGIT_EFFECT_YELLOW_NORMAL" }) Prefab(name, typeof(N5UIDigitEffect));
-        foreach (string name in new[] { "CFXM_Spell_Fire", "CFXM_Hit_NormalMob", "CFXM_JumpOver", "CFXM_Clone", "tile_over" }) Prefab(name, typeof(ParticleSystem));
+        foreach (string name in new[] { "CFXM_Spell_Fire", "CFXM_Hit_NormalMob", "CFXM_JumpOver", "CFXM_Clone", "CFX_GroundSmokeExplosionAlt", "tile_over" }) Prefab(name, typeof(ParticleSystem));
         GameObject global = PlayerLoop.NewPrefab("01.Global");
         // Woken in this order: each Awake reads the ones before it.
         foreach (Type t in new[] { typeof(N5Config), typeof(N5Data), typeof(N5Inven), typeof(N5GameServerIf), typeof(N5ChannelInterface), typeof(N5SoundManager),
