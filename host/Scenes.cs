@@ -116,7 +116,7 @@ public static class Scenes
     // S2_Play: the field (4 units a tile, 6 columns from leftTop, far rows at +z), its thick walls, the
     // ground strip the knights land on (layer 13) behind the launcher, the wide ground_touch plane
     // the aim's raycast hits; N5GameMaster with the enemy force, the spell manager and the four
-    // spells; the camera orbiting the field's centre; the light; the princess, who casts the spells.
+    // spells; the camera orbiting the field's centre; the light; the princess (a model), who casts the spells.
     static GameObject[] Field()
     {
         GameObject Box(string name, string layer, Vector3 at, Vector3 size, bool trigger, params Type[] types)
@@ -138,7 +138,7 @@ public static class Scenes
             g.GetComponent<N5SpellHeal>().typeSpell = N5Spell.Type.HEAL;
             g.GetComponent<N5SpellFireball>().typeSpell = N5Spell.Type.FIREBALL;
         }, typeof(N5EnemyForce), typeof(N5SpellThunder), typeof(N5SpellSpearTrap), typeof(N5SpellHeal), typeof(N5SpellFireball), typeof(N5SpellManager), typeof(N5GameMaster));
-        return new[] { leftTop.gameObject, spawn.gameObject, centre.gameObject, master, Camera(centre), Root("LightControl", null, typeof(N5LightControl)), Root("Princess", null, typeof(N5UIAnimationPrincess)),
+        return new[] { leftTop.gameObject, spawn.gameObject, centre.gameObject, master, Camera(centre), Root("LightControl", null, typeof(N5LightControl)), Root("Princess", g => new GameObject("model", typeof(SkinnedMeshRenderer)).transform.SetParent(g.transform, false), typeof(N5UIAnimationPrincess)),
             Box("groundTouch", "ground_touch", new Vector3(0, -2, 0), new Vector3(1000, 1, 1000), true),
             Box("ground", "ground", new Vector3(0, 0, -36), new Vector3(44, 4, 12), false),
             Box("wallLeft", "wall", new Vector3(-17, 0, -4), new Vector3(10, 4, 80), false, typeof(N5CollideWall)),
