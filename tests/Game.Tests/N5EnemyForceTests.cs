@@ -208,6 +208,23 @@ public class N5EnemyForceTests
     }
 
     [Fact]
+    public void AShotHoldsTheTurnTimerAndTheAttacksEndMovesTheRows()
+    {
+        FirstSpawn();
+        Force.StartGame();
+        List<N5UnitBlock> front = Row(2);
+
+        LsEventListener.Broadcast("EVENT_PLAYER_FIRED");
+        PlayerLoop.Run(3f);
+        Assert.Equal(front, Row(2));
+
+        LsEventListener.Broadcast("EVENT_ATTACK_STATE_END");
+        PlayerLoop.Run(0.7f);
+        Assert.Equal(front, Row(3));
+        Assert.Empty(Row(0));
+    }
+
+    [Fact]
     public void RowReachingTheWallLowersThePrincessHP()
     {
         FirstSpawn();
