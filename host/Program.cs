@@ -1,8 +1,6 @@
 // The start: loads the first scene, runs the player loop and reads commands from standard input,
 // one a line (see Commands); prints the game's log and what `show` finds on screen.
 using System;
-using System.Diagnostics;
-using System.Threading;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -28,8 +26,8 @@ public static class Program
                 switch (w[0])
                 {
                     case "quit": return;
-                    case "wait": Run((int)Math.Ceiling(float.Parse(w[1]) / PlayerLoop.Step - 1e-3)); break;
-                    case "frames": Run(int.Parse(w[1])); break;
+                    case "wait": PlayerLoop.RunFrames((int)Math.Ceiling(float.Parse(w[1]) / PlayerLoop.Step - 1e-3)); break;
+                    case "frames": PlayerLoop.RunFrames(int.Parse(w[1])); break;
                     case "click": Click(w[1], w.Skip(2).ToArray()); PlayerLoop.Frame(); break;
                     case "touch": Input.SetTouch(w[1] == "down" ? TouchPhase.Began : w[1] == "up" ? TouchPhase.Ended : TouchPhase.Moved, float.Parse(w[2]), float.Parse(w[3])); PlayerLoop.Frame(); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); PlayerLoop.RunFrames(2); break;
@@ -43,18 +41,6 @@ public static class Program
         }
     }
 
-    // Frames at the device's pace (the loop's step in real time), so that the servers' answers come
-    // in the game time they would.
-    static void Run(int frames)
-    {
-        var clock = Stopwatch.StartNew();
-        for (int i = 1; i <= frames; i++)
-        {
-            PlayerLoop.Frame();
-            long ahead = (long)(i * PlayerLoop.Step * 1000) - clock.ElapsedMilliseconds;
-            if (ahead > 0) Thread.Sleep((int)ahead);
-        }
-    }
 
     static MonoBehaviour[] Live() => UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.isActiveAndEnabled).ToArray();
 

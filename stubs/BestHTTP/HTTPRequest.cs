@@ -1,6 +1,7 @@
 // Stand-in for the BestHTTP client: an HTTPRequest sends its form fields over System.Net.Http, sets
-// Response (left null when the request fails), then runs its callback on the player loop; as an
-// IEnumerator it keeps a coroutine waiting until then.
+// Response (left null when the request fails), then runs its callback on the player loop's next
+// frame, which waits for the answer (as the WWW stand-in does); as an IEnumerator it keeps a
+// coroutine waiting until then.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,7 +45,17 @@ namespace BestHTTP
 
         public void AddField(string name, string value) { fields.Add(new KeyValuePair<string, string>(name, value)); }
 
-        public void Send() { Task.Run(Run); }
+        public void Send()
+        {
+            Task sent = Task.Run(Run);
+            PlayerLoop.Post(() =>
+            {
+                sent.Wait(TimeSpan.FromSeconds(15));
+                if (Exception != null) Debug.LogWarning("HTTPRequest " + Uri + " failed: " + Exception.Message);
+                finished = true;
+                if (callback != null) callback(this, Response);
+            });
+        }
 
         async Task Run()
         {
@@ -58,12 +69,6 @@ namespace BestHTTP
                 }
             }
             catch (Exception e) { Exception = e; }
-            PlayerLoop.Post(() =>
-            {
-                if (Exception != null) Debug.LogWarning("HTTPRequest " + Uri + " failed: " + Exception.Message);
-                finished = true;
-                if (callback != null) callback(this, Response);
-            });
         }
 
         public object Current { get { return null; } }
