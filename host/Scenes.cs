@@ -69,7 +69,7 @@ public static class Scenes
         Prefab("ADD_UNIT", typeof(N5UIFlyto));
         Prefab("AD_DIGIT", typeof(N5UIFlyto));
         foreach (string name in new[] { "DIGIT_EFFECT_RED", "DIGIT_EFFECT_YELLOW", "DIGIT_EFFECT_YELLOW_NORMAL" }) Prefab(name, typeof(N5UIDigitEffect));
-        foreach (string name in new[] { "CFXM_Spell_Fire", "CFXM_Hit_NormalMob", "CFXM_JumpOver", "CFXM_Clone", "tile_over" }) Prefab(name, typeof(ParticleSystem));
+        foreach (string name in new[] { "CFXM_Spell_Fire", "CFXM_Hit_NormalMob", "CFXM_JumpOver", "CFXM_Clone", "CFX_GroundSmokeExplosionAlt", "tile_over" }) Prefab(name, typeof(ParticleSystem));
         GameObject global = PlayerLoop.NewPrefab("01.Global");
         // Woken in this order: each Awake reads the ones before it.
         foreach (Type t in new[] { typeof(N5Config), typeof(N5Data), typeof(N5Inven), typeof(N5GameServerIf), typeof(N5ChannelInterface), typeof(N5SoundManager),
@@ -116,7 +116,7 @@ public static class Scenes
     // S2_Play: the field (4 units a tile, 6 columns from leftTop, far rows at +z), its thick walls, the
     // ground strip the knights land on (layer 13) behind the launcher, the wide ground_touch plane
     // the aim's raycast hits; N5GameMaster with the enemy force, the spell manager and the four
-    // spells; the camera orbiting the field's centre; the light; the princess, who casts the spells.
+    // spells; the camera orbiting the field's centre; the light; the princess (a model), who casts the spells.
     static GameObject[] Field()
     {
         GameObject Box(string name, string layer, Vector3 at, Vector3 size, bool trigger, params Type[] types)
@@ -138,7 +138,7 @@ public static class Scenes
             g.GetComponent<N5SpellHeal>().typeSpell = N5Spell.Type.HEAL;
             g.GetComponent<N5SpellFireball>().typeSpell = N5Spell.Type.FIREBALL;
         }, typeof(N5EnemyForce), typeof(N5SpellThunder), typeof(N5SpellSpearTrap), typeof(N5SpellHeal), typeof(N5SpellFireball), typeof(N5SpellManager), typeof(N5GameMaster));
-        return new[] { leftTop.gameObject, spawn.gameObject, centre.gameObject, master, Camera(centre), Root("LightControl", null, typeof(N5LightControl)), Root("Princess", null, typeof(N5UIAnimationPrincess)),
+        return new[] { leftTop.gameObject, spawn.gameObject, centre.gameObject, master, Camera(centre), Root("LightControl", null, typeof(N5LightControl)), Root("Princess", g => new GameObject("model", typeof(SkinnedMeshRenderer)).transform.SetParent(g.transform, false), typeof(N5UIAnimationPrincess)),
             Box("groundTouch", "ground_touch", new Vector3(0, -2, 0), new Vector3(1000, 1, 1000), true),
             Box("ground", "ground", new Vector3(0, 0, -36), new Vector3(44, 4, 12), false),
             Box("wallLeft", "wall", new Vector3(-17, 0, -4), new Vector3(10, 4, 80), false, typeof(N5CollideWall)),
