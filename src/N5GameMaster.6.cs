@@ -182,6 +182,70 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         }
     }
 
+    /// <summary>
+    /// Fills the manager: the owned counts of each knight, active and reserve, then one row a
+    /// knight of the table (higher display level first, the special template for "sp"), a row a
+    /// frame while onArrangeKnightItem is set. Time stands still until the manager closes.
+    /// </summary>
+    private IEnumerator CoroutineDelayKnightsPanel(List<N5Inven.Unit> listKnight)
+    {
+        onArrangeKnightItem = true;
+        timeScaleOldKnightManage = Time.timeScale;
+        Time.timeScale = 0f;
+        dicListItemKnight.Clear();
+        dicKnightHaveID.Clear();
+        dicKnightHaveIDReserve.Clear();
+        listKnightHaveID.Clear();
+
+        List<N5Inven.Unit> listAll = new List<N5Inven.Unit>(listKnight);
+        listAll.AddRange(N5Inven.Static.GetUnitListReserve());
+        for(int i = 0; i < listAll.Count; i++)
+        {
+            int id = listAll[i].tableID;
+            if(!dicKnightHaveID.ContainsKey(id))
+            {
+                dicKnightHaveID.Add(id, 0);
+                dicKnightHaveIDReserve.Add(id, 0);
+                listKnightHaveID.Add(id);
+            }
+            if(i < listKnight.Count)
+                dicKnightHaveID[id]++;
+            else
+                dicKnightHaveIDReserve[id]++;
+        }
+        listKnightHaveID.Sort(CompareKnightId);
+
+        int total = GetTotalInKnightManager();
+        buttonKnightManageDelete.interactable = total > N5Data.Static.GetMaxKnightLevelTable(N5Inven.Static.princessLevel);
+
+        List<string> listKey = new List<string>(N5Data.Static.GetKeyColumnListFromKnightTable());
+        listKey.Sort(CompareKnightDisplayLevel);
+        int strongestPower = -1;
+        knightStrongestOnManage = 0;
+        foreach(string key in listKey)
+        {
+            int id = int.Parse(key);
+            GameObject row = Instantiate(N5Data.Static.IsTypeFromKnightTable("sp", id) ? knightTemplateSpecial : knightTemplate, knightContents.transform);
+            row.SetActive(true);
+            N5UIListItemKnight item = row.GetComponent<N5UIListItemKnight>();
+            bool satisfyLevel = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(id);
+            bool satisfyLevelGold = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(id);
+            int price = satisfyLevelGold ? N5Data.Static.GetPriceGoldFromKnightTable(id) : N5Data.Static.GetPriceGemFromKnightTable(id);
+            item.Initialize(id, this, N5Data.Static.IsNewArriveKnight(id), satisfyLevel, satisfyLevelGold, price.ToString(), N5Data.Static.GetSellPriceGoldFromKnightTable(id).ToString());
+            item.SetEnableBuy(satisfyLevel);
+            bool have = dicKnightHaveID.ContainsKey(id);
+            item.SetHave(have ? dicKnightHaveID[id] : 0, have ? dicKnightHaveIDReserve[id] : 0, total <= 1);
+            if(have && N5Data.Static.GetPowerFromKnightTable(id) > strongestPower)
+            {
+                strongestPower = N5Data.Static.GetPowerFromKnightTable(id);
+                knightStrongestOnManage = dicListItemKnight.Count;
+            }
+            dicListItemKnight.Add(id, item);
+            yield return null;
+        }
+        onArrangeKnightItem = false;
+    }
+
     public void ON_CLICK_SHARE_KNIHGT_MANAGE()
     {
         Vector3 pos = scrollRectKnightManage.content.anchoredPosition;
@@ -438,8 +502,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
             }
             if(listItemKnight)
                 listItemKnight.EffectIncreaseKnight();
-            // This runs even when listItemKnight is null, unlike the effect call above it.
-            AddDigitEffectNormal(listItemKnight.knightIcon.transform, 1, "+");
+            if(listItemKnight)
+                AddDigitEffectNormal(listItemKnight.knightIcon.transform, 1, "+");
         }
 
         N5SceneManager.Static.protectESC = false;
@@ -537,6 +601,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
                 listKnightHaveID.Add(knightID);
             if(!dicKnightHaveID.ContainsKey(knightID))
                 dicKnightHaveID.Add(knightID, 0);
+            if(!dicKnightHaveIDReserve.ContainsKey(knightID))
+                dicKnightHaveIDReserve.Add(knightID, 0);
             dicKnightHaveID[knightID]++;
 
             N5Inven.Static.AddUnitDirect(knightID);
@@ -587,8 +653,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
                         if(dicKnightHaveID.ContainsKey(eachKnight) && dicKnightHaveID[eachKnight] > 0)
                         {
                             knightPowerOnManage -= N5Data.Static.GetPowerFromKnightTable(eachKnight);
-                            // The reserve key is assumed to exist here; it is present only for ids
-                            // that went through the new-knight branch below.
+                            // The reserve key exists here: the panel and both branches add it with
+                            // the active one.
                             dicKnightHaveIDReserve[eachKnight]++;
                             dicKnightHaveID[eachKnight]--;
                             break;
