@@ -27,7 +27,7 @@ public static class Scenes
     static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]> {
         ["objectMessage"] = new[] { typeof(N5UIDialogMessage) }, ["pauseRoot"] = new[] { typeof(N5UIPopupPause) },
         ["prefabCanvasPlay"] = new[] { typeof(N5UIDialogPlay) }, ["knightTemplate"] = new[] { typeof(N5UIListItemKnight) },
-        ["knightTemplateSpecial"] = new[] { typeof(N5UIListItemKnight) }, ["knightArriveTip"] = new[] { typeof(TweenPosition) },
+        ["knightTemplateSpecial"] = new[] { typeof(N5UIListItemKnight) }, ["knightIconTemp"] = new[] { typeof(TweenScale) }, ["knightArriveTip"] = new[] { typeof(TweenPosition) },
         ["imageGameStart"] = new[] { typeof(LsUIFadein) }, [nameof(N5UIDamageDigit)] = new[] { typeof(Text) },
         [nameof(N5UIDigitEffect)] = new[] { typeof(Text), typeof(TweenAlpha), typeof(TweenPosition) }, [nameof(N5ShareInterface)] = new[] { typeof(cn.sharesdk.unity3d.ShareSDK) } };
     // The panel a placeholder sits in when its owner has that panel too, so that hiding the panel hides it.
