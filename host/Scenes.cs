@@ -34,7 +34,7 @@ public static class Scenes
     static readonly (string panel, Regex names)[] panels = {
         ("startRoot", new Regex("^(text(Account|Nickname|HaveGem|HaveGold|WatchAdReward|AdWatchReward|PrincessLevelStart)|imageGameLogo.*|imageGoldBG|imageAdWatchRewardBG|button(Continue|Coupon|ShopGem|WatchAd|LeaderBoard.*|Achievement.*)|objectNotiAchieveReward)$")),
         ("clearRoot", new Regex("Clear")), ("resultRoot", new Regex("Result")), ("levelupRoot", new Regex("Levelup")),
-        ("storeGemRoot", new Regex("StoreGem")), ("storeGoldRoot", new Regex("StoreGold")), ("rootGC", new Regex("GC")),
+        ("storeGemRoot", new Regex("StoreGem")), ("storeGoldRoot", new Regex("StoreGold")), ("rootGC", new Regex("GC|GetSpecial")),
         ("knightObject", new Regex("^(knight[A-Z].*|textKnight(Power|Number|Special).*|imageKnightSpecial.*|scrollRectKnightManage|tipKnightManageRemove|buttonKnightManageDelete|textKnightManage(Gold|Gem)Have)$")),
         ("canvasSetting", new Regex("Setting|^toggle|buttonLogout|buttonData|backup|imageBackup|imageRestore|dropDownLanguage")),
         ("reviewRoot", new Regex("^(reviewIcon|reviewOK|textReviewMessage)$")), ("bossAlertRoot", new Regex("^imageBossAlert$")),
@@ -159,6 +159,7 @@ public static class Scenes
     static Component Add(GameObject g, Type t)
     {
         Component c = g.GetComponent(t) ?? g.AddComponent(t);
+        if (c is ScrollRect r && !r.content) r.content = (RectTransform)Child("content", g.transform, true).transform;
         foreach (Type p in parts.GetValueOrDefault(t.Name, Type.EmptyTypes)) Add(g, p);
         if (t.Assembly == game) Fill(c, c.transform);
         return c;
