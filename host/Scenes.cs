@@ -35,7 +35,7 @@ public static class Scenes
         ("startRoot", new Regex("^(text(Account|Nickname|HaveGem|HaveGold|WatchAdReward|AdWatchReward|PrincessLevelStart)|imageGameLogo.*|imageGoldBG|imageAdWatchRewardBG|button(Continue|Coupon|ShopGem|WatchAd|LeaderBoard.*|Achievement.*)|objectNotiAchieveReward)$")),
         ("clearRoot", new Regex("Clear")), ("resultRoot", new Regex("Result")), ("levelupRoot", new Regex("Levelup")),
         ("storeGemRoot", new Regex("StoreGem")), ("storeGoldRoot", new Regex("StoreGold")), ("rootGC", new Regex("GC|GetSpecial")),
-        ("knightObject", new Regex("^(knight[A-Z].*|textKnight(Power|Number|Special).*|imageKnightSpecial.*|scrollRectKnightManage|tipKnightManageRemove|buttonKnightManageDelete|textKnightManage(Gold|Gem)Have)$")),
+        ("knightSpecialDetail", new Regex("^(textKnightSpecialDetail.*|imageKnightSpecialDetail)$")), ("knightObject", new Regex("^(knight[A-Z].*|textKnight(Power|Number|Special).*|imageKnightSpecial.*|scrollRectKnightManage|tipKnightManageRemove|buttonKnightManageDelete|textKnightManage(Gold|Gem)Have)$")),
         ("canvasSetting", new Regex("Setting|^toggle|buttonLogout|buttonData|backup|imageBackup|imageRestore|dropDownLanguage")),
         ("reviewRoot", new Regex("^(reviewIcon|reviewOK|textReviewMessage)$")), ("bossAlertRoot", new Regex("^imageBossAlert$")),
         ("tipObject", new Regex("^imagetip")), ("objectMesssageOK", new Regex("^textMessageOK")), ("eventPopupRoot", new Regex("^rawImagePopup$")),
