@@ -22,7 +22,7 @@ public static class Scenes
         ["arrayImageRewardGem"] = 3, ["arrayTextRewardGem"] = 3, ["arrayImageRewardGold"] = 3, ["arrayTextRewardGold"] = 3,
         ["arrayImageRewardKnight"] = 3, ["arrayTextRewardKnight"] = 3 };
     // Placeholders shown (GameObjects) or hidden (components) at the start, unlike the default.
-    static readonly Regex flipped = new Regex("^(topRoot|bottomRoot|princessRoot|knightContents|arrayLevelGrahpic0|buttonPlay|buttonLogin|rawLogoBG|scriptDataSelection|image(Ready|GameStart|GameOver|Msg.*|WarningMobApproach|TileChange|TimerMarkRed)|.*Templ.*)$");
+    static readonly Regex flipped = new Regex("^(topRoot|bottomRoot|princessRoot|knightContents|arrayLevelGrahpic0|buttonPlay|buttonLogin|rawLogoBG|scriptDataSelection|image(Ready|GameStart|GameOver|Msg.*|WarningMobApproach|TileChange|TimerMarkRed)|.*Templete)$");
     // What else sits on a placeholder's object (by field name, or by the field's type).
     static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]> {
         ["objectMessage"] = new[] { typeof(N5UIDialogMessage) }, ["pauseRoot"] = new[] { typeof(N5UIPopupPause) },
