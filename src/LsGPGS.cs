@@ -33,15 +33,13 @@ public class LsGPGS : MonoBehaviour {
 
   private Action<bool> loginCallback; 
 
-  /// <summary>
-  /// When already authenticated, inCallback is stored but is not invoked by this call.
-  /// </summary>
   public void Login( Action<bool> inCallback ) {
   	if (!UnityEngine.Social.localUser.authenticated) {
 	  	UnityEngine.Social.localUser.Authenticate(LoginCallBack);
 	}
 
 	loginCallback = inCallback;
+	if (UnityEngine.Social.localUser.authenticated) LoginCallBack(true);
   }
 
   public void LoginCallBack(bool success) {

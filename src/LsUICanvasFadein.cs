@@ -42,9 +42,7 @@ public class LsUICanvasFadein : MonoBehaviour
 		float timeStart = Time.realtimeSinceStartup;
 		while (true)
 		{
-			// The total elapsed time is added every frame, so alpha grows quadratically. At 60 fps
-			// with fadeSpeed 0.5, alpha reaches 1 about 8 frames later.
-			inGroup.alpha += (Time.realtimeSinceStartup - timeStart) / fadeSpeed;
+			inGroup.alpha = (Time.realtimeSinceStartup - timeStart) / fadeSpeed;
 			if (inGroup.alpha >= 1)
 			{
 				inGroup.alpha = 1;
