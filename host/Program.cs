@@ -16,6 +16,7 @@ public static class Program
     public static void Main()
     {
         Scenes.Register();
+        Application.quitting += () => Environment.Exit(0);
         SceneManager.LoadScene(0);
         PlayerLoop.Frame();
         Console.WriteLine("ready: " + Commands);
@@ -60,9 +61,12 @@ public static class Program
 
     // A UI handler on the live component that has it, as a button wired in the scene would call it;
     // else a shown Button of that name (a field's or an object's), whose onClick is invoked.
+    // TYPE.HANDLER picks the component when several have the handler (N5UIPopupPause.ON_CLICK_CONTINUE).
     static void Click(string name, string[] args)
     {
-        foreach (MonoBehaviour b in Live())
+        string type = name.Contains('.') ? name.Split('.')[0] : null;
+        name = name.Split('.').Last();
+        foreach (MonoBehaviour b in Live().Where(b => type == null || b.GetType().Name == type))
         {
             MethodInfo m = b.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 .FirstOrDefault(x => x.Name == name && x.GetParameters().Count(p => !p.HasDefaultValue) <= args.Length && x.GetParameters().Length >= args.Length);

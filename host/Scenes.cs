@@ -39,7 +39,7 @@ public static class Scenes
         ("canvasSetting", new Regex("Setting|^toggle|buttonLogout|buttonData|backup|imageBackup|imageRestore|dropDownLanguage")),
         ("reviewRoot", new Regex("^(reviewIcon|reviewOK|textReviewMessage)$")), ("bossAlertRoot", new Regex("^imageBossAlert$")),
         ("tipObject", new Regex("^imagetip")), ("objectMesssageOK", new Regex("^textMessageOK")), ("eventPopupRoot", new Regex("^rawImagePopup$")),
-        ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("objectFade", new Regex("^imageFade$")), ("canvasNickname", new Regex("^inputNickname$")),
+        ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("objectFade", new Regex("^imageFade$")), ("backupMessageRoot", new Regex("^textBackupMessage$")), ("canvasNickname", new Regex("^inputNickname$")),
         ("gameRoot", new Regex("^(text(Gold|Have|HaveSlash|HaveMax|Wave|Line|WaveLine.*|Best|PrincessLevel|Exp.*|PricessHP.*|Skill.*|KnightManagePower|KnightNew|.*InGame)|image(GaugeExp|PricessHP|MobMoveTimer|TimerMark.*|KnightManage.|Ready|GameStart|GameOver|MsgGood|MsgNice|WarningMobApproach)|button(Pause|Skill.|KnightManage)|tip.*|objectTimerHurryUp)$")) };
     static readonly Assembly game = typeof(N5GameMaster).Assembly;
     // The GameObject placeholders (panels, roots, markers), for the host's show.

@@ -1195,7 +1195,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
     {
 
         yield return new WaitForSeconds(1.0f);
-        
+        LsGPGS.Static.Login(LoginCallback);
     }
 
 

@@ -52,7 +52,9 @@ namespace UnityEngine
             }
         }
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
-        public static void Quit() => Debug.Log("Application.Quit");
+        // The player ends: the host hears it through quitting.
+        public static event Action quitting;
+        public static void Quit() { Debug.Log("Application.Quit"); quitting?.Invoke(); }
         public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
     }
 
