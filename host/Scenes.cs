@@ -28,7 +28,7 @@ public static class Scenes
         ["objectMessage"] = new[] { typeof(N5UIDialogMessage) }, ["pauseRoot"] = new[] { typeof(N5UIPopupPause) },
         ["prefabCanvasPlay"] = new[] { typeof(N5UIDialogPlay) }, ["knightTemplate"] = new[] { typeof(N5UIListItemKnight) },
         ["knightTemplateSpecial"] = new[] { typeof(N5UIListItemKnight) }, ["knightArriveTip"] = new[] { typeof(TweenPosition) },
-        ["imageGameStart"] = new[] { typeof(LsUIFadein) }, [nameof(N5UIDamageDigit)] = new[] { typeof(Text) },
+        ["imageGameStart"] = new[] { typeof(LsUIFadein) }, ["tipShoot"] = new[] { typeof(N5UITipShoot) }, ["tipRecall"] = new[] { typeof(N5UITipRecall) }, [nameof(N5UIDamageDigit)] = new[] { typeof(Text) },
         [nameof(N5UIDigitEffect)] = new[] { typeof(Text), typeof(TweenAlpha), typeof(TweenPosition) }, [nameof(N5ShareInterface)] = new[] { typeof(cn.sharesdk.unity3d.ShareSDK) } };
     // The panel a placeholder sits in when its owner has that panel too, so that hiding the panel hides it.
     static readonly (string panel, Regex names)[] panels = {
