@@ -48,6 +48,13 @@ public class N5Lobby : LsState<N5Lobby.af>
     {
         // Registered in Awake, before Start runs. OnDestroy removes it again.
         LsEventListener.AddListener("EVENT_DOWNLOAD_CONFIG_DONE", this);
+        LsEventListener.AddListener("EVENT_START_GAME", this);
+    }
+
+    // The play dialog's start: the game is played in the play scene.
+    void EVENT_START_GAME()
+    {
+        N5SceneManager.Static.Load();
     }
 
     IEnumerator Start()

@@ -247,6 +247,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
         yield return StartCoroutine("CoroutineFadeout");
 
         // Always loads "S2_Play", whatever sceneCurrent holds.
+        UnregisterCloseAll();
         AsyncOperation async = SceneManager.LoadSceneAsync("S2_Play");
         yield return async;
 
