@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    const string Commands = "wait SECONDS | frames N | click HANDLER_OR_BUTTON [ARGS...] | touch down|move|up X Y | key escape | type FIELD TEXT | load SCENE | show | quit";
+    const string Commands = "wait SECONDS | frames N | click HANDLER_OR_BUTTON [ARGS...] | touch down|move|up X Y | key escape | type FIELD TEXT | pick DROPDOWN INDEX | load SCENE | show | quit";
 
     public static void Main()
     {
@@ -35,6 +35,7 @@ public static class Program
                     case "touch": Input.SetTouch(w[1] == "down" ? TouchPhase.Began : w[1] == "up" ? TouchPhase.Ended : TouchPhase.Moved, float.Parse(w[2]), float.Parse(w[3])); PlayerLoop.Frame(); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); PlayerLoop.RunFrames(2); break;
                     case "type": Field<InputField>(w[1]).text = string.Join(" ", w.Skip(2)); break;
+                    case "pick": Field<Dropdown>(w[1]).value = int.Parse(w[2]); break;
                     case "load": SceneManager.LoadScene(w[1]); PlayerLoop.Frame(); break;
                     case "show": Show(); break;
                     default: Console.WriteLine("? " + Commands); break;
@@ -98,7 +99,7 @@ public static class Program
         bool any = false;
         foreach (Behaviour c in at.GetComponents<Behaviour>().Where(c => c.enabled && (c is Text t && t.text != "" || (c is Toggle o ? o.isOn : c is Selectable))))
         {
-            Console.WriteLine("  " + path + (c is Text x ? ": " + x.text.Replace("\n", " ") : c is InputField f ? " [" + f.text + "]" : " (" + c.GetType().Name + (c is Toggle ? " on)" : ")")));
+            Console.WriteLine("  " + path + (c is Text x ? ": " + x.text.Replace("\n", " ") : c is InputField f ? " [" + f.text + "]" : " (" + c.GetType().Name + (c is Toggle ? " on)" : c is Dropdown d ? " " + d.value + ")" : ")")));
             any = true;
         }
         // A body on the field (knight, block), at the point of the screen it shows on.
