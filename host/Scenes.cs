@@ -28,7 +28,7 @@ public static class Scenes
         ["objectMessage"] = new[] { typeof(N5UIDialogMessage) }, ["pauseRoot"] = new[] { typeof(N5UIPopupPause) },
         ["prefabCanvasPlay"] = new[] { typeof(N5UIDialogPlay) }, ["knightTemplate"] = new[] { typeof(N5UIListItemKnight) },
         ["knightTemplateSpecial"] = new[] { typeof(N5UIListItemKnight) }, ["knightIconTemp"] = new[] { typeof(TweenScale) }, ["knightArriveTip"] = new[] { typeof(TweenPosition) },
-        ["imageGameStart"] = new[] { typeof(LsUIFadein) }, [nameof(N5UIDamageDigit)] = new[] { typeof(Text) },
+        ["imageGameStart"] = new[] { typeof(LsUIFadein) }, ["tipShoot"] = new[] { typeof(N5UITipShoot) }, ["tipRecall"] = new[] { typeof(N5UITipRecall) }, [nameof(N5UIDamageDigit)] = new[] { typeof(Text) },
         [nameof(N5UIDigitEffect)] = new[] { typeof(Text), typeof(TweenAlpha), typeof(TweenPosition) }, [nameof(N5ShareInterface)] = new[] { typeof(cn.sharesdk.unity3d.ShareSDK) } };
     // The panel a placeholder sits in when its owner has that panel too, so that hiding the panel hides it.
     static readonly (string panel, Regex names)[] panels = {
@@ -39,7 +39,7 @@ public static class Scenes
         ("canvasSetting", new Regex("Setting|^toggle|buttonLogout|buttonData|backup|imageBackup|imageRestore|dropDownLanguage")),
         ("reviewRoot", new Regex("^(reviewIcon|reviewOK|textReviewMessage)$")), ("bossAlertRoot", new Regex("^imageBossAlert$")),
         ("tipObject", new Regex("^imagetip")), ("objectMesssageOK", new Regex("^textMessageOK")), ("eventPopupRoot", new Regex("^rawImagePopup$")),
-        ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("objectFade", new Regex("^imageFade$")), ("canvasNickname", new Regex("^inputNickname$")),
+        ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("objectFade", new Regex("^imageFade$")), ("backupMessageRoot", new Regex("^textBackupMessage$")), ("canvasNickname", new Regex("^inputNickname$")),
         ("gameRoot", new Regex("^(text(Gold|Have|HaveSlash|HaveMax|Wave|Line|WaveLine.*|Best|PrincessLevel|Exp.*|PricessHP.*|Skill.*|KnightManagePower|KnightNew|.*InGame)|image(GaugeExp|PricessHP|MobMoveTimer|TimerMark.*|KnightManage.|Ready|GameStart|GameOver|MsgGood|MsgNice|WarningMobApproach)|button(Pause|Skill.|KnightManage)|tip.*|objectTimerHurryUp)$")) };
     static readonly Assembly game = typeof(N5GameMaster).Assembly;
     // The GameObject placeholders (panels, roots, markers), for the host's show.
