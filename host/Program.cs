@@ -9,11 +9,12 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    const string Commands = "wait SECONDS | frames N | click HANDLER_OR_BUTTON [ARGS...] | touch down|move|up X Y | key escape | type FIELD TEXT | load SCENE | show | quit";
+    const string Commands = "wait SECONDS | frames N | click HANDLER_OR_BUTTON [ARGS...] | touch down|move|up X Y | key escape | type FIELD TEXT | pick DROPDOWN INDEX | load SCENE | show | quit";
 
     public static void Main()
     {
         Scenes.Register();
+        Application.quitting += () => Environment.Exit(0);
         SceneManager.LoadScene(0);
         PlayerLoop.Frame();
         Console.WriteLine("ready: " + Commands);
@@ -32,6 +33,7 @@ public static class Program
                     case "touch": Input.SetTouch(w[1] == "down" ? TouchPhase.Began : w[1] == "up" ? TouchPhase.Ended : TouchPhase.Moved, float.Parse(w[2]), float.Parse(w[3])); PlayerLoop.Frame(); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); PlayerLoop.RunFrames(2); break;
                     case "type": Field<InputField>(w[1]).text = string.Join(" ", w.Skip(2)); break;
+                    case "pick": Field<Dropdown>(w[1]).value = int.Parse(w[2]); break;
                     case "load": SceneManager.LoadScene(w[1]); PlayerLoop.Frame(); break;
                     case "show": Show(); break;
                     default: Console.WriteLine("? " + Commands); break;
@@ -46,9 +48,12 @@ public static class Program
 
     // A UI handler on the live component that has it, as a button wired in the scene would call it;
     // else a shown Button of that name (a field's or an object's), whose onClick is invoked, or a Toggle, turned on.
+    // TYPE.HANDLER picks the component when several have the handler (N5UIPopupPause.ON_CLICK_CONTINUE).
     static void Click(string name, string[] args)
     {
-        foreach (MonoBehaviour b in Live())
+        string type = name.Contains('.') ? name.Split('.')[0] : null;
+        name = name.Split('.').Last();
+        foreach (MonoBehaviour b in Live().Where(b => type == null || b.GetType().Name == type))
         {
             MethodInfo m = b.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 .FirstOrDefault(x => x.Name == name && x.GetParameters().Count(p => !p.HasDefaultValue) <= args.Length && x.GetParameters().Length >= args.Length);
@@ -81,7 +86,7 @@ public static class Program
         bool any = false;
         foreach (Behaviour c in at.GetComponents<Behaviour>().Where(c => c.enabled && (c is Text t && t.text != "" || (c is Toggle o ? o.isOn : c is Selectable))))
         {
-            Console.WriteLine("  " + path + (c is Text x ? ": " + x.text.Replace("\n", " ") : c is InputField f ? " [" + f.text + "]" : " (" + c.GetType().Name + (c is Toggle ? " on" : "") + (((Selectable)c).interactable ? ")" : " off)")));
+            Console.WriteLine("  " + path + (c is Text x ? ": " + x.text.Replace("\n", " ") : c is InputField f ? " [" + f.text + "]" : " (" + c.GetType().Name + (c is Toggle ? " on" : c is Dropdown d ? " " + d.value : "") + (((Selectable)c).interactable ? ")" : " off)")));
             any = true;
         }
         // A body on the field (knight, block), at the point of the screen it shows on.

@@ -22,24 +22,24 @@ public static class Scenes
         ["arrayImageRewardGem"] = 3, ["arrayTextRewardGem"] = 3, ["arrayImageRewardGold"] = 3, ["arrayTextRewardGold"] = 3,
         ["arrayImageRewardKnight"] = 3, ["arrayTextRewardKnight"] = 3 };
     // Placeholders shown (GameObjects) or hidden (components) at the start, unlike the default.
-    static readonly Regex flipped = new Regex("^(topRoot|bottomRoot|princessRoot|knightContents|arrayLevelGrahpic0|buttonPlay|buttonLogin|rawLogoBG|scriptDataSelection|image(Ready|GameStart|GameOver|Msg.*|WarningMobApproach|TileChange|TimerMarkRed)|.*Templ.*)$");
+    static readonly Regex flipped = new Regex("^(topRoot|bottomRoot|princessRoot|knightContents|arrayLevelGrahpic0|buttonPlay|buttonLogin|rawLogoBG|scriptDataSelection|image(Ready|GameStart|GameOver|Msg.*|WarningMobApproach|TileChange|TimerMarkRed)|.*Templete)$");
     // What else sits on a placeholder's object (by field name, or by the field's type).
     static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]> {
         ["objectMessage"] = new[] { typeof(N5UIDialogMessage) }, ["pauseRoot"] = new[] { typeof(N5UIPopupPause) },
         ["prefabCanvasPlay"] = new[] { typeof(N5UIDialogPlay) }, ["knightTemplate"] = new[] { typeof(N5UIListItemKnight) },
-        ["knightTemplateSpecial"] = new[] { typeof(N5UIListItemKnight) }, ["knightArriveTip"] = new[] { typeof(TweenPosition) },
-        ["imageGameStart"] = new[] { typeof(LsUIFadein) }, [nameof(N5UIDamageDigit)] = new[] { typeof(Text) },
+        ["knightTemplateSpecial"] = new[] { typeof(N5UIListItemKnight) }, ["knightIconTemp"] = new[] { typeof(TweenScale) }, ["knightArriveTip"] = new[] { typeof(TweenPosition) },
+        ["imageGameStart"] = new[] { typeof(LsUIFadein) }, ["tipShoot"] = new[] { typeof(N5UITipShoot) }, ["tipRecall"] = new[] { typeof(N5UITipRecall) }, [nameof(N5UIDamageDigit)] = new[] { typeof(Text) },
         [nameof(N5UIDigitEffect)] = new[] { typeof(Text), typeof(TweenAlpha), typeof(TweenPosition) }, [nameof(N5ShareInterface)] = new[] { typeof(cn.sharesdk.unity3d.ShareSDK) } };
     // The panel a placeholder sits in when its owner has that panel too, so that hiding the panel hides it.
     static readonly (string panel, Regex names)[] panels = {
         ("startRoot", new Regex("^(text(Account|Nickname|HaveGem|HaveGold|WatchAdReward|AdWatchReward|PrincessLevelStart)|imageGameLogo.*|imageGoldBG|imageAdWatchRewardBG|button(Continue|Coupon|ShopGem|WatchAd|LeaderBoard.*|Achievement.*)|objectNotiAchieveReward)$")),
         ("clearRoot", new Regex("Clear")), ("resultRoot", new Regex("Result")), ("levelupRoot", new Regex("Levelup")),
-        ("storeGemRoot", new Regex("StoreGem")), ("storeGoldRoot", new Regex("StoreGold")), ("rootGC", new Regex("GC")),
-        ("knightObject", new Regex("^(knight[A-Z].*|textKnight(Power|Number|Special).*|imageKnightSpecial.*|scrollRectKnightManage|tipKnightManageRemove|buttonKnightManageDelete|textKnightManage(Gold|Gem)Have)$")),
+        ("storeGemRoot", new Regex("StoreGem")), ("storeGoldRoot", new Regex("StoreGold")), ("rootGC", new Regex("GC|GetSpecial")),
+        ("knightSpecialDetail", new Regex("^(textKnightSpecialDetail.*|imageKnightSpecialDetail)$")), ("knightObject", new Regex("^(knight[A-Z].*|textKnight(Power|Number|Special).*|imageKnightSpecial.*|scrollRectKnightManage|tipKnightManageRemove|buttonKnightManageDelete|textKnightManage(Gold|Gem)Have)$")),
         ("canvasSetting", new Regex("Setting|^toggle|buttonLogout|buttonData|backup|imageBackup|imageRestore|dropDownLanguage")),
         ("reviewRoot", new Regex("^(reviewIcon|reviewOK|textReviewMessage)$")), ("bossAlertRoot", new Regex("^imageBossAlert$")),
         ("tipObject", new Regex("^imagetip")), ("objectMesssageOK", new Regex("^textMessageOK")), ("eventPopupRoot", new Regex("^rawImagePopup$")),
-        ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("rootGem", new Regex("^textRewardGem$")), ("rootGold", new Regex("^textRewardGold$")), ("rootKnight", new Regex("^textRewardKnight")), ("objectFade", new Regex("^imageFade$")), ("canvasNickname", new Regex("^inputNickname$")),
+        ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("rootGem", new Regex("^textRewardGem$")), ("rootGold", new Regex("^textRewardGold$")), ("rootKnight", new Regex("^textRewardKnight")), ("objectFade", new Regex("^imageFade$")), ("backupMessageRoot", new Regex("^textBackupMessage$")), ("canvasNickname", new Regex("^inputNickname$")),
         ("gameRoot", new Regex("^(text(Gold|Have|HaveSlash|HaveMax|Wave|Line|WaveLine.*|Best|PrincessLevel|Exp.*|PricessHP.*|Skill.*|KnightManagePower|KnightNew|.*InGame)|image(GaugeExp|PricessHP|MobMoveTimer|TimerMark.*|KnightManage.|Ready|GameStart|GameOver|MsgGood|MsgNice|WarningMobApproach)|button(Pause|Skill.|KnightManage)|tip.*|objectTimerHurryUp)$")) };
     static readonly Assembly game = typeof(N5GameMaster).Assembly;
     // The GameObject placeholders (panels, roots, markers), for the host's show.
@@ -159,7 +159,7 @@ public static class Scenes
     static Component Add(GameObject g, Type t)
     {
         Component c = g.GetComponent(t) ?? g.AddComponent(t);
-        if (c is ScrollRect s && !s.content) s.content = (RectTransform)Child("content", g.transform, true).transform;
+        if (c is ScrollRect r && !r.content) r.content = (RectTransform)Child("content", g.transform, true).transform;
         foreach (Type p in parts.GetValueOrDefault(t.Name, Type.EmptyTypes)) Add(g, p);
         if (t.Assembly == game) Fill(c, c.transform);
         return c;
