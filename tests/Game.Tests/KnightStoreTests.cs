@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using GameServer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static TestGame;
 
 // The knight manager, gacha and stores (J10 to J14) as the host starts the game: S2_Play's title screen
 // after signing in to the game-server stand-in (in-process on loopback) with a seeded account.
@@ -13,40 +11,16 @@ public class KnightStoreTests
 {
     static readonly Server server = new Server();
 
-    static KnightStoreTests()
-    {
-        server.Start(0);
-        Environment.SetEnvironmentVariable("N5_SERVER_URL", server.Url + "/game/hero");
-        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", server.Url + "/checkip");
-    }
-
-    static void Until(Func<bool> done)
-    {
-        var end = DateTime.UtcNow.AddSeconds(30);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            PlayerLoop.Frame();
-            Thread.Sleep(2);
-        }
-    }
+    static KnightStoreTests() => server.Start(0);
 
     // Signs in with an account of level 1 (5 active knights at most) holding 5000 gold, 100 gems and these knights.
     static N5GameMaster Start(string device, int[] active, params int[] reserve)
     {
         lock (server.Data) server.Data.Users.Add(new User { UserIdx = "" + (5000 + server.Data.Users.Count), NickName = "Kay", Device = device, RegistDate = "0",
             LastDay = DateTime.Now.ToString("yyyy-MM-dd"), Gold = 5000, Gem = 100, HaveKnight = active, HaveKnightReserve = reserve });
-        Environment.SetEnvironmentVariable("N5_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-        Environment.SetEnvironmentVariable("N5_DEVICE_ACCOUNT", device);
-        PlayerLoop.Reset();
-        Scenes.Register();
-        SceneManager.LoadScene(0);
-        var loading = UnityEngine.Object.FindObjectOfType<N5Loading>();
-        Until(() => loading.buttonLogin.gameObject.activeSelf);
-        loading.buttonLogin.onClick.Invoke();
-        Until(() => N5GameMaster.Static && N5GameMaster.Static.GetState() == N5GameMaster.Status.IDLE);
+        N5GameMaster gm = TestGame.Start(server, device);
         Assert.Equal(5000, N5Inven.Static.haveGold);
-        return N5GameMaster.Static;
+        return gm;
     }
 
     static N5GameMaster OpenManager(N5GameMaster gm)

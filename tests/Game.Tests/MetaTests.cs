@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using GameServer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static TestGame;
 
 // Attendance, achievements, coupons, rankings and sharing as the player meets them: the host's scenes, sign-in
 // on the game-server stand-in (in-process on loopback) with a user it already knows, then the play scene.
@@ -17,34 +15,14 @@ public class MetaTests : IDisposable
 
     public void Dispose() => server.Stop();
 
-    static void Until(Func<bool> done)
-    {
-        var end = DateTime.UtcNow.AddSeconds(30);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            PlayerLoop.Frame();
-            Thread.Sleep(2);
-        }
-    }
-
     // Signs the user's device in from the first scene and runs the play scene until the title screen (or state).
     User Start(User u, N5GameMaster.Status until = N5GameMaster.Status.IDLE)
     {
         server.Start(0);
-        Environment.SetEnvironmentVariable("N5_SERVER_URL", server.Url + "/game/hero");
-        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", server.Url + "/checkip");
-        Environment.SetEnvironmentVariable("N5_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-        Environment.SetEnvironmentVariable("N5_DEVICE_ACCOUNT", u.Device = "meta-" + u.UserIdx);
+        u.Device = "meta-" + u.UserIdx;
         u.NickName = "P" + u.UserIdx; u.RegistDate = "0"; u.LastDay ??= Today;
         lock (server.Data) server.Data.Users.Add(u);
-        PlayerLoop.Reset();
-        Scenes.Register();
-        SceneManager.LoadScene(0);
-        var loading = UnityEngine.Object.FindObjectOfType<N5Loading>();
-        Until(() => loading.buttonLogin.gameObject.activeSelf);
-        loading.buttonLogin.onClick.Invoke();
-        Until(() => GM && GM.GetState() == until);
+        TestGame.Start(server, u.Device, until);
         return u;
     }
 

@@ -1,39 +1,14 @@
 using System;
-using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static TestGame;
 
 // Settings, language, pause, back key, aim tutorial and cloud backup, each through the game as the host
 // starts it: offline (Play, no sign-in) up to the title screen of S2_Play.
 public class SettingsTests
 {
-    static void Until(Func<bool> done)
-    {
-        for (int frames = 0; !done(); frames++)
-        {
-            Assert.True(frames < 3000, "timed out in " + SceneManager.GetActiveScene().name + (N5GameMaster.Static ? " " + N5GameMaster.Static.GetState() : ""));
-            PlayerLoop.Frame();
-        }
-    }
-
     // A new start of the program; the save folder is kept unless fresh.
-    static N5GameMaster Start(bool fresh = true)
-    {
-        if (fresh)
-            Environment.SetEnvironmentVariable("N5_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-        Environment.SetEnvironmentVariable("N5_SERVER_URL", "http://127.0.0.1:1/game/hero");
-        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", "http://127.0.0.1:1/checkip");
-        PlayerLoop.Reset();
-        Application.internetReachability = NetworkReachability.NotReachable;
-        Scenes.Register();
-        SceneManager.LoadScene(0);
-        var loading = UnityEngine.Object.FindObjectOfType<N5Loading>();
-        Until(() => loading.buttonLogin.gameObject.activeSelf);
-        loading.buttonPlay.onClick.Invoke();
-        Until(() => N5GameMaster.Static && N5GameMaster.Static.GetState() == N5GameMaster.Status.IDLE);
-        return N5GameMaster.Static;
-    }
+    static N5GameMaster Start(bool fresh = true) => TestGame.Start(null, keepSave: !fresh);
 
     static void Back()
     {

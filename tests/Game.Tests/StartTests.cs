@@ -1,26 +1,15 @@
 using System;
 using System.IO;
-using System.Threading;
 using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestGame;
 
 // The start as the host runs it: its scenes, the loading scene's tables, setting and sign-in through the
 // stand-ins (the game server in-process on loopback), then S2_Play's title screen.
 public class StartTests
 {
-    static void Until(Func<bool> done)
-    {
-        var end = DateTime.UtcNow.AddSeconds(30);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            PlayerLoop.Frame();
-            Thread.Sleep(2);
-        }
-    }
-
     [Fact]
     public void FirstSceneLoadsTablesSignsInAndShowsTheTitleScreen()
     {
