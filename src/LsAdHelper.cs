@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Advertisements;
 
 using System;
 
@@ -21,15 +22,13 @@ public class LsAdHelper : MonoBehaviour {
 	void Start () {
     }
 
-   	/// <summary>
-   	/// This always reports no ads available.
-   	/// </summary>
    	public bool IsThereAds()
    	{
-   		return false;
+   		return Advertisement.IsReady();
     }
 
     public void PlayAds(Action<bool> inCallback) {
+		Advertisement.Show(new ShowOptions { resultCallback = r => inCallback(r == ShowResult.Finished) });
     }
 
     public void PlayAdsAdMob(Action<bool> inCallback) {
@@ -61,5 +60,6 @@ public class LsAdHelper : MonoBehaviour {
 	}
 
 	public void ShowAdmob(Action<bool> inCallback) {
+		PlayAds(inCallback);
 	}
 }

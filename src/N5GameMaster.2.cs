@@ -783,11 +783,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		}
 	}
 	
-	void EVENT_APPLY_FOOTHOLD_TEXTURE( Material materialFoothold )
+	void EVENT_APPLY_FOOTHOLD_TEXTURE( Texture textureFoothold )
 	{
-		if( materialFoothold )
+		foreach( MeshRenderer tileFoothold in N5LightControl.Static.arrayTiles )
 		{
-			materialFoothold.SetTexture( "_MainTex", arrayLevelFoothold[ currentTileSet ] );
+			tileFoothold.material.SetTexture( "_MainTex", textureFoothold );
 		}
 	}
 	

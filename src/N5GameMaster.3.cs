@@ -137,7 +137,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
     				}
             	}
 
-				LsEventListener.Broadcast("EVENT_APPLY_FOOTHOLD_MATERIAL", arrayLevelFoothold[tileSetNext]);
+				LsEventListener.Broadcast("EVENT_APPLY_FOOTHOLD_TEXTURE", arrayLevelFoothold[tileSetNext]);
 				arrayLevelGrahpic[tileSetNext].isStatic = false;
 				arrayLevelGrahpic[tileSetNext].transform.localPosition = Vector3.zero;
 				arrayLevelGrahpic[tileSetNext].SetActive(true);
@@ -156,7 +156,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 					}
                 } 
         
-				LsEventListener.Broadcast("EVENT_APPLY_FOOTHOLD_MATERIAL", arrayLevelFoothold[tileSetNext]);
+				LsEventListener.Broadcast("EVENT_APPLY_FOOTHOLD_TEXTURE", arrayLevelFoothold[tileSetNext]);
 				arrayLevelGrahpic[tileSetNext].isStatic = false;
 				arrayLevelGrahpic[tileSetNext].transform.localPosition = Vector3.zero;
 				arrayLevelGrahpic[tileSetNext].SetActive(true);
@@ -362,7 +362,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		}
 
 	    imageGameStart.gameObject.SetActive(true);
-		System.Collections.Hashtable itweenHashScale = LsUtiliTween.AddHash_scale(null, imageGameOver.transform.localScale * 0.1f);
+		System.Collections.Hashtable itweenHashScale = LsUtiliTween.AddHash_scale(null, imageGameStart.transform.localScale * 0.1f);
 		itweenHashScale = LsUtiliTween.AddHash_time(itweenHashScale, 0.5f);
 		itweenHashScale = LsUtiliTween.AddHash_easetype(itweenHashScale, iTween.EaseType.easeOutElastic);
 		iTween.ScaleFrom(imageGameStart.gameObject, itweenHashScale);

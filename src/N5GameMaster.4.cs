@@ -18,9 +18,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
 		N5Application.Static.SaveGameRecent();
 
-		// The alert and button-check coroutines are stopped by name, which only works if they were
-		// started by the same string names.
-		StopCoroutine("CoroutineCheckAlert");
+		StopCoroutine("CoroutineAlert");
         StopCoroutine("CoroutineCheckSkillButton");
         StopCoroutine("CoroutineKnaightManageButton");
 

@@ -1041,17 +1041,16 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
     public void ON_CLICK_Skill1()
     {
-        if (N5Inven.Static.haveGem >= N5Config.Static.spellCostGemMetho)
+        if (CanSpellMetho())
         {
             SpellThunder();
-            // Deducted after SpellThunder. The check above only guarantees enough gems for this
-            // one cast.
+            // Deducted only when SpellThunder casts: CanSpellMetho is its own check.
             N5Inven.Static.haveGem -= N5Config.Static.spellCostGemMetho;
             PlayEffectTextScaleByNGUITween(Vector3.one, textHaveGemInGame, 1.35f, 0.25f);
             EVENT_REFRESH_UI();
             needUpdateSkillButton = true;
         }
-        else
+        else if (N5Inven.Static.haveGem < N5Config.Static.spellCostGemMetho)
         {
             // With too few gems, the click opens the gem store instead.
             ON_CLICK_STORE_GEM();

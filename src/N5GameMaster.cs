@@ -962,7 +962,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
 
         // The starting scales of these texts are kept so pop or pulse effects can bring them back
-        // to their exact size. originalLocalScaleAlert is not filled here.
+        // to their exact size.
+        originalLocalScaleAlert = imageMsgGood.transform.localScale;
+
         originalLocalScaleGold = textGold.transform.localScale;
 
         originalLocalScaleAttack = textHave.transform.localScale;

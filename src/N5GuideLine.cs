@@ -190,7 +190,7 @@ public class N5GuideLine : LsState<N5GuideLine.ae>
 			}
 			for (int k = 0; k < numberOfDot; k++)
 			{
-				arrayTransformDot[k].localScale = Vector3.one * Mathf.Lerp(minScale, minScale, arrayDistanceDot[k] / lineLength);
+				arrayTransformDot[k].localScale = Vector3.one * Mathf.Lerp(maxScale, minScale, arrayDistanceDot[k] / lineLength);
 				// Each dot moves outward at dotSpeedPerSecond and wraps to 0 past lineLength, so
 				// the row appears to flow endlessly.
 				arrayDistanceDot[k] += dotSpeedPerSecond * Time.deltaTime;

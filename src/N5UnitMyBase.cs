@@ -41,7 +41,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
     }
 
     /// <summary>
-    /// Read by the steering loops. SetPause does not set it.
+    /// Read by the steering loops; set by SetPause.
     /// </summary>
     [HideInInspector]
     public bool isPause = false;
@@ -72,7 +72,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
     protected bool isForwardJumpOver = true;
 
     /// <summary>
-    /// One entry per skill type. A repeat of the same type keeps the first entry.
+    /// One entry per skill type, of the knight InitUnit last set up.
     /// </summary>
     protected Dictionary<SkillType, SkillData> dicSkill = new Dictionary<SkillType, SkillData>();
 
@@ -202,6 +202,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         // The level becomes the damage value.
         baseDamage = inLevel;
         this.tableId = inTableId;
+        dicSkill.Clear();
         
         int skillType   = N5Data.Static.GetSkillTypeFromKnightTable(inTableId);
         int skillValue1 = N5Data.Static.GetSkillValueFromKnightTable_1(inTableId);
@@ -214,7 +215,6 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
             skillData.value1 = skillValue1; 
             skillData.value2 = skillValue2;
             
-            // A skill type already present keeps its original values.
             if (!dicSkill.ContainsKey(skillData.skillType)) {
                 dicSkill.Add(skillData.skillType, skillData);
             }
@@ -263,6 +263,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
     }
     
     public void SetPause(bool isPause) {
+        this.isPause = isPause;
         rigidBodyCache.isKinematic = isPause;
     }
     
@@ -270,9 +271,8 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         int    jumpChance    = GetSkillValue_1(SkillType.JUMP_OVER);
         int    jumpActiveTime = GetSkillValue_2(SkillType.JUMP_OVER);
         
-        // Rolls 0..99 against value1 with <=. So value1 0 still jumps 1 time in 100, and 99 or
-        // more always jumps.
-        if (UnityEngine.Random.Range(0, 100) <= jumpChance) {
+        // Rolls 0..99 against value1: value1 is the chance in percent.
+        if (UnityEngine.Random.Range(0, 100) < jumpChance) {
             N5EnemyForce enemyForce = N5GameMaster.Static.enemyForce;
             
             if (enemyForce) {

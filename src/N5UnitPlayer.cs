@@ -917,13 +917,13 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
             foreach(var aUnit in listUnitField) {
                 Debug.LogWarning(aUnit.gameObject.activeSelf);
 
+                bool unitFirst = !N5Inven.Static.HaveAlreadyKnight(aUnit.GetTableId());
+
                 N5Inven.Static.AddUnitByLevel(aUnit.GetTableId());
 
                 LsObjectPool.Static.Return(aUnit.gameObject);
 
-                bool unitFirst = !N5Inven.Static.HaveAlreadyKnight(aUnit.GetTableId());
-
-                LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_ARRIVE", unitFirst);
+                LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_ARRIVE", aUnit.GetTableId(), unitFirst);
             }
             
             listUnitField.Clear();
