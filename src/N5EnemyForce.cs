@@ -36,7 +36,11 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
         LsEventListener.AddListener("EVENT_REMOVE_FROM_TILE_BUFFER", this);
         LsEventListener.AddListener("EVENT_ATTACK_STATE_END", this);
         LsEventListener.AddListener("EVENT_PLAYER_FIRED", this);
+        LsEventListener.AddListener("EVENT_END_OF_GAME", this);
     }
+
+    // The princess has fallen: the rows stop, and no wave is cleared after her.
+    void EVENT_END_OF_GAME() { SetNextState(ab.END); }
 
     void OnDestroy()
     {
