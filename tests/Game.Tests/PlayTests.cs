@@ -1,0 +1,189 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The play jobs (J4 to J9) through S2_Play as the host builds it: signed in to the game-server stand-in
+// in-process, Start on the title, then the player's own touches and buttons.
+public class PlayTests
+{
+    static readonly Server server = new Server();
+    static int users = 9000;
+    static N5GameMaster Gm => N5GameMaster.Static;
+    static N5Inven Inven => N5Inven.Static;
+
+    static PlayTests()
+    {
+        server.Start(0);
+        Environment.SetEnvironmentVariable("N5_SERVER_URL", server.Url + "/game/hero");
+        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", server.Url + "/checkip");
+    }
+
+    static void Until(Func<bool> done, int seconds = 60)
+    {
+        var end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out in " + (Gm ? Gm.GetState() + " " + Gm.playerScript.GetState() + " " + Gm.enemyForce.GetState() : "start"));
+            PlayerLoop.Frame();
+            Thread.Sleep(1);
+        }
+    }
+
+    static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+    static int Health(N5UnitBlock b) => Field<int>(b, "health");
+    static N5UnitBlock[] Blocks() => UnityEngine.Object.FindObjectsOfType<N5UnitBlock>().Where(b => b.GetState() == N5UnitBlock.ah.ALIVE).ToArray();
+    static bool Ready() => Gm.GetState() == N5GameMaster.Status.ON_GAME && Gm.playerScript.GetState() == N5UnitPlayer.State.IDLE && Gm.enemyForce.CanControlAim() && !Gm.GetComponent<N5SpellManager>().OnSpell();
+
+    // A player who has seen the tutorials (and came today) signs in from the first scene; optionally Start.
+    static void SignIn(bool start = true)
+    {
+        string device = "play-" + ++users;
+        lock (server.Data) server.Data.Users.Add(new User { UserIdx = users.ToString(), NickName = "P", Device = device, RegistDate = "0", TutorialStep = 9, LastDay = DateTime.Now.ToString("yyyy-MM-dd") });
+        Environment.SetEnvironmentVariable("N5_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
+        Environment.SetEnvironmentVariable("N5_DEVICE_ACCOUNT", device);
+        PlayerLoop.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene(0);
+        var loading = UnityEngine.Object.FindObjectOfType<N5Loading>();
+        Until(() => loading.buttonLogin.gameObject.activeSelf);
+        loading.buttonLogin.onClick.Invoke();
+        Until(() => Gm && Gm.GetState() == N5GameMaster.Status.IDLE);
+        N5Application.Static.saveData.doneTip = 1;
+        if (!start) return;
+        Gm.ON_CLICK_START();
+        Until(Ready);
+    }
+
+    // Touch the ground low on the screen, drag up, release: the roster flies up the field.
+    static void Fire()
+    {
+        Until(Ready);
+        Input.SetTouch(TouchPhase.Began, 360, 400); PlayerLoop.RunFrames(3);
+        Input.SetTouch(TouchPhase.Moved, 360, 700); PlayerLoop.RunFrames(3);
+        Input.SetTouch(TouchPhase.Ended, 360, 700); PlayerLoop.Frame();
+    }
+
+    [Fact]
+    public void AStartedGameClearsWaveOneBySpellsAndKillsAndPaysItsReward()
+    {
+        SignIn();
+        Inven.haveGem = 20;
+        Gm.ON_CLICK_Skill1();
+        Assert.Equal(15, Inven.haveGem);
+        Until(() => Gm.GetState() != N5GameMaster.Status.ON_GAME || Ready());
+        while (Gm.GetState() == N5GameMaster.Status.ON_GAME)
+        {
+            Fire();
+            Until(() => Gm.GetState() != N5GameMaster.Status.ON_GAME || Ready());
+        }
+        Until(() => { lock (server.Data) return Gm.clearRoot.activeSelf && server.Calls.Contains("_updateRanking.php"); });
+        Assert.Equal(N5GameMaster.Status.BREAK, Gm.GetState());
+        Assert.Equal("1", Gm.textClearStageNo.text);
+        Assert.Equal(15 + N5Data.Static.GetWaveReward(1), Inven.haveGem);
+        Assert.True(Inven.haveGold > 0);
+        Assert.Equal(1, N5Application.Static.saveData.maxWave);
+
+        Gm.ON_CLICK_NEXT_WAVE();
+        Until(Ready);
+        Assert.Equal("2", Gm.textWave.text);
+    }
+
+    [Fact]
+    public void AFiredVolleyDamagesABlockAndASwipeDownCallsTheKnightsHome()
+    {
+        SignIn();
+        N5UnitBlock[] blocks = Blocks();
+        int[] health = blocks.Select(Health).ToArray();
+        Fire();
+        Until(() => Gm.playerScript.GetState() == N5UnitPlayer.State.WAIT);
+        Input.SetTouch(TouchPhase.Began, 360, 700); PlayerLoop.RunFrames(3);
+        Input.SetTouch(TouchPhase.Moved, 360, 400); PlayerLoop.RunFrames(3);
+        Input.SetTouch(TouchPhase.Ended, 360, 400); PlayerLoop.Frame();
+        Assert.Equal(N5UnitPlayer.State.RETREAT, Gm.playerScript.GetState());
+        Until(() => Gm.playerScript.GetState() == N5UnitPlayer.State.IDLE || Gm.GetState() != N5GameMaster.Status.ON_GAME);
+        Assert.Contains(blocks.Select((b, i) => b.GetState() != N5UnitBlock.ah.ALIVE || Health(b) < health[i]), hit => hit);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<N5UnitMyBase>(), k => k.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void KillsCreditGoldAndExpUpToALevelUp()
+    {
+        SignIn();
+        Inven.princessExp = N5Data.Static.GetExpFromLevelTable(1) - 1;
+        long gold = Inven.haveGold;
+        while (!Gm.levelupRoot.activeSelf)
+        {
+            Fire();
+            Until(() => Gm.levelupRoot.activeSelf || Ready());
+        }
+        Assert.Equal(2, Inven.princessLevel);
+        Until(() => Time.timeScale == 0f);
+        Gm.ON_CLICK_TOUCH_EMPTY_SPACE();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(N5Data.Static.GetHpFromLevelTable(2).ToString(), Gm.textPricessHPMax.text);
+        Assert.Equal(N5Data.Static.GetMaxKnightLevelTable(2).ToString(), Gm.textHaveMax.text);
+        Assert.Equal(N5Data.Static.GetPowerFromLevelTable_Skill1(2).ToString(), Gm.textSkillPower1.text);
+        Until(() => Inven.haveGold > gold);
+        Assert.Equal(0, (Inven.haveGold - gold) % Inven.GetKillPoint(1, N5UnitBlock.Type.NORMAL, 1, 1));
+    }
+
+    [Fact]
+    public void EachSpellSpendsItsPriceAndDoesItsWorkAndARefusedMeteorKeepsTheGems()
+    {
+        SignIn();
+        Inven.haveGem = 20;
+        Inven.haveGold = 10000;
+
+        // Heal: gold per missing HP, the HP back to full.
+        LsEventListener.Broadcast("EVENT_SET_DAMAGE", 3);
+        Gm.ON_CLICK_Skill3();
+        Until(() => Field<int>(Gm, "princessHP") == N5Data.Static.GetHpFromLevelTable(1));
+        Assert.Equal(10000 - 3 * Inven.GetSpellCostHeal(), Inven.haveGold);
+
+        // Spear trap: the launcher stands over a block's column; that column's blocks fall.
+        Until(Ready);
+        N5UnitBlock target = Blocks().First(b => b.name.StartsWith("MOB"));
+        Vector3 at = Gm.playerScript.transform.position;
+        Gm.playerScript.transform.position = new Vector3(target.transform.position.x, at.y, at.z);
+        Until(() => Gm.buttonSkill2.interactable);
+        Gm.ON_CLICK_Skill2();
+        Assert.Equal(15, Inven.haveGem);
+        Until(() => target.GetState() != N5UnitBlock.ah.ALIVE);
+
+        // Meteor: every block on the field takes its power; a second one in the wave is refused for free.
+        Until(Ready);
+        N5UnitBlock[] blocks = Blocks();
+        Gm.ON_CLICK_Skill1();
+        Assert.Equal(10, Inven.haveGem);
+        Until(() => blocks.All(b => b.GetState() != N5UnitBlock.ah.ALIVE));
+        Gm.ON_CLICK_Skill1();
+        Assert.Equal(10, Inven.haveGem);
+        Assert.False(Gm.storeGemRoot.activeSelf);
+    }
+
+    [Fact]
+    public void ContinueSkipsABonusWaveAndARescuedKnightOverTheCapGoesToTheReserve()
+    {
+        SignIn(start: false);
+        Inven.waveRecent = 3;
+        Assert.Equal(N5CSVParserStage.Wave_Type.BONUS, N5Data.Static.GetWaveType(3));
+        Gm.ON_CLICK_CONTINUE();
+        Assert.Equal(4, N5SceneManager.Static.startWave);
+        Until(Ready);
+
+        int cap = N5Data.Static.GetMaxKnightLevelTable(1);
+        while (Inven.GetHaveKnightActive() < cap) Inven.AddUnitDirect(10001);
+        int reserve = Inven.GetUnitListReserve().Count;
+        LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_IN_FIELD", Gm.playerScript.transform.position + new Vector3(0, 0, 20), 10002);
+        Fire();
+        Until(() => Inven.HaveAlreadyKnight(10002));
+        Assert.Equal(cap, Inven.GetHaveKnightActive());
+        Assert.Equal(reserve + 1, Inven.GetUnitListReserve().Count);
+        Assert.True(Gm.textKnightNew.gameObject.activeSelf);
+    }
+}
