@@ -28,7 +28,7 @@ public class PlayTests
         var end = DateTime.UtcNow.AddSeconds(seconds);
         while (!done())
         {
-            Assert.True(DateTime.UtcNow < end, "timed out in " + (Gm ? Gm.GetState() + " " + Gm.playerScript.GetState() + " " + Gm.enemyForce.GetState() : "start"));
+            Assert.True(DateTime.UtcNow < end, "timed out in " + (Gm ? Gm.GetState() + " " + Gm.playerScript.GetState() + " " + Gm.enemyForce.GetState() + string.Join(";", Gm.playerScript.listUnitField.Select(k => k.GetState() + "@" + k.transform.position + k.gameObject.activeSelf)) : "start"));
             PlayerLoop.Frame();
             Thread.Sleep(1);
         }
