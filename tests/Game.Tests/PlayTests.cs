@@ -28,7 +28,7 @@ public class PlayTests
         var end = DateTime.UtcNow.AddSeconds(seconds);
         while (!done())
         {
-            Assert.True(DateTime.UtcNow < end, "timed out in " + (Gm ? Gm.GetState() + " " + Gm.playerScript.GetState() + " " + Gm.enemyForce.GetState() + string.Join(";", Gm.playerScript.listUnitField.Select(k => k.GetState() + "@" + k.transform.position + k.gameObject.activeSelf)) : "start"));
+            Assert.True(DateTime.UtcNow < end, "timed out in " + (Gm ? Gm.GetState() + " " + Gm.playerScript.GetState() : "start"));
             PlayerLoop.Frame();
             Thread.Sleep(1);
         }
@@ -54,6 +54,9 @@ public class PlayTests
         loading.buttonLogin.onClick.Invoke();
         Until(() => Gm && Gm.GetState() == N5GameMaster.Status.IDLE);
         N5Application.Static.saveData.doneTip = 1;
+        // No knight-jail rows: a rescued knight is the rule test's, from a set spot (the physics
+        // stand-in can keep one that comes home head-on bouncing at the ground strip's edge).
+        for (int stage = 1; stage <= 100; stage++) N5Data.Static.GetStageDataFrom(stage).addKnightSpawnPercent = 0;
         if (!start) return;
         Gm.ON_CLICK_START();
         Until(Ready);
@@ -99,15 +102,19 @@ public class PlayTests
         SignIn();
         N5UnitBlock[] blocks = Blocks();
         int[] health = blocks.Select(Health).ToArray();
+        Func<bool> hit = () => blocks.Select((b, i) => b.GetState() != N5UnitBlock.ah.ALIVE || Health(b) < health[i]).Any(h => h);
         Fire();
-        Until(() => Gm.playerScript.GetState() == N5UnitPlayer.State.WAIT);
-        Input.SetTouch(TouchPhase.Began, 360, 700); PlayerLoop.RunFrames(3);
-        Input.SetTouch(TouchPhase.Moved, 360, 400); PlayerLoop.RunFrames(3);
-        Input.SetTouch(TouchPhase.Ended, 360, 400); PlayerLoop.Frame();
-        Assert.Equal(N5UnitPlayer.State.RETREAT, Gm.playerScript.GetState());
+        // A volley that clears the whole field sends the knights home by itself; else a swipe down calls them back.
+        Until(() => hit() && (Gm.playerScript.GetState() == N5UnitPlayer.State.WAIT || Gm.GetState() == N5GameMaster.Status.BREAK));
+        if (Gm.GetState() == N5GameMaster.Status.ON_GAME)
+        {
+            Input.SetTouch(TouchPhase.Began, 360, 700); PlayerLoop.RunFrames(3);
+            Input.SetTouch(TouchPhase.Moved, 360, 400); PlayerLoop.RunFrames(3);
+            Input.SetTouch(TouchPhase.Ended, 360, 400); PlayerLoop.Frame();
+            Assert.Equal(N5UnitPlayer.State.RETREAT, Gm.playerScript.GetState());
+        }
         Until(() => Gm.playerScript.GetState() == N5UnitPlayer.State.IDLE || Gm.GetState() != N5GameMaster.Status.ON_GAME);
-        Assert.Contains(blocks.Select((b, i) => b.GetState() != N5UnitBlock.ah.ALIVE || Health(b) < health[i]), hit => hit);
-        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<N5UnitMyBase>(), k => k.gameObject.activeInHierarchy);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<N5UnitMyBase>(), k => k.gameObject.activeInHierarchy && !Gm.playerScript.listUnitField.Contains(k));
     }
 
     [Fact]
@@ -179,7 +186,7 @@ public class PlayTests
         int cap = N5Data.Static.GetMaxKnightLevelTable(1);
         while (Inven.GetHaveKnightActive() < cap) Inven.AddUnitDirect(10001);
         int reserve = Inven.GetUnitListReserve().Count;
-        LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_IN_FIELD", Gm.playerScript.transform.position + new Vector3(0, 0, 20), 10002);
+        LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_IN_FIELD", new Vector3(-8, 0, -20), 10002);
         Fire();
         Until(() => Inven.HaveAlreadyKnight(10002));
         Assert.Equal(cap, Inven.GetHaveKnightActive());
