@@ -150,13 +150,6 @@ namespace UnityEngine
                 p.Readable = p.Writable = true;
                 return p;
             }
-            // As Unity's: a class without a plain constructor is made without running one.
-            protected override JsonObjectContract CreateObjectContract(Type t)
-            {
-                JsonObjectContract c = base.CreateObjectContract(t);
-                if (t.GetConstructor(Type.EmptyTypes) == null) c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
-                return c;
-            }
         }
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new FieldsResolver() };
         public static string ToJson(object o) => ToJson(o, false);
