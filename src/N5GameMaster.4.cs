@@ -18,7 +18,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
 		N5Application.Static.SaveGameRecent();
 
+		// The stopped alert's own ending: its warning off, messages free again.
 		StopCoroutine("CoroutineAlert");
+		imageWarningMobApproach.gameObject.SetActive(false);
+		onMessage = false;
         StopCoroutine("CoroutineCheckSkillButton");
         StopCoroutine("CoroutineKnaightManageButton");
 
