@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using GameServer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static TestGame;
 
 // The play jobs (J4 to J9) through S2_Play as the host builds it: signed in to the game-server stand-in
 // in-process, Start on the title, then the player's own touches and buttons.
@@ -16,23 +14,7 @@ public class PlayTests
     static N5GameMaster Gm => N5GameMaster.Static;
     static N5Inven Inven => N5Inven.Static;
 
-    static PlayTests()
-    {
-        server.Start(0);
-        Environment.SetEnvironmentVariable("N5_SERVER_URL", server.Url + "/game/hero");
-        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", server.Url + "/checkip");
-    }
-
-    static void Until(Func<bool> done, int seconds = 60)
-    {
-        var end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out in " + (Gm ? Gm.GetState() + " " + Gm.playerScript.GetState() : "start"));
-            PlayerLoop.Frame();
-            Thread.Sleep(1);
-        }
-    }
+    static PlayTests() => server.Start(0);
 
     static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
     static int Health(N5UnitBlock b) => Field<int>(b, "health");
@@ -44,15 +26,7 @@ public class PlayTests
     {
         string device = "play-" + ++users;
         lock (server.Data) server.Data.Users.Add(new User { UserIdx = users.ToString(), NickName = "P", Device = device, RegistDate = "0", TutorialStep = 9, LastDay = DateTime.Now.ToString("yyyy-MM-dd") });
-        Environment.SetEnvironmentVariable("N5_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-        Environment.SetEnvironmentVariable("N5_DEVICE_ACCOUNT", device);
-        PlayerLoop.Reset();
-        Scenes.Register();
-        SceneManager.LoadScene(0);
-        var loading = UnityEngine.Object.FindObjectOfType<N5Loading>();
-        Until(() => loading.buttonLogin.gameObject.activeSelf);
-        loading.buttonLogin.onClick.Invoke();
-        Until(() => Gm && Gm.GetState() == N5GameMaster.Status.IDLE);
+        TestGame.Start(server, device);
         N5Application.Static.saveData.doneTip = 1;
         // No knight-jail rows: a rescued knight is the rule test's, from a set spot (the physics
         // stand-in can keep one that comes home head-on bouncing at the ground strip's edge).
