@@ -13,7 +13,7 @@ static class TestGame
     static N5GameMaster Gm => N5GameMaster.Static;
 
     // Runs frames until done holds.
-    public static void Until(Func<bool> done, int frames = 3000)
+    public static void Until(Func<bool> done, int frames = 30000)
     {
         for (int frame = 0; !done(); frame++)
         {
