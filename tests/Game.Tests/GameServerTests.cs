@@ -1,11 +1,8 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using GameServer;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // Login (J2), nickname (J3) and gems the server grants, through N5ChannelInterface and N5GameServerIf as the
 // global object joins them, against the game-server stand-in started in-process on a loopback port.
@@ -18,48 +15,11 @@ public class GameServerTests
     static User Account(string device) { lock (server.Data) return server.Data.Users.Find(u => u.Device == device); }
     static int CallsTo(string path) { lock (server.Data) return server.Calls.Count(c => c == path); }
 
-    // Runs frames, with a moment between them for the loopback answers, until done holds.
-    static void Until(Func<bool> done)
-    {
-        var end = DateTime.UtcNow.AddSeconds(20);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            PlayerLoop.Frame();
-            Thread.Sleep(3);
-        }
-    }
-
-    static T Ui<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
-
-    // A start of the app on the device: the global objects the login uses, in their Awake order, and a first frame.
+    // A start of the app on the device: the global object as the first scene's N5SceneStarter makes it, the
+    // loading scene's own login kept aside, and a first frame.
     static void Boot(string device, bool freshSave = true)
     {
-        if (freshSave)
-            Environment.SetEnvironmentVariable("N5_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-        Environment.SetEnvironmentVariable("N5_DEVICE_ACCOUNT", device);
-        Environment.SetEnvironmentVariable("N5_SERVER_URL", server.Url + "/game/hero");
-        Environment.SetEnvironmentVariable("N5_CHECKIP_URL", server.Url + "/checkip");
-        PlayerLoop.Reset();
-        var global = new GameObject("01.Global");
-        global.AddComponent<N5Config>();
-        global.AddComponent<N5Data>();
-        global.AddComponent<N5Inven>();
-        var serverIf = global.AddComponent<N5GameServerIf>();
-        serverIf.canvasNickname = new GameObject("canvasNickname");
-        serverIf.canvasNickname.SetActive(false);
-        serverIf.inputNickname = Ui<InputField>("inputNickname");
-        global.AddComponent<N5ChannelInterface>();
-        var scenes = global.AddComponent<N5SceneManager>();
-        scenes.imageFade = new GameObject("fade", typeof(RectTransform)).AddComponent<Image>();
-        scenes.objectFade = new GameObject("objectFade");
-        scenes.objectWaitingMask = new GameObject("waitingMask");
-        scenes.objectMessage = new GameObject("message");
-        scenes.objectMessage.SetActive(false);
-        var box = scenes.objectMessage.AddComponent<N5UIDialogMessage>();
-        box.textOK = Ui<Text>("ok"); box.textCancel = Ui<Text>("cancel"); box.textTitle = Ui<Text>("title"); box.textMessage = Ui<Text>("text");
-        box.buttonOK_OK = Ui<Button>("OK"); box.buttonOKCANCEL_OK = Ui<Button>("OKCANCEL_OK"); box.buttonOKCANCEL_CANCEL = Ui<Button>("OKCANCEL_CANCEL");
-        global.AddComponent<N5Application>();
+        TestGame.Boot(server, device, !freshSave).gameObject.SetActive(false);
         PlayerLoop.Frame();
     }
 

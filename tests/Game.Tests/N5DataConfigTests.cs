@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -36,10 +35,7 @@ public class N5DataConfigTests
             var config = new N5DataConfig();
             bool done = false;
             listener.StartCoroutine(Wait(config.Load(), () => done = true));
-            for (var end = DateTime.UtcNow.AddSeconds(20); !done && DateTime.UtcNow < end; Thread.Sleep(3))
-                PlayerLoop.Frame();
-
-            Assert.True(done);
+            TestGame.Until(() => done);
             Assert.True(config.isTestMode);
             Assert.Equal("1.0(2)", config.version);
             Assert.Equal("market://details?id=com.example.game", config.market_url);

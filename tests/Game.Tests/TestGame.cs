@@ -22,8 +22,8 @@ static class TestGame
         }
     }
 
-    // A new start of the program, its save folder new unless kept. Without a server the game plays offline.
-    public static N5GameMaster Start(Server server, string device = null, N5GameMaster.Status until = N5GameMaster.Status.IDLE, bool keepSave = false)
+    // A new start of the program in its first scene, its save folder new unless kept. Without a server the game plays offline.
+    public static N5Loading Boot(Server server, string device = null, bool keepSave = false)
     {
         if (!keepSave)
             Environment.SetEnvironmentVariable("N5_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
@@ -36,7 +36,13 @@ static class TestGame
             Application.internetReachability = NetworkReachability.NotReachable;
         Scenes.Register();
         SceneManager.LoadScene(0);
-        var loading = UnityEngine.Object.FindObjectOfType<N5Loading>();
+        return UnityEngine.Object.FindObjectOfType<N5Loading>();
+    }
+
+    // The start, then Login on the title (or Play offline) up to the play scene's state until.
+    public static N5GameMaster Start(Server server, string device = null, N5GameMaster.Status until = N5GameMaster.Status.IDLE, bool keepSave = false)
+    {
+        N5Loading loading = Boot(server, device, keepSave);
         Until(() => loading.buttonLogin.gameObject.activeSelf);
         (server != null ? loading.buttonLogin : loading.buttonPlay).onClick.Invoke();
         Until(() => Gm && Gm.GetState() == until);
