@@ -140,7 +140,8 @@ public static class Scenes
         }, typeof(N5EnemyForce), typeof(N5SpellThunder), typeof(N5SpellSpearTrap), typeof(N5SpellHeal), typeof(N5SpellFireball), typeof(N5SpellManager), typeof(N5GameMaster));
         return new[] { leftTop.gameObject, spawn.gameObject, centre.gameObject, master, Camera(centre), Root("LightControl", null, typeof(N5LightControl)), Root("Princess", g => new GameObject("model", typeof(SkinnedMeshRenderer)).transform.SetParent(g.transform, false), typeof(N5UIAnimationPrincess)),
             Box("groundTouch", "ground_touch", new Vector3(0, -2, 0), new Vector3(1000, 1, 1000), true),
-            Box("ground", "ground", new Vector3(0, -2, -36), new Vector3(44, 4, 12), false),
+            // Its top at the knights' feet (spheres of unitRadius 1 about y 0): they roll onto it and rest there.
+            Box("ground", "ground", new Vector3(0, -3, -36), new Vector3(44, 4, 12), false),
             Box("wallLeft", "wall", new Vector3(-17, 0, -4), new Vector3(10, 4, 80), false, typeof(N5CollideWall)),
             Box("wallRight", "wall", new Vector3(17, 0, -4), new Vector3(10, 4, 80), false, typeof(N5CollideWall)),
             Box("wallFar", "wall_far", new Vector3(0, 0, 29), new Vector3(44, 4, 10), false, typeof(N5CollideWall)),
