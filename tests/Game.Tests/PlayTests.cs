@@ -28,21 +28,28 @@ public class PlayTests
         lock (server.Data) server.Data.Users.Add(new User { UserIdx = users.ToString(), NickName = "P", Device = device, RegistDate = "0", TutorialStep = 9, LastDay = DateTime.Now.ToString("yyyy-MM-dd") });
         TestGame.Start(server, device);
         N5Application.Static.saveData.doneTip = 1;
-        // No knight-jail rows: a rescued knight is the rule test's, from a set spot (the physics
-        // stand-in can keep one that comes home head-on bouncing at the ground strip's edge).
+        // No knight-jail rows: a rescued knight is the rule test's, from a set spot.
         for (int stage = 1; stage <= 100; stage++) N5Data.Static.GetStageDataFrom(stage).addKnightSpawnPercent = 0;
         if (!start) return;
         Gm.ON_CLICK_START();
         Until(Ready);
     }
 
-    // Touch the ground low on the screen, drag up, release: the roster flies up the field.
+    // Touch the ground low on the screen, drag up toward the nearest block (straight up if none), release:
+    // the roster flies up the field at it.
     static void Fire()
     {
         Until(Ready);
+        Vector3 to = new Vector3(360, 700, 0);
+        N5UnitBlock near = Blocks().OrderBy(b => b.transform.position.z).FirstOrDefault();
+        if (near && Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(360, 400, 0)), out RaycastHit touched, float.MaxValue, 1 << LayerMask.NameToLayer("ground_touch")))
+        {
+            Vector3 aim = near.transform.position - Gm.playerScript.transform.position;
+            to = Camera.main.WorldToScreenPoint(touched.point + new Vector3(aim.x, 0, aim.z).normalized * 10);
+        }
         Input.SetTouch(TouchPhase.Began, 360, 400); PlayerLoop.RunFrames(3);
-        Input.SetTouch(TouchPhase.Moved, 360, 700); PlayerLoop.RunFrames(3);
-        Input.SetTouch(TouchPhase.Ended, 360, 700); PlayerLoop.Frame();
+        Input.SetTouch(TouchPhase.Moved, to.x, to.y); PlayerLoop.RunFrames(3);
+        Input.SetTouch(TouchPhase.Ended, to.x, to.y); PlayerLoop.Frame();
     }
 
     [Fact]
