@@ -66,8 +66,7 @@ namespace quicksdk
 
         public void login()
         {
-            string account = Environment.GetEnvironmentVariable("N5_DEVICE_ACCOUNT");
-            if (string.IsNullOrEmpty(account)) account = "device-account";
+            string account = AndroidJavaObject.DeviceAccount;
             UserInfo u = user = new UserInfo { uid = account, userName = account, token = account, errMsg = "" };
             Log("login " + account);
             Answer(l => l.onLoginSuccess(u));

@@ -16,6 +16,11 @@ namespace UnityEngine
     {
         // Test-only: a test's own call may set it to make LocalPay answer paid.
         public static bool testPaid;
+        // The device's channel account: the setting N5_DEVICE_ACCOUNT, or "device-account".
+        internal static string DeviceAccount
+        {
+            get { string account = Environment.GetEnvironmentVariable("N5_DEVICE_ACCOUNT"); return string.IsNullOrEmpty(account) ? "device-account" : account; }
+        }
         readonly string name;
 
         public AndroidJavaObject(string className, params object[] args) => name = className;
@@ -41,8 +46,7 @@ namespace UnityEngine
                 case "getExternalStorageDirectory": answer = new AndroidJavaObject(Application.persistentDataPath); break;
                 case "toString": answer = name; break;
                 case "Login":
-                    string account = Environment.GetEnvironmentVariable("N5_DEVICE_ACCOUNT");
-                    if (string.IsNullOrEmpty(account)) account = "device-account";
+                    string account = DeviceAccount;
                     Send("MessageAndroid_OnLoginSuccess", System.Text.Json.JsonSerializer.Serialize(new Dictionary<string, string>
                         { { "account", account }, { "deviceuuid", account }, { "token", account }, { "mode", "1" } }));
                     break;
