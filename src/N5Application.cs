@@ -151,7 +151,8 @@ public class N5Application : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Writes the backed-up keys back and loads them; answers EVENT_BACKUP_LOAD(bool).
+	/// Writes the backed-up keys back, loads and shows them and, signed in to the game server,
+	/// sends them as a wave clear does; answers EVENT_BACKUP_LOAD(bool).
 	/// </summary>
 	public void RestoreFromCloud()
 	{
@@ -168,6 +169,9 @@ public class N5Application : MonoBehaviour
 				PlayerPrefs.Save();
 				Load();
 				LoadGaemeRecent();
+				LsEventListener.Broadcast("EVENT_REFRESH_UI");
+				if (N5GameServerIf.Static.doneGameServerAuth)
+					N5GameServerIf.Static.StartCoroutine(N5GameServerIf.Static.CoroutineRequestUpdate());
 			}
 			LsEventListener.Broadcast("EVENT_BACKUP_LOAD", arrayData != null);
 		});

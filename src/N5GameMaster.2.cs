@@ -576,7 +576,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		
 		GameSaveData saveData = N5Application.Static.saveData;
 		
-		if ( currentWave == 2 && currentLine == 3 && saveData.guideUseSpearDisplay < N5Config.Static.displaySpearUseGuideCount && N5GameServerIf.Static.IsActiveTurotialStep( N5GameServerIf.TutorialStepCondition.DIRECTION_SKILL_SPEAR ) )
+		if ( m_State == Status.ON_GAME && currentWave == 2 && currentLine == 3 && saveData.guideUseSpearDisplay < N5Config.Static.displaySpearUseGuideCount && N5GameServerIf.Static.IsActiveTurotialStep( N5GameServerIf.TutorialStepCondition.DIRECTION_SKILL_SPEAR ) )
 		{
 			rootGuideSkillSpear.SetActive( true );
 		

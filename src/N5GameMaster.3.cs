@@ -213,6 +213,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
             dialogAttendance.SetActive(true);
             N5UIDialogAttendance scriptAttendance = dialogAttendance.GetComponent<N5UIDialogAttendance>();
             scriptAttendance.StartCoroutine( "CoroutineInitialize", N5GameServerIf.Static.userInfoReceived.DailyCount);
+            N5GameServerIf.Static.userInfoReceived.DailyCount = 0;
         }
         while (dialogAttendance.activeSelf || dialogReward.activeSelf) {
             yield return null;

@@ -101,9 +101,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 						this.dicListItemKnight[key].SetHave(this.dicKnightHaveID[key], this.dicKnightHaveIDReserve[key], false);
 					}
 				}
-				// The count goes down on every sale. Power goes down only for an active sale,
-				// because reserve knights were never counted in knightPowerOnManage.
-				this.knightNumberOnManage--;
+				// The count goes down on the sale of a knight that is not "sp". Power goes down only
+				// for an active sale, because reserve knights were never counted in knightPowerOnManage.
+				if (!N5Data.Static.IsTypeFromKnightTable("sp", num))
+				{
+					this.knightNumberOnManage--;
+				}
 				if (dictionary == this.dicKnightHaveID)
 				{
 					this.knightPowerOnManage -= N5Data.Static.GetPowerFromKnightTable(num);

@@ -184,8 +184,7 @@ public class N5Inven : MonoBehaviour
 
 	public void RecalculateKnightInven()
 	{
-		// count covers every active unit, including "sp" ones.
-		int count = listUnit.Count;
+		int count = GetHaveKnightActive();
 		int maxKnightLevelTable = N5Data.Static.GetMaxKnightLevelTable(Static.princessLevel);
 		listUnit.Sort(delegate(Unit leftUnit, Unit rightUnit)
 		{

@@ -52,14 +52,18 @@ public class KnightStoreTests
     [Fact]
     public void SellingWithASpecialKnightOwned()
     {
-        var gm = OpenManager(Start("sell", new[] { 10001, 10002, 10003, 10004, 10005, 20031 }, 10001, 10001));
+        // 4 knights and a special active at a cap of 5: opening the manager moves the strongest reserve knight up.
+        var gm = OpenManager(Start("sell", new[] { 10001, 10002, 10003, 10004, 20031 }, 10001, 10001, 10005));
+        Assert.Contains(10005, Ids(N5Inven.Static.GetUnitList()));
         gm.ON_CLICK_KNIGHT_BUY(20032); // a special knight, for 50 gems, outside the cap
         Assert.Equal(50, N5Inven.Static.haveGem);
         gm.ON_CLICK_KNIGHT_DELETE(10003); // active: a reserve knight takes its place; +30
         gm.ON_CLICK_KNIGHT_DELETE(); // the picked one, 10001: an active copy goes, the last reserve takes its place; +10
         Assert.Equal(5040, N5Inven.Static.haveGold);
+        gm.ON_CLICK_KNIGHT_DELETE(20031); // a special knight: the count of knights, which leaves it out, stays
+        Assert.Equal("5", gm.textKnightNumber.text);
         gm.ON_CLICK_KNIGHT_CONFIRM();
-        Assert.Equal(new[] { 10001, 10001, 10002, 10004, 10005, 20031, 20032 }, Ids(N5Inven.Static.GetUnitList()));
+        Assert.Equal(new[] { 10001, 10001, 10002, 10004, 10005, 20032 }, Ids(N5Inven.Static.GetUnitList()));
         Assert.Empty(N5Inven.Static.GetUnitListReserve());
     }
 

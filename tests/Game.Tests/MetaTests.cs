@@ -54,6 +54,11 @@ public class MetaTests : IDisposable
         Assert.Equal(10, N5Inven.Static.haveGem);
         Assert.Equal(1000, N5Inven.Static.haveGold);
         Assert.Equal("10", GameSaveData.GetString("_HAVE_GEM", ""));
+        // Another language reloads the play scene: the day is not shown or paid again in this login.
+        N5GameMaster before = GM;
+        GM.ON_CLICK_LANGUAGE_SELECT("KOREAN");
+        Until(() => GM && GM != before && GM.GetState() == N5GameMaster.Status.IDLE);
+        Assert.Equal(1000, N5Inven.Static.haveGold);
     }
 
     [Fact]

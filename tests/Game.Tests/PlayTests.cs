@@ -21,11 +21,11 @@ public class PlayTests
     static N5UnitBlock[] Blocks() => UnityEngine.Object.FindObjectsOfType<N5UnitBlock>().Where(b => b.GetState() == N5UnitBlock.ah.ALIVE).ToArray();
     static bool Ready() => Gm.GetState() == N5GameMaster.Status.ON_GAME && Gm.playerScript.GetState() == N5UnitPlayer.State.IDLE && Gm.enemyForce.CanControlAim() && !Gm.GetComponent<N5SpellManager>().OnSpell();
 
-    // A player who has seen the tutorials (and came today) signs in from the first scene; optionally Start.
-    static void SignIn(bool start = true)
+    // A player who has seen the tutorials up to the step (and came today) signs in from the first scene; optionally Start.
+    static void SignIn(bool start = true, int tutorialStep = 9)
     {
         string device = "play-" + ++users;
-        lock (server.Data) server.Data.Users.Add(new User { UserIdx = users.ToString(), NickName = "P", Device = device, RegistDate = "0", TutorialStep = 9, LastDay = DateTime.Now.ToString("yyyy-MM-dd") });
+        lock (server.Data) server.Data.Users.Add(new User { UserIdx = users.ToString(), NickName = "P", Device = device, RegistDate = "0", TutorialStep = tutorialStep, LastDay = DateTime.Now.ToString("yyyy-MM-dd") });
         TestGame.Start(server, device);
         N5Application.Static.saveData.doneTip = 1;
         // No knight-jail rows: a rescued knight is the rule test's, from a set spot.
@@ -75,6 +75,15 @@ public class PlayTests
         Gm.ON_CLICK_NEXT_WAVE();
         Until(Ready);
         Assert.Equal("2", Gm.textWave.text);
+    }
+
+    [Fact]
+    public void WaveOneLostToTheWallEndsWithoutWaveTwosSpearGuide()
+    {
+        SignIn(tutorialStep: N5GameServerIf.TutorialStepCondition.DIRECTION_SKILL_SPEAR);
+        Until(() => Gm.GetState() == N5GameMaster.Status.BREAK);
+        PlayerLoop.Run(1);
+        Assert.False(Gm.rootGuideSkillSpear.activeSelf);
     }
 
     [Fact]

@@ -4,15 +4,6 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Hears the backup answers the way N5GameMaster does.
-public class BackupListener : MonoBehaviour
-{
-    public bool? saved, loaded;
-
-    void EVENT_BACKUP_SAVE(bool isSuccess) { saved = isSuccess; }
-    void EVENT_BACKUP_LOAD(bool isSuccess) { loaded = isSuccess; }
-}
-
 public class SaveDataTests
 {
     // A fresh save folder and the global object as "01.Global" holds it, started by one frame.
@@ -90,34 +81,5 @@ public class SaveDataTests
         Assert.Equal(new[] { 10001, 10002 }, inven.GetUnitList().Select(u => u.tableID));
         Assert.Equal(new[] { 20031 }, inven.GetUnitListReserve().Select(u => u.tableID));
         Assert.Equal(7, app.saveData.maxWave);
-    }
-
-    [Fact]
-    public void BackupThenRestoreRoundTripsThroughTheCloudSave()
-    {
-        N5Application app = StartGlobal();
-        var listener = new GameObject("gm").AddComponent<BackupListener>();
-        LsEventListener.AddListener("EVENT_BACKUP_SAVE", listener);
-        LsEventListener.AddListener("EVENT_BACKUP_LOAD", listener);
-
-        // No backup yet: the restore fails and changes nothing.
-        N5Inven.Static.haveGem = 77;
-        app.RestoreFromCloud();
-        Assert.False(listener.loaded);
-        Assert.Equal(77, N5Inven.Static.haveGem);
-
-        app.saveData.maxWave = 9;
-        app.BackupToCloud();
-        Assert.True(listener.saved);
-
-        N5Inven.Static.haveGem = 1;
-        N5Inven.Static.AddUnitDirect(10005);
-        app.saveData.maxWave = 2;
-        app.Save();
-        app.RestoreFromCloud();
-        Assert.True(listener.loaded);
-        Assert.Equal(77, N5Inven.Static.haveGem);
-        Assert.Equal(new[] { 10001 }, N5Inven.Static.GetUnitList().Select(u => u.tableID));
-        Assert.Equal(9, app.saveData.maxWave);
     }
 }

@@ -1,10 +1,12 @@
 using System;
+using GameServer;
 using UnityEngine;
 using Xunit;
 using static TestGame;
 
 // Settings, language, pause, back key, aim tutorial and cloud backup, each through the game as the host
-// starts it: offline (Play, no sign-in) up to the title screen of S2_Play.
+// starts it: offline (Play, no sign-in) up to the title screen of S2_Play; the backup signed in to the
+// game-server stand-in (in-process on loopback).
 public class SettingsTests
 {
     // A new start of the program; the save folder is kept unless fresh.
@@ -109,7 +111,11 @@ public class SettingsTests
     [Fact]
     public void BackupThenRestoreFromTheSettingsBringsTheSaveBack()
     {
-        N5GameMaster gm = Start();
+        Server server = new Server();
+        server.Start(0);
+        User user = new User { UserIdx = "6001", NickName = "Rae", Device = "backup", RegistDate = "0", LastDay = DateTime.Now.ToString("yyyy-MM-dd") };
+        lock (server.Data) server.Data.Users.Add(user);
+        N5GameMaster gm = TestGame.Start(server, "backup");
         N5Inven.Static.haveGem = 77;
         gm.ON_CLICK_SETTING();
         // Signed out: the sign-in message, and the sign-in starts.
@@ -125,5 +131,9 @@ public class SettingsTests
         gm.ON_CLICK_SETTING_BACKUP_WARN_OK();
         Assert.Equal(N5Data.Static.GetString(10107), gm.textBackupMessage.text);
         Assert.Equal(77, N5Inven.Static.haveGem);
+        // Shown at once, and sent, so the next login does not write the server's copy back over it.
+        Assert.Equal("77", gm.textHaveGem.text);
+        Until(() => { lock (server.Data) return user.Gem == 77; });
+        server.Stop();
     }
 }
