@@ -48,7 +48,7 @@ public static class LsUtil
         source.volume = volume;
         source.pitch = pitch;
         source.Play();
-        Object.Destroy(objectSound, clip.length / System.Math.Max(0.01f, System.Math.Abs(pitch)));
+        Object.Destroy(objectSound, clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch)));
     }
 
     public static void SetLayerReculsively(GameObject go, int layer)
@@ -71,7 +71,7 @@ public static class LsUtil
     static Vector3 RayIntersectPlane(Ray ray, Vector3 point, Vector3 normal)
     {
         float dot = Vector3.Dot(ray.direction, normal);
-        float distance = System.Math.Abs(dot) < 1e-6f ? 0f : Vector3.Dot(point - ray.origin, normal) / dot;
+        float distance = Mathf.Abs(dot) < 1e-6f ? 0f : Vector3.Dot(point - ray.origin, normal) / dot;
         return ray.origin + ray.direction * distance;
     }
 }

@@ -198,7 +198,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
 
         // The formation's rows from row 0 down, the wave's first stage lowest.
         int count = 0;
-        while (count < System.Math.Min(N5Data.Static.GetStartSpawnCount(wave), H) && N5Data.Static.IsThereStageInWave(wave, nextStage + count))
+        while (count < Mathf.Min(N5Data.Static.GetStartSpawnCount(wave), H) && N5Data.Static.IsThereStageInWave(wave, nextStage + count))
             count++;
         for (int z = count - 1; z >= 0; z--)
             SpawnRow(z);
@@ -234,8 +234,8 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
 
         if (bombLeft > 0 && listColumn.Count > 0) {
             bombLeft--;
-            N5UnitBlock bomb = Spawn(bombPrefab, listColumn, z, typeNormal, data.level, (int)System.Math.Ceiling(data.normalHp * N5Config.Static.bombHpRatio));
-            dicBomb[bomb] = System.Math.Max(1, (int)System.Math.Ceiling(data.normalHp * N5Config.Static.bombDamageRatio));
+            N5UnitBlock bomb = Spawn(bombPrefab, listColumn, z, typeNormal, data.level, Mathf.CeilToInt(data.normalHp * N5Config.Static.bombHpRatio));
+            dicBomb[bomb] = Mathf.Max(1, Mathf.CeilToInt(data.normalHp * N5Config.Static.bombDamageRatio));
         }
 
         for (int count = Random.Range(data.normal_min, data.normal_max + 1); count > 0; count--)

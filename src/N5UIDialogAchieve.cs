@@ -159,7 +159,11 @@ public class N5UIDialogAchieve : MonoBehaviour
         {
             N5UIListItemAchieve aListItem = enumerator.Current;
 
-            Destroy(aListItem.gameObject);
+            // Old items are set aside inactive and only dropped from the list; they are not
+            // destroyed.
+            aListItem.transform.parent = null;
+            aListItem.gameObject.transform.parent = transform;
+            aListItem.gameObject.SetActive(false);            
         }
 
         listAchieve.Clear();

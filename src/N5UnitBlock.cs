@@ -73,7 +73,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.ah>
         float chance = unit.buffCriticalChance + (unit.HaveSkill(N5UnitMyBase.SkillType.CRITICAL) ? unit.GetSkillValue_1(N5UnitMyBase.SkillType.CRITICAL) * 0.01f : 0f);
         bool critical = Random.Range(0f, 1f) < chance;
         if (critical)
-            damage = System.Math.Max(damage, damage * Random.Range(N5Config.Static.criticalDamagePercentMin, N5Config.Static.criticalDamagePercentMax + 1) / 100);
+            damage = Mathf.Max(damage, damage * Random.Range(N5Config.Static.criticalDamagePercentMin, N5Config.Static.criticalDamagePercentMax + 1) / 100);
 
         Vector3 point = inCollider.contacts.Length > 0 ? inCollider.contacts[0].point : transformCache.position;
         foreach (N5UIDamageDigit aDigit in N5GameMaster.Static.enemyForce.arrayDamageDigit) {

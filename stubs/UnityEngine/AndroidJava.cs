@@ -14,8 +14,6 @@ namespace UnityEngine
 
     public class AndroidJavaObject : IDisposable
     {
-        // Test-only: a test's own call may set it to make LocalPay answer paid.
-        public static bool testPaid;
         // The device's channel account: the setting N5_DEVICE_ACCOUNT, or "device-account".
         internal static string DeviceAccount
         {
@@ -51,8 +49,8 @@ namespace UnityEngine
                         { { "account", account }, { "deviceuuid", account }, { "token", account }, { "mode", "1" } }));
                     break;
                 case "LocalPay":
-                    Debug.Log("[Android] LocalPay(" + string.Join(", ", args) + ") answers " + (testPaid ? "paid" : "unpaid"));
-                    if (testPaid) Send("MessageAndroid_OnPaySuccess", ""); else Send("MessageAndroid_OnPayFail", "unpaid");
+                    Debug.Log("[Android] LocalPay(" + string.Join(", ", args) + ") answers unpaid");
+                    Send("MessageAndroid_OnPayFail", "unpaid");
                     break;
                 default:
                     Debug.Log("[Android] " + name + "." + member + (args == null ? "" : "(" + string.Join(", ", args) + ")"));

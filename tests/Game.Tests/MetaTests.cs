@@ -74,8 +74,8 @@ public class MetaTests : IDisposable
         CloseRewards(2);
         lock (server.Data) Assert.Equal((2, 2), (u.AchievementStage, u.AchievementLevel));
         Assert.Equal((1000, 5), (N5Inven.Static.haveGold, N5Inven.Static.haveGem));
-        // The list is built again, the old rows gone; nothing is left to claim, so the title's dot goes out.
-        Assert.Equal(2, dialog.GetComponentsInChildren<N5UIListItemAchieve>(true).Count(r => r != dialog.listItemTemplete));
+        // The list is built again, the old rows set aside; nothing is left to claim, so the title's dot goes out.
+        Assert.Equal(2, dialog.GetComponentsInChildren<N5UIListItemAchieve>().Length);
         Assert.DoesNotContain(dialog.GetComponentsInChildren<N5UIListItemAchieve>(), r => r.buttonReceive.interactable);
         Assert.False(GM.objectNotiAchieveReward.activeSelf);
     }

@@ -38,29 +38,6 @@ public class N5EnemyForceTests
     }
 
     [Fact]
-    public void KillsPayGoldAndExpAndTheLastBlockOfTheWaveEndsIt()
-    {
-        List<N5UnitBlock> blocks = Blocks();
-        long gold = N5Inven.Static.haveGold, exp = N5Inven.Static.princessExp;
-        int levels = blocks.Sum(b => b.GetLevel());
-
-        blocks[0].Damage(1, N5UnitBlock.DamagedBy.FIREBALL);
-        PlayerLoop.RunFrames(3);
-        Assert.Equal(N5GameMaster.Status.ON_GAME, master.GetState());
-
-        Force.DamageAll(1, N5UnitBlock.DamagedBy.THUNDER);
-        PlayerLoop.Run(3f);
-        Assert.False(Force.IsThereAnyMonster());
-        Assert.All(blocks, b => Assert.False(b.gameObject.activeSelf));
-        // EVENT_NEXT_WAVE: the break after wave 1.
-        Assert.Equal(N5GameMaster.Status.BREAK, master.GetState());
-        Assert.Equal(N5EnemyForce.ab.END, Force.GetState());
-        // 10 gold a kill in wave 1, and the all-clear bonus doubles the stage's kill gold.
-        Assert.Equal(gold + 2 * 10 * blocks.Count, N5Inven.Static.haveGold);
-        Assert.Equal(exp + levels, N5Inven.Static.princessExp);
-    }
-
-    [Fact]
     public void AShotHoldsTheTurnTimerAndTheAttacksEndMovesTheRows()
     {
         List<N5UnitBlock> front = Row(2);

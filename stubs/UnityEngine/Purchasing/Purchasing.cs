@@ -1,5 +1,5 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing): a local store holding the products the game configures. Billing
-// answers unpaid: a purchase fails with PaymentDeclined, unless a test's own call sets UnityPurchasing.testPaid.
+// answers unpaid: a purchase fails with PaymentDeclined.
 // The store answers on the next frame.
 using System;
 using System.Collections;
@@ -89,9 +89,6 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        // Test-only: a test's own call may set it to make a purchase go through (with a receipt no validator accepts).
-        public static bool testPaid;
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new Store { listener = listener, products = new ProductCollection { all = builder.products } };
@@ -107,15 +104,8 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                bool paid = testPaid;
-                Debug.Log("[Purchasing] " + product.definition.id + " answers " + (paid ? "paid" : "unpaid"));
-                PlayerLoop.Post(() =>
-                {
-                    if (!paid) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
-                    product.transactionID = Guid.NewGuid().ToString();
-                    product.receipt = "{\"Store\":\"" + GooglePlay.Name + "\",\"TransactionID\":\"" + product.transactionID + "\"}";
-                    listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
-                });
+                Debug.Log("[Purchasing] " + product.definition.id + " answers unpaid");
+                PlayerLoop.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
             }
         }
     }
