@@ -51,6 +51,9 @@ public static class Scenes
         string[] layers = { "unit", "enemy", "wall", "wall_far", "level", "ground", "ground_touch" };
         for (int i = 0; i < layers.Length; i++) LayerMask.SetLayerName(8 + i, layers[i]);
         LayerMask.SetLayerName(20, "none_collider");
+        // The project's collision settings: knights pass through one another; one on none_collider touches only the ground.
+        Physics.IgnoreLayerCollision(8, 8);
+        for (int i = 0; i < 32; i++) Physics.IgnoreLayerCollision(20, i, i != 13);
         // The launcher; knights called back head for its retreat point on the ground strip behind it.
         Prefab("PLAYER", typeof(Animator), typeof(N5UnitPlayer)).GetComponent<N5UnitPlayer>().retreatPoint.localPosition = new Vector3(0, 0, -4);
         // A knight flies flat on the field, turned only by its own code.

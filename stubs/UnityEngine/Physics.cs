@@ -1,6 +1,7 @@
 // Stands in for the Unity engine's physics, which is not rebuilt: a Rigidbody moves by its velocity
 // each fixed step; raycasts and contacts use the box and sphere colliders only, sending
-// OnCollisionEnter/Stay and OnTriggerEnter and bouncing a body off the face it hits. Also Camera and LayerMask.
+// OnCollisionEnter/Stay and OnTriggerEnter and bouncing a body off the face it hits; layer pairs set
+// by IgnoreLayerCollision never touch. Also Camera and LayerMask.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -133,7 +134,9 @@ namespace UnityEngine
         // Colliders this close count as touching, so a body resting on another stays in contact.
         const float ContactOffset = 0.01f;
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-        internal static void Reset() { touching.Clear(); gravity = new Vector3(0, -9.81f, 0); }
+        static readonly bool[,] ignored = new bool[32, 32];
+        internal static void Reset() { touching.Clear(); Array.Clear(ignored); gravity = new Vector3(0, -9.81f, 0); }
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) => ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
 
         static IEnumerable<Collider> Colliders() => PlayerLoop.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
 
@@ -169,7 +172,7 @@ namespace UnityEngine
                 if (w > 0 && (k & RigidbodyConstraints.FreezeRotation) != RigidbodyConstraints.FreezeRotation)
                     body.transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, body.angularVelocity) * body.transform.rotation;
                 foreach (Collider mine in all.Keys.Where(c => all[c] == body))
-                    foreach (Collider other in all.Keys.Where(c => all[c] != body))
+                    foreach (Collider other in all.Keys.Where(c => all[c] != body && !ignored[mine.gameObject.layer, c.gameObject.layer]))
                         if (Touch(body, mine, other, out ContactPoint contact) && !now.Contains((other, mine))) now.Add(Key(mine, other, contact, body));
             }
             touching.RemoveWhere(p => !now.Contains(p));

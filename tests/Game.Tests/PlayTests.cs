@@ -81,10 +81,16 @@ public class PlayTests
     public void AFiredVolleyDamagesABlockAndASwipeDownCallsTheKnightsHome()
     {
         SignIn();
+        for (int i = 0; i < 3; i++) Inven.AddUnitDirect(10001);
         N5UnitBlock[] blocks = Blocks();
         int[] health = blocks.Select(Health).ToArray();
         Func<bool> hit = () => blocks.Select((b, i) => b.GetState() != N5UnitBlock.ah.ALIVE || Health(b) < health[i]).Any(h => h);
         Fire();
+        // The four leave one after another, each flying up the field behind the one before it.
+        var fired = Gm.playerScript.listUnitFired;
+        Until(() => fired.Count == 4);
+        Assert.All(fired, k => Assert.True(k.GetComponent<Rigidbody>().velocity.z > 0));
+        Assert.Equal(fired.OrderByDescending(k => k.transform.position.z), fired);
         // A volley that clears the whole field sends the knights home by itself; else a swipe down calls them back.
         Until(() => hit() && (Gm.playerScript.GetState() == N5UnitPlayer.State.WAIT || Gm.GetState() == N5GameMaster.Status.BREAK));
         if (Gm.GetState() == N5GameMaster.Status.ON_GAME)
