@@ -34,7 +34,7 @@ namespace UnityEngine
         public Collider collider;
         public ContactPoint[] contacts;
         public Vector3 relativeVelocity;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
+        public Rigidbody rigidbody;
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
     }
@@ -188,9 +188,10 @@ namespace UnityEngine
                 return key;
             }
             string m = enter ? "OnCollisionEnter" : "OnCollisionStay";
-            Vector3 rv = body.velocity - (b.attachedRigidbody?.velocity ?? Vector3.zero);
-            Message(a, m, new Collision { collider = b, relativeVelocity = rv, contacts = new[] { new ContactPoint { point = contact.point, normal = contact.normal, thisCollider = a, otherCollider = b } } });
-            Message(b, m, new Collision { collider = a, relativeVelocity = -rv, contacts = new[] { new ContactPoint { point = contact.point, normal = -contact.normal, thisCollider = b, otherCollider = a } } });
+            Rigidbody other = b.attachedRigidbody;
+            Vector3 rv = body.velocity - (other?.velocity ?? Vector3.zero);
+            Message(a, m, new Collision { collider = b, rigidbody = other, relativeVelocity = rv, contacts = new[] { new ContactPoint { point = contact.point, normal = contact.normal, thisCollider = a, otherCollider = b } } });
+            Message(b, m, new Collision { collider = a, rigidbody = body, relativeVelocity = -rv, contacts = new[] { new ContactPoint { point = contact.point, normal = -contact.normal, thisCollider = b, otherCollider = a } } });
             return key;
         }
 
