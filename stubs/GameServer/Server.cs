@@ -112,11 +112,17 @@ namespace GameServer
 		static int[] Ids(string s) => s.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 		static string Today => DateTime.Now.ToString("yyyy-MM-dd");
 
-		// The user as UserInfo, with its one-shot deltas, sets and attendance count cleared once sent.
+		// The user as UserInfo, with its one-shot deltas, sets and attendance count cleared once sent; each
+		// delta or set is kept in the value the client applies it to (N5GameServerIf.ApplyUserDataDelta).
 		static string Take(User u)
 		{
 			u.ShareReward = u.ShareDay == Today ? 0 : 1;
 			var s = Json(u);
+			u.Gold += Math.Max(u.DeltaGold, 0); u.Gem += Math.Max(u.DeltaGem, 0);
+			u.HaveKnightReserve = u.HaveKnightReserve.Concat(u.DeltaHaveKnight).ToArray();
+			if (u.SetExp > 0) u.Exp = u.SetExp;
+			if (u.SetLevel > 0) u.Level = u.SetLevel;
+			if (u.SetRecentWave > 0) u.RecentWave = u.SetRecentWave;
 			u.DeltaGold = u.SetExp = 0;
 			u.DeltaGem = u.SetLevel = u.SetRecentWave = u.DailyCount = 0;
 			u.DeltaHaveKnight = new int[0];

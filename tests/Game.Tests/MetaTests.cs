@@ -78,7 +78,7 @@ public class MetaTests : IDisposable
     [Fact]
     public void ACouponGrantsOnceThroughTheServerAndIsRefusedWhenUsedOrUnknown()
     {
-        Start(new User { UserIdx = "4003" });
+        User u = Start(new User { UserIdx = "4003" });
         GM.ON_CLICK_COUPON();
         var coupon = GM.dialogCoupon.GetComponent<N5UIDialogCoupon>();
         var box = N5SceneManager.Static.objectMessage.GetComponent<N5UIDialogMessage>();
@@ -100,6 +100,9 @@ public class MetaTests : IDisposable
         Assert.Equal(N5Data.Static.GetString(20009), Use("WELCOME"));
         Assert.Equal("Invalid Coupon!", Use("NOSUCH"));
         PlayerLoop.RunFrames(30);
+        Assert.Equal((1000, 10), (N5Inven.Static.haveGold, N5Inven.Static.haveGem));
+        // Signed in again on a new save: the server hands back the same totals.
+        TestGame.Start(server, u.Device);
         Assert.Equal((1000, 10), (N5Inven.Static.haveGold, N5Inven.Static.haveGem));
     }
 
