@@ -47,7 +47,7 @@ public static class Program
     static MonoBehaviour[] Live() => UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.isActiveAndEnabled).ToArray();
 
     // A UI handler on the live component that has it, as a button wired in the scene would call it;
-    // else a shown Button of that name (a field's or an object's), whose onClick is invoked, or a Toggle, turned on.
+    // else a shown, unlocked Button of that name (a field's or an object's), whose onClick is invoked, or a Toggle, turned on.
     // TYPE.HANDLER picks the component when several have the handler (N5UIPopupPause.ON_CLICK_CONTINUE).
     static void Click(string name, string[] args)
     {
@@ -69,8 +69,8 @@ public static class Program
     }
 
     static T Field<T>(string name) where T : Component =>
-        Live().SelectMany(b => b.GetType().GetFields().Where(f => f.Name == name).Select(f => f.GetValue(b) as T)).FirstOrDefault(x => x && x.gameObject.activeInHierarchy && (x as Selectable)?.interactable != false)
-        ?? GameObject.Find(name)?.GetComponent<T>() ?? throw new ArgumentException("no " + typeof(T).Name + " " + name);
+        Live().SelectMany(b => b.GetType().GetFields().Where(f => f.Name == name).Select(f => f.GetValue(b) as T)).Append(GameObject.Find(name)?.GetComponent<T>())
+        .FirstOrDefault(x => x && x.gameObject.activeInHierarchy && (x as Selectable)?.interactable != false) ?? throw new ArgumentException("no " + typeof(T).Name + " " + name);
 
     // The scene, then each shown object holding a text or a control, with its path and text.
     static void Show()
