@@ -22,7 +22,7 @@ public static class Scenes
         ["arrayImageRewardGem"] = 3, ["arrayTextRewardGem"] = 3, ["arrayImageRewardGold"] = 3, ["arrayTextRewardGold"] = 3,
         ["arrayImageRewardKnight"] = 3, ["arrayTextRewardKnight"] = 3 };
     // Placeholders shown (GameObjects) or hidden (components) at the start, unlike the default.
-    static readonly Regex flipped = new Regex("^(topRoot|bottomRoot|princessRoot|knightContents|arrayLevelGrahpic0|buttonPlay|buttonLogin|rawLogoBG|scriptDataSelection|image(Ready|GameStart|GameOver|Msg.*|WarningMobApproach|TileChange|TimerMarkRed)|.*Templete)$");
+    static readonly Regex flipped = new Regex("^(topRoot|bottomRoot|princessRoot|knightContents|arrayLevelGrahpic0|buttonPlay|buttonLogin|rawLogoBG|scriptDataSelection|arrayTipOnClear.|image(Ready|GameStart|GameOver|Msg.*|WarningMobApproach|TileChange|TimerMarkRed)|.*Templete)$");
     // What else sits on a placeholder's object (by field name, or by the field's type).
     static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]> {
         ["objectMessage"] = new[] { typeof(N5UIDialogMessage) }, ["pauseRoot"] = new[] { typeof(N5UIPopupPause) },
@@ -35,12 +35,12 @@ public static class Scenes
         ("startRoot", new Regex("^(text(Account|Nickname|HaveGem|HaveGold|WatchAdReward|AdWatchReward|PrincessLevelStart)|imageGameLogo.*|imageGoldBG|imageAdWatchRewardBG|button(Continue|Coupon|ShopGem|WatchAd|LeaderBoard.*|Achievement.*)|objectNotiAchieveReward)$")),
         ("clearRoot", new Regex("Clear")), ("resultRoot", new Regex("Result")), ("levelupRoot", new Regex("Levelup")),
         ("storeGemRoot", new Regex("StoreGem")), ("storeGoldRoot", new Regex("StoreGold")), ("rootGC", new Regex("GC|GetSpecial")),
-        ("knightSpecialDetail", new Regex("^(textKnightSpecialDetail.*|imageKnightSpecialDetail)$")), ("knightObject", new Regex("^(knight[A-Z].*|textKnight(Power|Number|Special).*|imageKnightSpecial.*|scrollRectKnightManage|tipKnightManageRemove|buttonKnightManageDelete|textKnightManage(Gold|Gem)Have)$")),
+        ("knightSpecialDetail", new Regex("^(textKnightSpecialDetail.*|imageKnightSpecialDetail)$")), ("knightArriveTip", new Regex("^knightArrive(Icon|Power)$")), ("knightObject", new Regex("^(knight(?!Arrive)[A-Z].*|textKnight(Power|Number|Special).*|imageKnightSpecial.*|scrollRectKnightManage|tipKnightManageRemove|buttonKnightManageDelete|textKnightManage(Gold|Gem)Have)$")),
         ("canvasSetting", new Regex("Setting|^toggle|buttonLogout|buttonData|backup|imageBackup|imageRestore|dropDownLanguage")),
         ("reviewRoot", new Regex("^(reviewIcon|reviewOK|textReviewMessage)$")), ("bossAlertRoot", new Regex("^imageBossAlert$")),
         ("tipObject", new Regex("^imagetip")), ("objectMesssageOK", new Regex("^textMessageOK")), ("eventPopupRoot", new Regex("^rawImagePopup$")),
         ("exitRootWithCross", new Regex("^rawImageCrossPopup$")), ("rootGem", new Regex("^textRewardGem$")), ("rootGold", new Regex("^textRewardGold$")), ("rootKnight", new Regex("^textRewardKnight")), ("objectFade", new Regex("^imageFade$")), ("backupMessageRoot", new Regex("^textBackupMessage$")), ("canvasNickname", new Regex("^inputNickname$")),
-        ("gameRoot", new Regex("^(text(Gold|Have|HaveSlash|HaveMax|Wave|Line|WaveLine.*|Best|PrincessLevel|Exp.*|PricessHP.*|Skill.*|KnightManagePower|KnightNew|.*InGame)|image(GaugeExp|PricessHP|MobMoveTimer|TimerMark.*|KnightManage.|Ready|GameStart|GameOver|MsgGood|MsgNice|WarningMobApproach)|button(Pause|Skill.|KnightManage)|tip.*|objectTimerHurryUp)$")) };
+        ("gameRoot", new Regex("^(text(Gold|Have|HaveSlash|HaveMax|Wave|Line|WaveLine.*|Best|PrincessLevel|Exp.*|PricessHP.*|Skill.*|KnightManagePower|KnightNew|.*InGame)|image(GaugeExp|PricessHP|MobMoveTimer|TimerMark.*|KnightManage.|Ready|GameStart|GameOver|MsgGood|MsgNice|WarningMobApproach)|button(Pause|Skill.|KnightManage)|tip.*|objectTimerHurryUp|rootGuideSkill(Metho|Spear))$")) };
     static readonly Assembly game = typeof(N5GameMaster).Assembly;
     // The GameObject placeholders (panels, roots, markers), for the host's show.
     public static readonly HashSet<GameObject> Panels = new HashSet<GameObject>();
