@@ -108,14 +108,15 @@ public class LsObjectPool : MonoBehaviour
 
 	/// <summary>
 	/// inType must name a loaded prefab, or the prefab lookup throws. The type root is created the
-	/// first time a type is seen.
+	/// first time a type is seen, and again after Clear.
 	/// </summary>
 	public void Alloc(int inSize, string inType)
 	{
 		if (dicObject.ContainsKey(inType) == false) {
 			dicObject.Add(inType, new List<GameObject>());
 			dicObjectActive.Add(inType, new List<GameObject>());
-
+		}
+		if (dicTypeRoot.ContainsKey(inType) == false) {
 			GameObject aGameObject = new GameObject(inType.ToString());
 			aGameObject.transform.parent = transform;
 			dicTypeRoot[inType] = aGameObject;
@@ -144,7 +145,7 @@ public class LsObjectPool : MonoBehaviour
 	/// </summary>
 	public GameObject Take(string inType)
 	{
-		if (dicObject.ContainsKey(inType) == false) {
+		if (dicTypeRoot.ContainsKey(inType) == false) {
 			Alloc(1, inType);
 		}
 
@@ -178,6 +179,7 @@ public class LsObjectPool : MonoBehaviour
 	public void Return(GameObject inObject, string inType)
 	{
 		List<GameObject> list = dicObject[inType];
+		dicObjectActive[inType].Remove(inObject);
 
 		if (list.Contains(inObject) == false) {
 			if (inObject.activeSelf) {

@@ -189,4 +189,15 @@ public class PlayTests
         Assert.Equal(reserve + 1, Inven.GetUnitListReserve().Count);
         Assert.True(Gm.textKnightNew.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void APoolTypeClearedIsHandedOutAgain()
+    {
+        SignIn(start: false);
+        LsObjectPool.Static.Clear("SCORE_N");
+        GameObject score = LsObjectPool.Static.Take("SCORE_N");
+        PlayerLoop.Frame();
+        Assert.True(score);
+        Assert.Equal("SCORE_N", score.transform.parent.name);
+    }
 }
