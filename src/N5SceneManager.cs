@@ -315,8 +315,10 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
             yield return null;
         }
 
-        // WaitForSeconds uses scaled time, so at timeScale 0 this wait never completes.
-        yield return new WaitForSeconds(0.1f);
+        // Real time, as the fade above, so this wait also completes at timeScale 0.
+        float timeEnd = Time.realtimeSinceStartup + 0.1f;
+        while (Time.realtimeSinceStartup < timeEnd)
+            yield return null;
 
         colorCurrent.a = 1;
         onFading = false;

@@ -40,9 +40,12 @@ public class SettingsTests
     {
         N5GameMaster gm = Start();
         gm.ON_CLICK_SETTING();
+        // The play scene reloads in the language, also with time stopped (as the channel SDK's pause leaves it).
+        Time.timeScale = 0f;
         gm.ON_CLICK_LANGUAGE_SELECT("KOREAN");
-        // The play scene reloads in the language.
-        Until(() => N5GameMaster.Static && N5GameMaster.Static != gm && N5GameMaster.Static.GetState() == N5GameMaster.Status.IDLE);
+        Until(() => N5GameMaster.Static && N5GameMaster.Static != gm);
+        Time.timeScale = 1f;
+        Until(() => N5GameMaster.Static.GetState() == N5GameMaster.Status.IDLE);
         Assert.Equal("알림", N5Data.Static.GetString(20001));
 
         gm = Start(fresh: false);
