@@ -159,11 +159,11 @@ public class N5UIDialogAchieve : MonoBehaviour
         {
             N5UIListItemAchieve aListItem = enumerator.Current;
 
-            // Old items are set aside inactive and only dropped from the list; they are not
-            // destroyed.
+            // Old items are set aside inactive, out of the list's content, and destroyed.
             aListItem.transform.parent = null;
             aListItem.gameObject.transform.parent = transform;
             aListItem.gameObject.SetActive(false);            
+            Destroy(aListItem.gameObject);
         }
 
         listAchieve.Clear();
@@ -216,7 +216,7 @@ public class N5UIDialogAchieve : MonoBehaviour
             listItem.transform.parent = null;
             // Clearing the parent first re-parents the clone fresh; its local transform is then
             // reset to identity.
-            listItem.transform.parent = transform;
+            listItem.transform.parent = transformContent;
             listItem.transform.localRotation = Quaternion.identity;
             listItem.transform.localScale = Vector3.one;
             listItem.transform.localPosition = Vector3.zero;

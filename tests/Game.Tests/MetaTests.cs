@@ -69,13 +69,14 @@ public class MetaTests : IDisposable
         Assert.True(GM.objectNotiAchieveReward.activeSelf);
         GM.ON_CLICK_ACHIEVEMENT();
         var dialog = GM.dialogAchieve.GetComponent<N5UIDialogAchieve>();
-        Until(() => dialog.GetComponentsInChildren<N5UIListItemAchieve>().Length == 2);
+        // The rows are built in the list's scroll content.
+        Until(() => dialog.transformContent.GetComponentsInChildren<N5UIListItemAchieve>().Length == 2);
         dialog.GetComponentsInChildren<N5UIListItemAchieve>().Single(r => r.buttonReceive.interactable).buttonReceive.onClick.Invoke();
         CloseRewards(2);
         lock (server.Data) Assert.Equal((2, 2), (u.AchievementStage, u.AchievementLevel));
         Assert.Equal((1000, 5), (N5Inven.Static.haveGold, N5Inven.Static.haveGem));
-        // The list is built again, the old rows set aside; nothing is left to claim, so the title's dot goes out.
-        Assert.Equal(2, dialog.GetComponentsInChildren<N5UIListItemAchieve>().Length);
+        // The list is built again, the old rows gone; nothing is left to claim, so the title's dot goes out.
+        Assert.Equal(2, dialog.GetComponentsInChildren<N5UIListItemAchieve>(true).Count(r => r != dialog.listItemTemplete));
         Assert.DoesNotContain(dialog.GetComponentsInChildren<N5UIListItemAchieve>(), r => r.buttonReceive.interactable);
         Assert.False(GM.objectNotiAchieveReward.activeSelf);
     }
