@@ -108,6 +108,7 @@ public class N5UIDialogPlay : MonoBehaviour {
 	public void CallbackAdsFinished(bool isComplete) {
 		// A skipped or failed video does not start the game and leaves the dialog open.
 		if( isComplete ) {
+			N5SceneManager.Static.startWave = CalculateStartStage();
 			Play();
 		}
 	}

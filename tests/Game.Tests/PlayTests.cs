@@ -170,6 +170,21 @@ public class PlayTests
     }
 
     [Fact]
+    public void AVideoWatchedToTheEndStartsAtTheWaveItOffers()
+    {
+        // Best wave 4 at a jump interval of 2 (the table has five waves): the dialog offers wave 5 for a video.
+        SignIn(start: false);
+        N5Config.Static.stageIntervalPlayWithAd = 2;
+        N5Application.Static.saveData.maxWave = 4;
+        Gm.ON_CLICK_START();
+        PlayerLoop.Frame();
+        // No ad is ever ready here: the ad's callback as a video watched to the end calls it.
+        UnityEngine.Object.FindObjectOfType<N5UIDialogPlay>().CallbackAdsFinished(true);
+        Until(Ready);
+        Assert.Equal("5", Gm.textWave.text);
+    }
+
+    [Fact]
     public void ContinueSkipsABonusWaveAndARescuedKnightOverTheCapGoesToTheReserve()
     {
         SignIn(start: false);
