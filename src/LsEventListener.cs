@@ -231,6 +231,11 @@ public sealed class LsEventListener {
 			// Get method info
 			MethodInfo methodInfo = classType.GetMethod( methodStruct.listenerMethodName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic );
 
+			if ( methodInfo == null ) {
+				// Find method on base type, as AddListener does.
+				methodInfo = classType.BaseType.GetMethod( methodStruct.listenerMethodName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic );
+			}
+
 			// There is no method.
 			if ( methodInfo == null ) {
 				continue;
@@ -259,11 +264,14 @@ public sealed class LsEventListener {
 
 		CheckListenerObject(eventNameAndMethodName);
 
+		// A handler may broadcast again and clear activeList, so the loop runs over a copy.
+		List<MethodStruct> eventQueueList = new List<MethodStruct>( activeList );
+
 		// Fire event.
-		for ( int i = 0; i < activeList.Count; i++ ) {
+		for ( int i = 0; i < eventQueueList.Count; i++ ) {
 
 			// Get Event struct.
-			MethodStruct methodStruct = activeList[i];
+			MethodStruct methodStruct = eventQueueList[i];
 
 			// Check target game object.
 			if (methodStruct.listenerGameObject != null && targetGameObject != methodStruct.listenerGameObject) {

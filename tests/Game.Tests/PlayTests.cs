@@ -215,4 +215,26 @@ public class PlayTests
         Assert.True(score);
         Assert.Equal("SCORE_N", score.transform.parent.name);
     }
+
+    // A listener whose handler broadcasts again, as the game's handlers may; the other has it only on its base class.
+    class Listener : MonoBehaviour
+    {
+        public int heard;
+        void EVENT_TEST_HEARD() { heard++; LsEventListener.Broadcast("EVENT_TEST_AGAIN"); }
+    }
+    class ListenerOnBase : Listener { }
+
+    [Fact]
+    public void AnEventReachesEachListenerAlsoWhenAHandlerBroadcastsAgainOrSitsOnTheBaseClass()
+    {
+        var g = new GameObject("listeners");
+        Listener own = g.AddComponent<Listener>(), onBase = g.AddComponent<ListenerOnBase>();
+        LsEventListener.AddListener("EVENT_TEST_HEARD", own);
+        LsEventListener.AddListener("EVENT_TEST_HEARD", onBase);
+        LsEventListener.Broadcast("EVENT_TEST_HEARD");
+        Assert.Equal((1, 1), (own.heard, onBase.heard));
+        LsEventListener.BroadcastToTarget("EVENT_TEST_HEARD", g);
+        Assert.Equal((2, 2), (own.heard, onBase.heard));
+        UnityEngine.Object.Destroy(g);
+    }
 }
