@@ -163,8 +163,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		objectScore.transform.position = fromPoint;
 		
 		// Only the kill overload adds to stageGoldSum, which EVENT_ALL_CLEAR later multiplies into
-		// the all-clear bonus. Gold from the position overload is not counted.
-		stageGoldSum += goldForKill;
+		// the all-clear bonus, and only for the coin that credits its gold. Gold from the position
+		// overload is not counted.
+		if ( needGoldPlus == true ) {
+			stageGoldSum += goldForKill;
+		}
 		
 		uiScore.FlyTo( goldForKill, fromPoint, transformGold.position, isBig, needGoldPlus, 0.85f );
 	}

@@ -623,8 +623,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
     {
         onMessage = true;
 
-        // Waits one frame before showing the image, then sets every child graphic's alpha to 0 so
-        // the scale-in does not flash the old colours.
+        // Waits one frame before showing the image, then sets every child graphic's alpha back to 1,
+        // as the fade-out at the end left it at 0.
         yield return null;
 
         imageMsg.gameObject.SetActive(true);
@@ -632,7 +632,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         var arrayGraphic = imageMsg.gameObject.GetComponentsInChildren<UnityEngine.UI.Graphic>();
         foreach(var aGraphic in arrayGraphic)
         {
-            aGraphic.color = new Color(aGraphic.color.r, aGraphic.color.g, aGraphic.color.b, 0.0f);
+            aGraphic.color = new Color(aGraphic.color.r, aGraphic.color.g, aGraphic.color.b, 1.0f);
         }
 
         Hashtable itweenHashScale = LsUtiliTween.AddHash_scale(null, originalLocalScaleAlert * 0.1f);

@@ -136,6 +136,25 @@ public class PlayTests
     }
 
     [Fact]
+    public void ABossKillsGoldCountsOnceInTheAllClearBonusAndTheGoodMessageShows()
+    {
+        SignIn();
+        N5UnitBlock boss = Blocks().First();
+        long gold = Inven.haveGold;
+        // As the enemy force reports a boss's death: nine coins fly, the last one pays.
+        LsEventListener.Broadcast("EVENT_KILL_ENEMY_BOSS", boss, 0f);
+        PlayerLoop.Run(3);
+        long kill = Inven.haveGold - gold;
+        Assert.True(kill > 0);
+        // Then as it reports the field cleared: the message, and the bonus on the stage's kill gold.
+        LsEventListener.Broadcast("EVENT_UI_MSG_GOOD", boss.transform.position);
+        LsEventListener.Broadcast("EVENT_ALL_CLEAR");
+        Assert.Equal(gold + kill + Mathf.RoundToInt(kill * N5Config.Static.allClearRewardForGoldSum), Inven.haveGold);
+        PlayerLoop.RunFrames(3);
+        Assert.All(Gm.imageMsgGood.GetComponentsInChildren<UnityEngine.UI.Graphic>(), g => Assert.Equal(1f, g.color.a));
+    }
+
+    [Fact]
     public void EachSpellSpendsItsPriceAndDoesItsWorkAndARefusedMeteorKeepsTheGems()
     {
         SignIn();
