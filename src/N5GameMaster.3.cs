@@ -55,7 +55,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
                 movePosition = clickPosition = _touch.position;
             }
 
-            if(_touch.phase == TouchPhase.Moved) {
+            if(_touch.phase == TouchPhase.Moved || _touch.phase == TouchPhase.Stationary) {
                 onPressed = true;
                 movePosition = _touch.position;
                 positionDelata = movePosition - movePositionPrev;
@@ -665,6 +665,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		playerScript.SetDontRetreat( true);
 		playerScript.CancelAim();
 		N5Application.Static.DoneTip();
+
+		yield return new WaitForSeconds(0.5f);
 
 		tipObject.SetActive(false);
 		imagetipFire.gameObject.SetActive(false);

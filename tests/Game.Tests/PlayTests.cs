@@ -155,6 +155,17 @@ public class PlayTests
     }
 
     [Fact]
+    public void AFingerHeldStillAfterADragLocksTheAim()
+    {
+        SignIn();
+        Until(Ready);
+        Input.SetTouch(TouchPhase.Began, 360, 400); PlayerLoop.Frame();
+        Input.SetTouch(TouchPhase.Moved, 360, 700); PlayerLoop.Frame();
+        for (int i = 0; i < 40; i++) { Input.SetTouch(TouchPhase.Stationary, 360, 700); PlayerLoop.Frame(); }
+        Assert.Equal(N5UnitPlayer.State.AIM_LOCK, Gm.playerScript.GetState());
+    }
+
+    [Fact]
     public void EachSpellSpendsItsPriceAndDoesItsWorkAndARefusedMeteorKeepsTheGems()
     {
         SignIn();
