@@ -94,8 +94,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
         intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
         intentObject.Call<AndroidJavaObject>("setType", "text/plain");
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), defaultTxt);
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), url);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), subject);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), defaultTxt + "\n" + url);
 
         AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
@@ -130,8 +130,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
         intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
         intentObject.Call<AndroidJavaObject>("setType", "text/plain");
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), defaultTxt);
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), url);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), subject);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), defaultTxt + "\n" + url);
 
         AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
@@ -334,11 +334,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         if(listHave.Count > 0 && listReserve.Count > 0)
         {
             int firstKnightPower = N5Data.Static.GetPowerFromKnightTable(listHave[0]);
-            // The last reserve entry is the weakest one, because reserve is sorted in descending
+            // The first reserve entry is the strongest one, because reserve is sorted in descending
             // order.
-            int lastKnightPower = N5Data.Static.GetPowerFromKnightTable(listReserve[listReserve.Count-1]);
+            int strongestReservePower = N5Data.Static.GetPowerFromKnightTable(listReserve[0]);
 
-            if(lastKnightPower > firstKnightPower)
+            if(strongestReservePower > firstKnightPower)
                 result = listHave[0];
             else
                 result = listReserve[0];

@@ -68,6 +68,17 @@ public class KnightStoreTests
     }
 
     [Fact]
+    public void DeletePicksTheWeakestActiveKnightWhenTheStrongestReserveOneBeatsIt()
+    {
+        var gm = OpenManager(Start("pick", new[] { 10002, 10003, 10004, 10005, 20001 }, 10001, 20005));
+        gm.ON_CLICK_KNIGHT_DELETE(); // 10002 sold (+20), 20005 moves up
+        Assert.Equal(5020, N5Inven.Static.haveGold);
+        gm.ON_CLICK_KNIGHT_CONFIRM();
+        Assert.Equal(new[] { 10003, 10004, 10005, 20001, 20005 }, Ids(N5Inven.Static.GetUnitList()));
+        Assert.Equal(new[] { 10001 }, Ids(N5Inven.Static.GetUnitListReserve()));
+    }
+
+    [Fact]
     public void GachaWithEnoughGemsAddsAKnightAndWithoutOpensTheGemStore()
     {
         var gm = OpenManager(Start("gacha", new[] { 10001, 10002 }));
