@@ -405,10 +405,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         imageLevelupValueSkill1Arrow.gameObject.SetActive(false);
         imageLevelupValueSkill2Arrow.gameObject.SetActive(false);
 
-        textLevelupDesc1.gameObject.SetActive(true);
-        textLevelupDesc2.gameObject.SetActive(true);
-        textLevelupDesc3.gameObject.SetActive(true);
-        textLevelupDesc4.gameObject.SetActive(true);
+        textLevelupDesc1.gameObject.SetActive(false);
+        textLevelupDesc2.gameObject.SetActive(false);
+        textLevelupDesc3.gameObject.SetActive(false);
+        textLevelupDesc4.gameObject.SetActive(false);
 
 		textLevelupHave.text = N5Inven.Static.GetHaveKnightActive().ToString();
 		textLevelupHaveMax.text = N5Data.Static.GetMaxKnightLevelTable(levelCurrent).ToString();

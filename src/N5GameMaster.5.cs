@@ -578,6 +578,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         captureTexture.Apply();
 
         var bytes = captureTexture.EncodeToPNG();
+        Destroy(captureTexture);
         File.WriteAllBytes(savePath, bytes);
         Debug.Log("CoroutineCapture - " + savePath);
     }
