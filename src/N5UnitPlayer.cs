@@ -379,12 +379,13 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
             }
 
             // The count is checked after the increment, so one non-"sp" unit is absorbed even when
-            // the skill value is 0 or less. Absorbed units are removed from listUnitAll and are
-            // never fired.
+            // the skill value is 0 or less. Absorbed units are removed from listUnitAll, never
+            // fired, and go back to the pool.
             foreach(var aUnit in listTemp) {
                 damageValue += aUnit.GetBaseDamage();
 
                 listUnitAll.Remove(aUnit);
+                LsObjectPool.Static.Return(aUnit.gameObject);
                 
                 ++unitConut;
 
@@ -546,8 +547,9 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
             }
         }
 
-        // Field knights still on their way to the retreat point keep the recall going.
-        return hasActiveUnit || listUnitField.Count > 0;
+        // Clones still flying and field knights still on their way to the retreat point keep the
+        // recall going.
+        return hasActiveUnit || listUnitClone.Exists(aUnit => aUnit.gameObject.activeSelf) || listUnitField.Count > 0;
     }
     
     private void EVENT_UNIT_GROUNDED(N5UnitMyBase inArrived)
@@ -590,11 +592,14 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
         }
 
         // On the final arrival every unit in listUnitAll goes back to the pool, including ones
-        // that were never fired.
+        // that were never fired, and so does every clone.
         if(unitArriveAll) {
             SetNextState(State.STAGE_END);
 
             foreach(var unitBase in listUnitAll) {
+                LsObjectPool.Static.Return(unitBase.gameObject);
+            }
+            foreach(var unitBase in listUnitClone) {
                 LsObjectPool.Static.Return(unitBase.gameObject);
             }
         }        

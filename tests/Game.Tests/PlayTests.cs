@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -111,6 +112,29 @@ public class PlayTests
         }
         Until(() => Gm.playerScript.GetState() == N5UnitPlayer.State.IDLE || Gm.GetState() != N5GameMaster.Status.ON_GAME);
         Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<N5UnitMyBase>(), k => k.gameObject.activeInHierarchy && !Gm.playerScript.listUnitField.Contains(k));
+    }
+
+    [Fact]
+    public void AFortressKnightAndACloneGoBackToThePoolAndARecallWaitsForTheClone()
+    {
+        SignIn();
+        foreach (int id in new[] { 10002, 10003, 20043, 20032 }) Inven.AddUnitDirect(id);
+        var player = Gm.playerScript;
+        var taken = Field<Dictionary<string, List<GameObject>>>(LsObjectPool.Static, "dicObjectActive")["KNIGHT"];
+        Fire();
+        // The fortress knight takes the three plain ones in, so only the two specials fly.
+        Until(() => player.GetState() == N5UnitPlayer.State.WAIT);
+        Assert.Equal(2, player.listUnitFired.Count);
+        // A swipe down recalls them; then the twin knight calls its clone, which flies on.
+        Input.SetTouch(TouchPhase.Began, 360, 700); PlayerLoop.RunFrames(3);
+        Input.SetTouch(TouchPhase.Moved, 360, 400); PlayerLoop.RunFrames(3);
+        Input.SetTouch(TouchPhase.Ended, 360, 400); PlayerLoop.Frame();
+        Assert.Equal(N5UnitPlayer.State.RETREAT, player.GetState());
+        LsEventListener.Broadcast("EVENT_CLONE_KNIGHT", player.listUnitFired.Find(k => k.HaveSkill(N5UnitMyBase.SkillType.CLONE)));
+        N5UnitMyBase clone = player.listUnitClone.Single();
+        Until(() => player.GetState() == N5UnitPlayer.State.IDLE);
+        Assert.False(clone.gameObject.activeSelf);
+        Assert.Empty(taken);
     }
 
     [Fact]
