@@ -951,13 +951,12 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
             int lUnitType = N5Data.Static.GetSkillTypeFromKnightTable(lUnit.tableID);
             int rUnitType = N5Data.Static.GetSkillTypeFromKnightTable(rUnit.tableID);
 
-            if(lUnitType < rUnitType) {
-                return -1;
+            if(lUnitType != rUnitType) {
+                return lUnitType < rUnitType ? -1 : 1;
             }
 
-            return N5Data.Static.GetPowerFromKnightTable(lUnit.tableID) <
-                   N5Data.Static.GetPowerFromKnightTable(rUnit.tableID) ?
-                       -1 : 1;
+            return N5Data.Static.GetPowerFromKnightTable(lUnit.tableID).CompareTo(
+                   N5Data.Static.GetPowerFromKnightTable(rUnit.tableID));
         });
 
         foreach(var aUnit in arrayUnitType) {
