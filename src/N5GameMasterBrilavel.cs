@@ -25,14 +25,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 			// Knights that are not "sp" sort before "sp" knights.
 			return rightSpecial ? -1 : 1;
 		}
-		// Within the same type, lower power sorts first; equal power returns 1.
-		return N5Data.Static.GetPowerFromKnightTable(leftId) < N5Data.Static.GetPowerFromKnightTable(rightId) ? -1 : 1;
+		// Within the same type, lower power sorts first.
+		return N5Data.Static.GetPowerFromKnightTable(leftId).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightId));
 	}
 
 	private static int CompareKnightDisplayLevel(string left, string right)
 	{
 		// Higher display level sorts first; both strings must parse as integers or int.Parse
 		// throws.
-		return N5Data.Static.GetDisplayLevelKnight(int.Parse(left)) > N5Data.Static.GetDisplayLevelKnight(int.Parse(right)) ? -1 : 1;
+		return N5Data.Static.GetDisplayLevelKnight(int.Parse(right)).CompareTo(N5Data.Static.GetDisplayLevelKnight(int.Parse(left)));
 	}
 }

@@ -188,11 +188,11 @@ public class N5Inven : MonoBehaviour
 		int maxKnightLevelTable = N5Data.Static.GetMaxKnightLevelTable(Static.princessLevel);
 		listUnit.Sort(delegate(Unit leftUnit, Unit rightUnit)
 		{
-			return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID) >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ? 1 : (-1);
+			return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID));
 		});
 		listUnitReserve.Sort(delegate(Unit leftUnit, Unit rightUnit)
 		{
-			return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID) >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ? 1 : (-1);
+			return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID));
 		});
 		// Promotes the strongest reserve knights first. Example: cap 5, 3 active, 4 reserve moves
 		// the 2 strongest up.
@@ -211,11 +211,11 @@ public class N5Inven : MonoBehaviour
 		// Sorted again because the promoted knights were appended out of order.
 		listUnit.Sort(delegate(Unit leftUnit, Unit rightUnit)
 		{
-			return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID) >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ? 1 : (-1);
+			return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID));
 		});
 		listUnitReserve.Sort(delegate(Unit leftUnit, Unit rightUnit)
 		{
-			return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID) >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ? 1 : (-1);
+			return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID));
 		});
 	}
 
