@@ -103,6 +103,10 @@ public class N5GameServerIf : MonoBehaviour
 	    yield return wwwForIp;
 	    ipAddress = wwwForIp.text;
 	    ipAddress = ipAddress.Substring(ipAddress.IndexOf(":") + 1);
+	    if (ipAddress.IndexOf("<") < 0)
+	    {
+	        yield break;
+	    }
 	    ipAddress = ipAddress.Substring(0, ipAddress.IndexOf("<"));
 		
 	    Debug.LogWarning("IP - " + ipAddress);
@@ -154,7 +158,7 @@ public class N5GameServerIf : MonoBehaviour
 			return;
 		}
 
-		if( inputNickRecent.Length > 1 )
+		if( inputNickRecent.Length > 0 )
 		{
 			N5SceneManager.Static.MessageBox( 
 				N5UIDialogMessage.Type.OKCANCEL, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20007, inputNickRecent), CallbackNicknameConfirm );
@@ -891,6 +895,10 @@ public class N5GameServerIf : MonoBehaviour
 			}
 			
 			GameSaveData.SetString("_HAVE_UNIT_RESERVE", tString);
+		}
+		else
+		{
+			GameSaveData.SetString("_HAVE_UNIT_RESERVE", string.Empty);
 		}
 
 		GameSaveData.SetString("_PRINCESS_LEVEL", userInfo.Level.ToString());

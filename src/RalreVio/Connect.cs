@@ -239,6 +239,7 @@ namespace RalreVio
               catch (System.Exception e)
               {
                 Debug.Log("Connect.cs > GetProductInfo() > error : " + e.Message.ToString());
+                failure(res);
               }
             }
             else
@@ -379,6 +380,7 @@ namespace RalreVio
               catch (System.Exception e)
               {
                 Debug.Log("Connect.cs > SelectRankingLevel() > error : " + e.Message.ToString());
+                failure(res);
               }
             }
             else
@@ -409,6 +411,7 @@ namespace RalreVio
               catch (System.Exception e)
               {
                 Debug.Log("Connect.cs > SelectRankingStage() > error : " + e.Message.ToString());
+                failure(res);
               }
             }
             else
@@ -439,6 +442,7 @@ namespace RalreVio
               catch (System.Exception e)
               {
                 Debug.Log("Connect.cs > SelectRankingAttack() > error : " + e.Message.ToString());
+                failure(res);
               }
             }
             else
@@ -581,6 +585,12 @@ namespace RalreVio
     }
     #endregion
 
+    // A failure answer in Resp's JSON, its message escaped
+    static string ErrorResp(int state, string message)
+    {
+      return JsonUtility.ToJson(new Resp { state = state, message = message, remark = "", data = "" });
+    }
+
     // SDK인증
     private string Md5Sum(string strToEncrypt)
     {
@@ -626,12 +636,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -673,12 +683,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -722,12 +732,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -771,12 +781,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -823,12 +833,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -863,12 +873,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -894,12 +904,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -932,12 +942,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','message':'','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -963,12 +973,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -992,12 +1002,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1024,12 +1034,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1056,12 +1066,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1087,12 +1097,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1118,12 +1128,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1152,12 +1162,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1184,12 +1194,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1215,12 +1225,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1246,12 +1256,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1279,12 +1289,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1311,12 +1321,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1339,12 +1349,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1367,12 +1377,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1396,12 +1406,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
 
@@ -1428,12 +1438,12 @@ namespace RalreVio
         }
         else
         {
-          callback("{'state':" + request.Response.StatusCode + ",'message':'network error!(" + request.Response.Message + ")','remark':'','data':''}");
+          callback(ErrorResp(request.Response.StatusCode, "network error!(" + request.Response.Message + ")"));
         }
       }
       catch (System.Exception e)
       {
-        callback("{'state':-1,'message':'" + e.Message + "','remark':'','data':''}");
+        callback(ErrorResp(-1, e.Message));
       }
     }
   }

@@ -1,5 +1,10 @@
+using System;
 using System.Linq;
 using GameServer;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
+using RalreVio;
 using UnityEngine;
 using Xunit;
 using static TestGame;
@@ -52,6 +57,56 @@ public class GameServerTests
         serverIf = Login();
         Assert.Equal(user.UserIdx, serverIf.userInfoReceived.UserIdx);
         Assert.Equal((77, 3), (N5Inven.Static.haveGem, N5Inven.Static.princessLevel));
+    }
+
+    [Fact]
+    public void TheIosSideSignsInThroughItsCallbacks()
+    {
+        Boot("device-ios");
+        N5ChannelInterface channel = N5ChannelInterface.Static;
+        channel.setModelNativeIOS("iPhone");
+        channel.setUuidNativeIOS("device-ios");
+        channel.setSystemNativeIOS("iOS");
+        channel.setSysVersionNativeIOS("17.0");
+        channel.setTimeNativeIOS("0");
+        channel.setExpireNativeIOS("3600");
+        channel.setTokenNativeIOS("token-ios");
+        Until(() => N5GameServerIf.Static.doneGameServerAuth);
+        Assert.Equal(Account("device-ios").UserIdx, N5GameServerIf.Static.userIdxRecent);
+    }
+
+    [Fact]
+    public void AnotherAccountOnTheDeviceKeepsItsOwnReserve()
+    {
+        lock (server.Data) server.Data.Users.Add(new User { UserIdx = "7001", NickName = "Bo", Device = "device-next", RegistDate = "0" });
+        Boot("device-prev");
+        N5Inven.Static.AddUnitReserveDirect(20031);
+        N5Application.Static.SaveGameRecent();
+        Login();
+
+        Boot("device-next", freshSave: false);
+        Login();
+        Assert.Empty(N5Inven.Static.GetUnitListReserve());
+    }
+
+    // An answer that is not the server's (a network's sign-in page) reaches the request's failure handler.
+    [Fact]
+    public void AnAnswerThatIsNotTheServersReachesTheFailureHandler()
+    {
+        WebApplication page = WebApplication.CreateSlimBuilder().Build();
+        page.Urls.Add("http://127.0.0.1:0");
+        page.MapPost("/{**path}", () => Results.Content("<html><title>Sign in</title></html>", "text/html"));
+        page.Start();
+        try
+        {
+            Boot("device-page");
+            Environment.SetEnvironmentVariable("N5_SERVER_URL", page.Urls.First());
+            Resp failed = null;
+            Connect.Instance.SelectSetting(resp => { }, resp => failed = resp);
+            Until(() => failed != null);
+            Assert.Equal(-1, failed.state);
+        }
+        finally { page.StopAsync().Wait(); }
     }
 
     [Fact]
