@@ -66,13 +66,11 @@ public class N5DataConfig : XMLParserIf
 				//마켓 링크
 				market_url = GetAttributeSTRING("ROOT", "market_android");
 
-				//버전 체크
-				string versionLocal = N5Config.Static.clientVersion.Replace(".", string.Empty);
-				versionLocal = versionLocal.Replace("(", string.Empty);
+				//버전 체크 (major.minor(build), part by part: "1.0(1)" -> "1.0.1")
+				string versionLocal = N5Config.Static.clientVersion.Replace("(", ".");
 				versionLocal = versionLocal.Replace(")", string.Empty);
 
-				string versionServer = version.Replace(".", string.Empty);
-				versionServer = versionServer.Replace("(", string.Empty);
+				string versionServer = version.Replace("(", ".");
 				versionServer = versionServer.Replace(")", string.Empty);
 
 				CheckVersion(versionLocal, versionServer);
@@ -80,8 +78,7 @@ public class N5DataConfig : XMLParserIf
 				//심사 체크
 				string versionReviewIOS = GetAttributeSTRING("ROOT", "version_ios_review");
 
-				versionReviewIOS = versionReviewIOS.Replace(".", string.Empty);
-				versionReviewIOS = versionReviewIOS.Replace("(", string.Empty);
+				versionReviewIOS = versionReviewIOS.Replace("(", ".");
 				versionReviewIOS = versionReviewIOS.Replace(")", string.Empty);
 
 				CheckReviewState(versionLocal, versionReviewIOS);
@@ -93,15 +90,15 @@ public class N5DataConfig : XMLParserIf
 
 	void CheckVersion(string versionLocal, string versionServer)
 	{
-		int localNumber = 0;
-		int serverNumber = 0;
+		System.Version localNumber = null;
+		System.Version serverNumber = null;
 
 		try
 		{
-			localNumber = int.Parse(versionLocal);
-			serverNumber = int.Parse(versionServer);
+			localNumber = System.Version.Parse(versionLocal);
+			serverNumber = System.Version.Parse(versionServer);
 
-			versionINT = localNumber;
+			versionINT = int.Parse(N5Config.MakeDecimalVersion(versionLocal));
 
 			if(serverNumber > localNumber)
 			{

@@ -22,6 +22,15 @@ public class N5DataConfigTests
             Assert.Equal("1.0(2)", config.version);
             Assert.Equal("market://details?id=com.example.game", config.market_url);
             Assert.Equal(N5Data.Static.GetString(10054), loading.textUpdateOK.text);
+
+            // Compared with the client's 1.0(1) part by part, whatever the digits of each part.
+            foreach (var (store, newer) in new[] { ("1.1", true), ("0.9(10)", false) })
+            {
+                lock (server.Data) server.Data.Setting = "<ROOT store_version=\"" + store + "\"/>";
+                loading = Boot(server);
+                Until(() => loading.buttonLogin.gameObject.activeSelf);
+                Assert.Equal(newer, loading.canvasUpdate.activeSelf);
+            }
         }
         finally { server.Stop(); }
     }
