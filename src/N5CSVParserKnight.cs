@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -21,9 +22,8 @@ public class N5CSVParserKnight : LsCSVLoader
         foreach (string key in listKeys)
         {
             int inKey = int.Parse(key);
-            // float.Parse uses the current culture, so the table's decimal separator must match
-            // it.
-            float gc = float.Parse(GetString(inKey, "gc_value"));
+            // The table's decimals use a dot, whatever the device's locale.
+            float gc = float.Parse(GetString(inKey, "gc_value"), CultureInfo.InvariantCulture);
 
             // There is no try here. A bad value throws, and a repeated key makes Dictionary.Add
             // throw, ending the load.
@@ -39,7 +39,7 @@ public class N5CSVParserKnight : LsCSVLoader
         foreach (string key in listKeys)
         {
             int inKey = int.Parse(key);
-            float gc = float.Parse(GetString(inKey, "gc_value"));
+            float gc = float.Parse(GetString(inKey, "gc_value"), CultureInfo.InvariantCulture);
 
             dicKnightGC.Add(inKey, gc);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -94,8 +95,8 @@ public class N5CSVParserStage : LsCSVLoader
 				data.addKnightHp = int.Parse(GetString(inKey, "add_knight_hp"));
 				data.jump_gold = int.Parse(GetString(inKey, "jump_gold"));
 				data.waveNo = int.Parse(GetString(inKey, "wave"));
-				// Parsed with the current culture.
-				data.lineDuration = float.Parse(GetString(inKey, "Move_Duration"));
+				// The table's decimals use a dot, whatever the device's locale.
+				data.lineDuration = float.Parse(GetString(inKey, "Move_Duration"), CultureInfo.InvariantCulture);
 				data.boss_image = GetString(inKey, "Boss_Image");
                 data.waveReward = int.Parse(GetString(inKey, "reward"));
                 data.bombCount = int.Parse(GetString(inKey, "bomb_mob"));

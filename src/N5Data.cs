@@ -70,10 +70,11 @@ public class N5Data : MonoBehaviour
         float timeStart = Time.realtimeSinceStartup;
 
         WWW www = new WWW("http://203.0.113.10/gamedata/hero/data/boss.csv" + postfixMagic);
-        if (Time.realtimeSinceStartup - timeStart > 3.0f)
-            yield break;
+        while (!www.isDone && Time.realtimeSinceStartup - timeStart <= 3.0f)
+            yield return null;
 
-        yield return www;
+        if (!www.isDone)
+            yield break;
 
         if (string.IsNullOrEmpty(www.error))
         {
@@ -93,10 +94,11 @@ public class N5Data : MonoBehaviour
         timeStart = Time.realtimeSinceStartup;
         
         www = new WWW("http://203.0.113.10/gamedata/hero/data/knight.csv" + postfixMagic);
-        if (Time.realtimeSinceStartup - timeStart > 3.0f)
-            yield break;
+        while (!www.isDone && Time.realtimeSinceStartup - timeStart <= 3.0f)
+            yield return null;
 
-        yield return www;
+        if (!www.isDone)
+            yield break;
 
         if (string.IsNullOrEmpty(www.error))
         {
@@ -113,11 +115,12 @@ public class N5Data : MonoBehaviour
 
         timeStart = Time.realtimeSinceStartup;
 
-        www = new WWW("http://203.0.113.10/gamedata/hero/datalevel.csv" + postfixMagic);
-        if (Time.realtimeSinceStartup - timeStart > 3.0f)
-            yield break;
+        www = new WWW("http://203.0.113.10/gamedata/hero/data/level.csv" + postfixMagic);
+        while (!www.isDone && Time.realtimeSinceStartup - timeStart <= 3.0f)
+            yield return null;
 
-        yield return www;
+        if (!www.isDone)
+            yield break;
 
         if (string.IsNullOrEmpty(www.error))
         {
@@ -135,10 +138,11 @@ public class N5Data : MonoBehaviour
         timeStart = Time.realtimeSinceStartup;
 
         www = new WWW("http://203.0.113.10/gamedata/hero/data/stage.csv" + postfixMagic);
-        if (Time.realtimeSinceStartup - timeStart > 3.0f)
-            yield break;
+        while (!www.isDone && Time.realtimeSinceStartup - timeStart <= 3.0f)
+            yield return null;
 
-        yield return www;
+        if (!www.isDone)
+            yield break;
 
 
         if (string.IsNullOrEmpty(www.error))
@@ -168,7 +172,6 @@ public class N5Data : MonoBehaviour
         {
             string url = dataConfig.popupImageURL + Static.languageSelected.ToString();
             StartCoroutine(CoroutinePopupImage(targetImage, url, objectPopup));
-            objectPopup.SetActive(true);
         }
     }
 
@@ -202,10 +205,11 @@ public class N5Data : MonoBehaviour
         float timeStart = Time.realtimeSinceStartup;
 
         WWW www = new WWW(imagePath);
-        if (Time.realtimeSinceStartup - timeStart > 5.0f)
-            yield break;
+        while (!www.isDone && Time.realtimeSinceStartup - timeStart <= 5.0f)
+            yield return null;
 
-        yield return www;
+        if (!www.isDone)
+            yield break;
 
         if (string.IsNullOrEmpty(www.error))
         {
@@ -815,7 +819,7 @@ public class N5Data : MonoBehaviour
     {
         int result = 0;
 
-        for (; result < 1 || toStage < 1; --toStage)
+        for (; result < 1 && toStage >= 1; --toStage)
         {
             var data = dataStageTable.GetData(toStage);
             result = data.jump_gold; 

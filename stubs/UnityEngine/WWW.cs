@@ -33,6 +33,7 @@ namespace UnityEngine
         }
 
         bool done => request.IsCompleted;
+        public bool isDone => done;
 
         // Empty until the request is done, like the engine's.
         public byte[] bytes => done && request.IsCompletedSuccessfully ? request.Result : new byte[0];
