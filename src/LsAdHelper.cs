@@ -4,8 +4,8 @@ using UnityEngine.Advertisements;
 using System;
 
 /// <summary>
-/// Component-wide access goes through Static, which is set in Awake and cleared in OnDestroy. If
-/// several instances exist, the last one to wake wins.
+/// Component-wide access goes through Static, which is set in Awake and cleared in OnDestroy of that
+/// instance. If several instances exist, the last one to wake wins.
 /// </summary>
 public class LsAdHelper : MonoBehaviour {
 	public static LsAdHelper Static = null;
@@ -15,7 +15,7 @@ public class LsAdHelper : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		Static = null;
+		if (Static == this) Static = null;
 	}
 
 	// Use this for initialization

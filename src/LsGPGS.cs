@@ -34,12 +34,11 @@ public class LsGPGS : MonoBehaviour {
   private Action<bool> loginCallback; 
 
   public void Login( Action<bool> inCallback ) {
+	loginCallback = inCallback;
   	if (!UnityEngine.Social.localUser.authenticated) {
 	  	UnityEngine.Social.localUser.Authenticate(LoginCallBack);
 	}
-
-	loginCallback = inCallback;
-	if (UnityEngine.Social.localUser.authenticated) LoginCallBack(true);
+	else LoginCallBack(true);
   }
 
   public void LoginCallBack(bool success) {
