@@ -244,7 +244,7 @@ public class N5ChannelInterface : MonoBehaviour
 	{
 		string timestamp = CallSDKApiRetrunType<string>("GetTimeStamp");
 		
-		bool isQuick = (dicUserInfo.ContainsKey("mode") ? dicUserInfo["mode"] as string : null) == "3" ? true : false;
+		bool isQuick = dicUserInfo.ContainsKey("mode") && (dicUserInfo["mode"] as string) == "3" ? true : false;
 		
 		N5GameServerIf.Static.AuthUser(
 			N5Config.MakeDecimalVersion(N5Config.Static.clientVersion),
