@@ -39,7 +39,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 					// Sort the owned ids so that "sp" knights come first and the rest follow by
 					// ascending power. The backward loop below therefore tries the strongest
 					// non-"sp" knight first when refilling the active slot.
-					this.listKnightHaveID.Sort((int leftId, int rightId) => (N5Data.Static.IsTypeFromKnightTable("sp", leftId) != N5Data.Static.IsTypeFromKnightTable("sp", rightId)) ? (N5Data.Static.IsTypeFromKnightTable("sp", rightId) ? 1 : -1) : ((N5Data.Static.GetPowerFromKnightTable(leftId) >= N5Data.Static.GetPowerFromKnightTable(rightId)) ? 1 : -1));
+					this.listKnightHaveID.Sort((int leftId, int rightId) => (N5Data.Static.IsTypeFromKnightTable("sp", leftId) != N5Data.Static.IsTypeFromKnightTable("sp", rightId)) ? (N5Data.Static.IsTypeFromKnightTable("sp", rightId) ? 1 : -1) : N5Data.Static.GetPowerFromKnightTable(leftId).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightId)));
 					// After selling an active knight, promote one reserve copy of the strongest id
 					// that has any, so the active roster stays full while reserves remain. Its
 					// power is added here; the sold knight's power is subtracted further down.
