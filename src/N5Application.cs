@@ -30,7 +30,7 @@ public class N5Application : MonoBehaviour
 	{
 		N5Data.Static.languageSelected = (SystemLanguage)PlayerPrefs.GetInt("LANGUAGE", (int)N5Data.Static.languageSelected);
 		Load();
-		LoadGaemeRecent();
+		LoadGameRecent();
 	}
 
 	void OnDestroy()
@@ -80,7 +80,7 @@ public class N5Application : MonoBehaviour
 	/// <summary>
 	/// Missing keys give N5Inven's defaults; with no active knight the default knight is added.
 	/// </summary>
-	public void LoadGaemeRecent()
+	public void LoadGameRecent()
 	{
 		N5Inven inven = N5Inven.Static;
 		inven.princessLevel = int.Parse(GameSaveData.GetString("_PRINCESS_LEVEL", "1"));
@@ -168,7 +168,7 @@ public class N5Application : MonoBehaviour
 				}
 				PlayerPrefs.Save();
 				Load();
-				LoadGaemeRecent();
+				LoadGameRecent();
 				LsEventListener.Broadcast("EVENT_REFRESH_UI");
 				if (N5GameServerIf.Static.doneGameServerAuth)
 					N5GameServerIf.Static.StartCoroutine(N5GameServerIf.Static.CoroutineRequestUpdate());

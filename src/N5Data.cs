@@ -158,7 +158,7 @@ public class N5Data : MonoBehaviour
             dataStageTable.Load();
         }
 
-        N5Application.Static.LoadGaemeRecent();
+        N5Application.Static.LoadGameRecent();
     }
 
     void OnDestroy()

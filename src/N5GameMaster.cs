@@ -1220,7 +1220,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
         // The recent game is reloaded first, so the inventory and level read further down in Reset
         // come from that reloaded state.
-        N5Application.Static.LoadGaemeRecent();
+        N5Application.Static.LoadGameRecent();
 
 
 

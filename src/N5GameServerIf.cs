@@ -831,7 +831,7 @@ public class N5GameServerIf : MonoBehaviour
 				N5Application.Static.Save();
 				
 				N5Application.Static.Load();
-				N5Application.Static.LoadGaemeRecent();
+				N5Application.Static.LoadGameRecent();
 			}
 
 			ApplyUserDataDelta( userInfo );
@@ -909,7 +909,7 @@ public class N5GameServerIf : MonoBehaviour
 		PlayerPrefs.Save();
 		
 		N5Application.Static.Load();
-		N5Application.Static.LoadGaemeRecent();
+		N5Application.Static.LoadGameRecent();
 	}
 	//---------------------------------------------------------------------------------------------------------
 	void ApplyUserDataDelta( UserInfo userInfo )
@@ -970,7 +970,7 @@ public class N5GameServerIf : MonoBehaviour
 
 		N5Application.Static.Save();
 		N5Application.Static.SaveGameRecent();
-		N5Application.Static.LoadGaemeRecent();
+		N5Application.Static.LoadGameRecent();
 
 		if( refreshSafe == true )
 			LsEventListener.Broadcast( "EVENT_REFRESH_UI" );
