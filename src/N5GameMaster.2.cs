@@ -23,9 +23,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		
 		GameSaveData saveData = N5Application.Static.saveData;
 		
-		if ( isKnightFull && N5GameServerIf.Static.IsActiveTurotialStep( N5GameServerIf.TutorialStepCondition.DIRECTION_KNIGHT_SELL ) )
+		if ( isKnightFull && N5GameServerIf.Static.IsActiveTutorialStep( N5GameServerIf.TutorialStepCondition.DIRECTION_KNIGHT_SELL ) )
 		{
-			N5GameServerIf.Static.UpdateTurotialStep( N5GameServerIf.TutorialStepCondition.IS_SOLD_KNIGHT );
+			N5GameServerIf.Static.UpdateTutorialStep( N5GameServerIf.TutorialStepCondition.IS_SOLD_KNIGHT );
 			
 			if ( saveData.tipKnightManageDisplay < N5Config.Static.displayKnightManageTipCount ) 
 			{
@@ -579,7 +579,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		
 		GameSaveData saveData = N5Application.Static.saveData;
 		
-		if ( m_State == Status.ON_GAME && currentWave == 2 && currentLine == 3 && saveData.guideUseSpearDisplay < N5Config.Static.displaySpearUseGuideCount && N5GameServerIf.Static.IsActiveTurotialStep( N5GameServerIf.TutorialStepCondition.DIRECTION_SKILL_SPEAR ) )
+		if ( m_State == Status.ON_GAME && currentWave == 2 && currentLine == 3 && saveData.guideUseSpearDisplay < N5Config.Static.displaySpearUseGuideCount && N5GameServerIf.Static.IsActiveTutorialStep( N5GameServerIf.TutorialStepCondition.DIRECTION_SKILL_SPEAR ) )
 		{
 			rootGuideSkillSpear.SetActive( true );
 		
@@ -593,7 +593,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 			
 			playerScript.CancelAim();	
 			
-			N5GameServerIf.Static.UpdateTurotialStep( N5GameServerIf.TutorialStepCondition.IS_USED_SKILL_SPEAR );
+			N5GameServerIf.Static.UpdateTutorialStep( N5GameServerIf.TutorialStepCondition.IS_USED_SKILL_SPEAR );
 		}
 	}
 	

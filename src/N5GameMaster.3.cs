@@ -118,7 +118,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
     }
 
 	private bool IsActiveAimTutorial() {
-	    if (!N5Application.Static.IsDoneAimGuide() && N5GameServerIf.Static.IsActiveTurotialStep(0)) {
+	    if (!N5Application.Static.IsDoneAimGuide() && N5GameServerIf.Static.IsActiveTutorialStep(0)) {
 	        return true;
 	    }
 	    return false;
@@ -354,7 +354,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		playerScript.StartGame();
 
         if (IsActiveAimTutorial()) {
-			N5GameServerIf.Static.UpdateTurotialStep(1); 
+			N5GameServerIf.Static.UpdateTutorialStep(1); 
 
 			yield return StartCoroutine("CoroutineTipShoot");
 			enemyForce.Reset();

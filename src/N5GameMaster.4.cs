@@ -602,7 +602,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         // Each showing grants exactly one meteor's gem cost, is saved at once, and moves the
         // tutorial to step 4.
         if(saveData.guideUseMethoDisplay < N5Config.Static.displayMethoUseGuideCount
-		&& N5GameServerIf.Static.IsActiveTurotialStep(3))
+		&& N5GameServerIf.Static.IsActiveTutorialStep(3))
         {
             rootGuideSkillMetho.SetActive(true);
        
@@ -612,7 +612,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
             N5Application.Static.Save();
             EVENT_REFRESH_UI();
 			
-			N5GameServerIf.Static.UpdateTurotialStep(4);
+			N5GameServerIf.Static.UpdateTutorialStep(4);
         }
 
         bossAlertRoot.SetActive(false);

@@ -329,7 +329,7 @@ public class N5GameServerIf : MonoBehaviour
 		return arrayProductInfo;
 	}
 	//---------------------------------------------------------------------------------------------------------
-	public bool IsActiveTurotialStep( int inStep )
+	public bool IsActiveTutorialStep( int inStep )
 	{
 		if( doneGameServerAuth == false )
 			return true;
@@ -337,7 +337,7 @@ public class N5GameServerIf : MonoBehaviour
 		return ( inStep >= userInfoReceived.TutorialStep );
 	}
 	//---------------------------------------------------------------------------------------------------------
-	public void UpdateTurotialStep( int inStep )
+	public void UpdateTutorialStep( int inStep )
 	{
 		if( doneGameServerAuth == false )
 			return;
