@@ -94,7 +94,7 @@ public class N5ChannelInterface : MonoBehaviour
         {
             using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                jo.Call("runOnUiThread", new AndroidJavaRunnable(RunOnUiThread_ShowFloting));
+                jo.Call("runOnUiThread", new AndroidJavaRunnable(RunOnUiThread_ShowFloating));
             }
         }
     }
@@ -105,7 +105,7 @@ public class N5ChannelInterface : MonoBehaviour
         {
             using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                jo.Call("runOnUiThread", new AndroidJavaRunnable(RunOnUiThread_HideFloting));
+                jo.Call("runOnUiThread", new AndroidJavaRunnable(RunOnUiThread_HideFloating));
             }
         }
     }
@@ -113,11 +113,11 @@ public class N5ChannelInterface : MonoBehaviour
     public bool IsEnableOverlayPermission()
     {
         bool isEnable = true;
-        isEnable = CallSDKApiRetrunType<bool>("IsEnableOverlayPermission");
+        isEnable = CallSDKApiReturnType<bool>("IsEnableOverlayPermission");
         return isEnable;
     }
 
-    void RunOnUiThread_ShowFloting()
+    void RunOnUiThread_ShowFloating()
     {
         using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
@@ -128,7 +128,7 @@ public class N5ChannelInterface : MonoBehaviour
         }
     }
 
-    void RunOnUiThread_HideFloting()
+    void RunOnUiThread_HideFloating()
     {
         using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
@@ -242,7 +242,7 @@ public class N5ChannelInterface : MonoBehaviour
 	//-----------------------------------------------------
 	void LoginCP()
 	{
-		string timestamp = CallSDKApiRetrunType<string>("GetTimeStamp");
+		string timestamp = CallSDKApiReturnType<string>("GetTimeStamp");
 		
 		bool isQuick = dicUserInfo.ContainsKey("mode") && (dicUserInfo["mode"] as string) == "3" ? true : false;
 		
@@ -743,7 +743,7 @@ public class N5ChannelInterface : MonoBehaviour
 		}
 	}
 	
-	public T CallSDKApiRetrunType<T>( string name , params object[] args)
+	public T CallSDKApiReturnType<T>( string name , params object[] args)
 	{
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
