@@ -88,13 +88,13 @@ public class LsCSVLoader {
 	/// Returns null when the key or column name is unknown, or when the row has fewer fields than
 	/// the header.
 	/// </summary>
-	protected string GetData( string inKey, string inCloumn ) {
+	protected string GetData( string inKey, string inColumn ) {
 
 		string tResult = null;
 
 		if( dicPageAll.ContainsKey( inKey ) ) {
 
-			int tCloumnCount = GetColumnCountFromKeyString(inCloumn);
+			int tCloumnCount = GetColumnCountFromKeyString(inColumn);
 	
 			string[] tStringList = dicPageAll[inKey];
 

@@ -517,7 +517,7 @@ public class N5GameServerIf : MonoBehaviour
 		yield return null;
 	}
 	//---------------------------------------------------------------------------------------------------------
-	public void UpdateScore( int waveRecoud, int levelRecord, int attack )
+	public void UpdateScore( int waveRecord, int levelRecord, int attack )
 	{
 		if( doneGameServerAuth == false )
 			return;
@@ -528,7 +528,7 @@ public class N5GameServerIf : MonoBehaviour
 		if( string.IsNullOrEmpty( userIdxRecent ) == true)
 			return;
 
-		Connect.Instance.UpdateRanking( userIdxRecent, levelRecord.ToString(), waveRecoud.ToString(), attack.ToString(),
+		Connect.Instance.UpdateRanking( userIdxRecent, levelRecord.ToString(), waveRecord.ToString(), attack.ToString(),
 			(inResp) =>
 		{
 			Debug.LogWarning( "CallbackScoreSuccess - " + inResp.ToString() );

@@ -17,9 +17,9 @@ public struct XMLAttribute
     {
         this.name = name;
         // A struct constructor must assign every field before it can call an instance method such
-        // as RemoveCommensts.
+        // as RemoveComments.
         this.value = string.Empty;
-        this.value = RemoveCommensts(value);
+        this.value = RemoveComments(value);
     }
 
     public XMLAttribute(string name)
@@ -33,7 +33,7 @@ public struct XMLAttribute
         return this.value;
     }
 
-    string RemoveCommensts(string InString)
+    string RemoveComments(string InString)
     {
         int Index = InString.IndexOf(m_ConstCOMMENTS);
         if (Index > -1)
