@@ -94,12 +94,12 @@ public class LsCSVLoader {
 
 		if( dicPageAll.ContainsKey( inKey ) ) {
 
-			int tCloumnCount = GetColumnCountFromKeyString(inColumn);
+			int tColumnIndex = GetColumnIndexFromKeyString(inColumn);
 	
 			string[] tStringList = dicPageAll[inKey];
 
-			if( tCloumnCount >= 0 && tCloumnCount < tStringList.Length )
-				tResult = tStringList[tCloumnCount];
+			if( tColumnIndex >= 0 && tColumnIndex < tStringList.Length )
+				tResult = tStringList[tColumnIndex];
 			else 
 				tResult = null;
 
@@ -110,7 +110,7 @@ public class LsCSVLoader {
 		return tResult;
 	}
 
-	private int GetColumnCountFromKeyString( string inKey ) {
+	private int GetColumnIndexFromKeyString( string inKey ) {
 		if( dicHeader.ContainsKey(inKey) )
 			return dicHeader[inKey];
 		return -1;

@@ -258,10 +258,10 @@ public class N5ChannelInterface : MonoBehaviour
 			dicUserInfo["token"] as string
 			);
 
-		bool installedAlready = PlayerPrefs.GetInt("_INSTALLED_ALREADY" , -1) == -1 ? true : false; // -1 = Not Exist
+		bool isFirstInstall = PlayerPrefs.GetInt("_INSTALLED_ALREADY" , -1) == -1 ? true : false; // -1 = Not Exist
 		PlayerPrefs.SetInt("_INSTALLED_ALREADY" , 1);
 		
-		if(installedAlready)
+		if(isFirstInstall)
 		{
 			ActivationData();
 		}
