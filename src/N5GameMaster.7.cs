@@ -163,7 +163,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		if (!N5GameServerIf.Static.doneGameServerAuth)
 		{
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20018), delegate(N5UIDialogMessage.Result result)
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20018), delegate(N5UIDialogMessage.Result result)
 			{
 			});
 			return;
@@ -414,7 +414,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20012), null);
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH), null);
 			return;
 		}
 		N5GameServerIf.Static.RequestProductInfo();
@@ -425,12 +425,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20012), null);
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH), null);
 			return;
 		}
 		if (!N5GameServerIf.Static.doneGameServerAuth)
 		{
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20018), delegate(N5UIDialogMessage.Result result)
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20018), delegate(N5UIDialogMessage.Result result)
 			{
 			});
 			return;
@@ -560,7 +560,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20012), null);
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH), null);
 			return;
 		}
 		N5GameServerIf.Static.StartCoroutine(N5GameServerIf.Static.CoroutineBuyStoreGem(0));
@@ -570,7 +570,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20012), null);
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH), null);
 			return;
 		}
 		N5GameServerIf.Static.StartCoroutine(N5GameServerIf.Static.CoroutineBuyStoreGem(1));
@@ -580,7 +580,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20012), null);
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH), null);
 			return;
 		}
 		N5GameServerIf.Static.StartCoroutine(N5GameServerIf.Static.CoroutineBuyStoreGem(2));
@@ -590,7 +590,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20012), null);
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH), null);
 			return;
 		}
 		N5GameServerIf.Static.StartCoroutine(N5GameServerIf.Static.CoroutineBuyStoreGem(3));
@@ -600,7 +600,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20012), null);
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH), null);
 			return;
 		}
 		N5GameServerIf.Static.StartCoroutine(N5GameServerIf.Static.CoroutineBuyStoreGem(4));

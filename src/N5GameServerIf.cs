@@ -132,7 +132,7 @@ public class N5GameServerIf : MonoBehaviour
 		if( length > 8 )
 		{
 			N5SceneManager.Static.MessageBox( 
-				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20003), null );
+				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20003), null );
 			Debug.LogWarning( "Text Length - " + inputNickname.text.Length );
 			inputNickname.text = string.Empty;
 			return;
@@ -142,7 +142,7 @@ public class N5GameServerIf : MonoBehaviour
 		if( isSpaceOrSpecial == false )
 		{
 			N5SceneManager.Static.MessageBox( 
-				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20006), null );
+				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20006), null );
 			Debug.LogWarning( "CheckSpaceAndSpecial - " + inputNickname.text );
 			inputNickname.text = string.Empty;
 			return;
@@ -152,7 +152,7 @@ public class N5GameServerIf : MonoBehaviour
 		if( isContainBannedWords == false )
 		{
 			N5SceneManager.Static.MessageBox( 
-				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20004), null );
+				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20004), null );
 			Debug.LogWarning( "CheckBanned - " + inputNickname.text );
 			inputNickname.text = string.Empty;
 			return;
@@ -161,7 +161,7 @@ public class N5GameServerIf : MonoBehaviour
 		if( inputNickRecent.Length > 0 )
 		{
 			N5SceneManager.Static.MessageBox( 
-				N5UIDialogMessage.Type.OKCANCEL, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20007, inputNickRecent), CallbackNicknameConfirm );
+				N5UIDialogMessage.Type.OKCANCEL, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20007, inputNickRecent), CallbackNicknameConfirm );
 		}
 	}
 	//---------------------------------------------------------------------------------------------------------
@@ -196,7 +196,7 @@ public class N5GameServerIf : MonoBehaviour
 			inputNickname.text = string.Empty;
 			Debug.LogWarning( "CallbackUpdateNickFail - " + response );
 			N5SceneManager.Static.MessageBox( 
-				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20016), null );
+				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20016), null );
 
 			LsEventListener.Broadcast( "EVENT_ENABLE_WAIT_MASK", new object[] { false, string.Empty } );
 		});
@@ -426,7 +426,7 @@ public class N5GameServerIf : MonoBehaviour
 				Debug.LogWarning( "CallbackFailUpdate - " + inResp.state );
 				if( inResp.state == 100 )
 				{
-					N5SceneManager.Static.MessageBox( N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001),  N5Data.Static.GetString(20021), 
+					N5SceneManager.Static.MessageBox( N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE),  N5Data.Static.GetString(20021), 
 					(inResult)=>
 					{
 						Application.Quit();

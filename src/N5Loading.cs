@@ -167,7 +167,7 @@ public class N5Loading : MonoBehaviour
 			}
 			if (!isTeser)
 			{
-				N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), N5Data.Static.GetString(20017), delegate
+				N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20017), delegate
 				{
 					Debug.LogWarning("Applicaion Quit..");
 					Application.Quit();

@@ -106,7 +106,7 @@ public class N5UIDialogCoupon : MonoBehaviour {
 					// fixed English text.
 					string message = ( resp.state == 2 ? N5Data.Static.GetString( 20009 ) : (resp.state == 3 ? N5Data.Static.GetString( 20010 ) : (resp.state == 4 ? "Invalid Coupon!" : "DB ERROR!")) );
 
-					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001), message, null);
+					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), message, null);
 					Debug.Log ("UseCoupon Fail");
 				});
 			}

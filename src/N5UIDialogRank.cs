@@ -67,7 +67,7 @@ public class N5UIDialogRank : MonoBehaviour {
 				// Offline, the tab changes visually but no data request is sent and the old list
 				// stays shown.
 				if( Application.internetReachability == NetworkReachability.NotReachable ) {
-					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001) ,N5Data.Static.GetString(20012));
+					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE) ,N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH));
 					return ;
 				}
 				LsEventListener.Broadcast("EVENT_UI_DIALOG_RANK" , Type.STAGE);
@@ -76,7 +76,7 @@ public class N5UIDialogRank : MonoBehaviour {
 			( isOn ) => {
 				if( !isOn ) return ;
 				if( Application.internetReachability == NetworkReachability.NotReachable ) {
-					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001) ,N5Data.Static.GetString(20012));
+					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE) ,N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH));
 					return ;
 				}
 				LsEventListener.Broadcast("EVENT_UI_DIALOG_RANK" , Type.LEVEL);
@@ -85,7 +85,7 @@ public class N5UIDialogRank : MonoBehaviour {
 			( isOn ) => {
 				if( !isOn ) return ;
 				if( Application.internetReachability == NetworkReachability.NotReachable ) {
-					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001) ,N5Data.Static.GetString(20012));
+					N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE) ,N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH));
 					return ;
 				}
 				LsEventListener.Broadcast("EVENT_UI_DIALOG_RANK" , Type.POWER);

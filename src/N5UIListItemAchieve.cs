@@ -107,7 +107,7 @@ public class N5UIListItemAchieve : MonoBehaviour {
 	void Reward() {
 		// Offline, the claim is refused before any server call.
 		if( Application.internetReachability == NetworkReachability.NotReachable ) {
-			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(20001) ,N5Data.Static.GetString(20012));
+			N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE) ,N5Data.Static.GetString(eStringTable.ERROR_NETWORK_OR_AUTH));
 			return ;
 		}
 		// Claiming advances only the matching progress counter by one; the other is sent

@@ -1,5 +1,5 @@
 /// <summary>
-/// Ids of the string table (N5Data.GetString) for messages; the same messages use 20001 and 20012 elsewhere.
+/// Ids of the string table (N5Data.GetString) for messages.
 /// </summary>
 public static class eStringTable
 {

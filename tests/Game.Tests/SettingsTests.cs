@@ -46,7 +46,7 @@ public class SettingsTests
         Until(() => N5GameMaster.Static && N5GameMaster.Static != gm);
         Time.timeScale = 1f;
         Until(() => N5GameMaster.Static.GetState() == N5GameMaster.Status.IDLE);
-        Assert.Equal("알림", N5Data.Static.GetString(20001));
+        Assert.Equal("알림", N5Data.Static.GetString(eStringTable.ERROR_TITLE));
 
         gm = Start(fresh: false);
         Assert.Equal(SystemLanguage.Korean, N5Data.Static.languageSelected);
