@@ -33,18 +33,15 @@ public class LsCSVLoader {
 	protected void Load( string path, int columnKey = 0) {
 
 		TextAsset tTextAsset = (TextAsset)Resources.Load( path );
-		string tText = tTextAsset.text;
-		LoadFromText(tText, columnKey);
+		LoadFromText(tTextAsset.text, columnKey);
 	}
 
 	/// <summary>
 	/// The first line is the header and every later line is a row keyed by column columnKey.
 	/// </summary>
 	protected void LoadFromText( string text, int columnKey = 0) {
-		string pGameData = text;
-
 		// 파싱.
-		string[] tLines = Regex.Split (pGameData, LINE_SPLIT_RE);
+		string[] tLines = Regex.Split (text, LINE_SPLIT_RE);
 
 		// 키 데이터.
 		string[] tOpts = Regex.Split (tLines [0], SPLIT_RE);

@@ -103,9 +103,7 @@ public class LsGPGS : MonoBehaviour {
     	return;
     	}
 
-    	string id = constGoogleLeaderBoardId;
-
-    	UnityEngine.Social.ReportScore(inScore, id, (bool success)=>{
+    	UnityEngine.Social.ReportScore(inScore, constGoogleLeaderBoardId, (bool success)=>{
 						if (success) {
 							Debug.Log("ReportScore Success.. - " + inScore);
 						} else {
@@ -148,45 +146,35 @@ public class LsGPGS : MonoBehaviour {
 	    	// 50-stage goal. Progress is capped at 100.
 	    	double percent = (double)inStage / 10 * 100.0d;
 	    	if(percent > 100.0d ) percent = 100.0d;
-	    	string id = "CggInsP2ykIQAhAC";
-
-	    	UnityEngine.Social.ReportProgress ( id, percent, success => {
+	    	UnityEngine.Social.ReportProgress ( "CggInsP2ykIQAhAC", percent, success => {
 			});
 		}
 
 		if (IsValidAchievement("CggInsP2ykIQAhAD")) {
 	    	double percent = (double)inStage / 50 * 100.0d;
 	    	if(percent > 100.0d ) percent = 100.0d;
-	    	string id = "CggInsP2ykIQAhAD";
-
-	    	UnityEngine.Social.ReportProgress ( id, percent, success => {
+	    	UnityEngine.Social.ReportProgress ( "CggInsP2ykIQAhAD", percent, success => {
 			});
 		}
 
 			if (IsValidAchievement("CggInsP2ykIQAhAE")) {
 	    	double percent = (double)inStage / 100 * 100.0d;
 	    	if(percent > 100.0d ) percent = 100.0d;
-	    	string id = "CggInsP2ykIQAhAE";
-
-	    	UnityEngine.Social.ReportProgress ( id, percent, success => {
+	    	UnityEngine.Social.ReportProgress ( "CggInsP2ykIQAhAE", percent, success => {
 			});
 		}
 
 			if (IsValidAchievement("CggInsP2ykIQAhAF")) {
 	    	double percent = (double)inStage / 200 * 100.0d;
 	    	if(percent > 100.0d ) percent = 100.0d;
-	    	string id = "CggInsP2ykIQAhAF";
-
-	    	UnityEngine.Social.ReportProgress ( id, percent, success => {
+	    	UnityEngine.Social.ReportProgress ( "CggInsP2ykIQAhAF", percent, success => {
 			});
 		}
 
 			if (IsValidAchievement("CggInsP2ykIQAhAG")) {
 	    	double percent = (double)inStage / 300 * 100.0d;
 	    	if(percent > 100.0d ) percent = 100.0d;
-	    	string id = "CggInsP2ykIQAhAG";
-
-	    	UnityEngine.Social.ReportProgress ( id, percent, success => {
+	    	UnityEngine.Social.ReportProgress ( "CggInsP2ykIQAhAG", percent, success => {
 			});
 		}
   }
@@ -202,36 +190,28 @@ public class LsGPGS : MonoBehaviour {
 	    	// clamped), 66 and about 33.3.
 	    	double percent = (double)inLevel / 10 * 100.0d;
 	    	if(percent > 100.0d ) percent = 100.0d;
-	    	string id = "CggInsP2ykIQAhAJ";
-
-	    	UnityEngine.Social.ReportProgress ( id, percent, success => {
+	    	UnityEngine.Social.ReportProgress ( "CggInsP2ykIQAhAJ", percent, success => {
 			});
 		}
 
 		if (IsValidAchievement("CggInsP2ykIQAhAK")) {
 	    	double percent = (double)inLevel / 30 * 100.0d;
 	    	if(percent > 100.0d ) percent = 100.0d;
-	    	string id = "CggInsP2ykIQAhAK";
-
-	    	UnityEngine.Social.ReportProgress ( id, percent, success => {
+	    	UnityEngine.Social.ReportProgress ( "CggInsP2ykIQAhAK", percent, success => {
 			});
 		}
 
 		if (IsValidAchievement("CggInsP2ykIQAhAL")) {
 	    	double percent = (double)inLevel / 50 * 100.0d;
 	    	if(percent > 100.0d ) percent = 100.0d;
-	    	string id = "CggInsP2ykIQAhAL";
-
-	    	UnityEngine.Social.ReportProgress ( id, percent, success => {
+	    	UnityEngine.Social.ReportProgress ( "CggInsP2ykIQAhAL", percent, success => {
 			});
 		}
 
 			if (IsValidAchievement("CggInsP2ykIQAhAM")) {
 	    	double percent = (double)inLevel / 99 * 100.0d;
 	    	if(percent > 100.0d ) percent = 100.0d;
-	    	string id = "CggInsP2ykIQAhAM";
-
-	    	UnityEngine.Social.ReportProgress ( id, percent, success => {
+	    	UnityEngine.Social.ReportProgress ( "CggInsP2ykIQAhAM", percent, success => {
 			});
 		}
   	}

@@ -18,8 +18,7 @@ public class N5CSVParserKnight : LsCSVLoader
     {
         Load("Data/knight", 0);
 
-        List<string> listKeys = GetKeyColumnList();
-        foreach (string key in listKeys)
+        foreach (string key in GetKeyColumnList())
         {
             int inKey = int.Parse(key);
             // The table's decimals use a dot, whatever the device's locale.
@@ -35,8 +34,7 @@ public class N5CSVParserKnight : LsCSVLoader
     {
         LoadFromText(inText);
 
-        List<string> listKeys = GetKeyColumnList();
-        foreach (string key in listKeys)
+        foreach (string key in GetKeyColumnList())
         {
             int inKey = int.Parse(key);
             float gc = float.Parse(GetString(inKey, "gc_value"), CultureInfo.InvariantCulture);

@@ -112,9 +112,7 @@ public class N5ChannelInterface : MonoBehaviour
 
     public bool IsEnableOverlayPermission()
     {
-        bool isEnable = true;
-        isEnable = CallSDKApiReturnType<bool>("IsEnableOverlayPermission");
-        return isEnable;
+        return CallSDKApiReturnType<bool>("IsEnableOverlayPermission");
     }
 
     void RunOnUiThread_ShowFloating()

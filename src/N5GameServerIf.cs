@@ -128,8 +128,7 @@ public class N5GameServerIf : MonoBehaviour
 
 		Debug.LogWarning( "Input Nickname - " + inputNickname.text );
 
-		var length = inputNickRecent.Length;
-		if( length > 8 )
+		if( inputNickRecent.Length > 8 )
 		{
 			N5SceneManager.Static.MessageBox( 
 				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20003), null );
@@ -138,8 +137,7 @@ public class N5GameServerIf : MonoBehaviour
 			return;
 		}
 
-		var isSpaceOrSpecial = CheckSpaceAndSpecial( inputNickRecent );
-		if( isSpaceOrSpecial == false )
+		if( CheckSpaceAndSpecial( inputNickRecent ) == false )
 		{
 			N5SceneManager.Static.MessageBox( 
 				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20006), null );
@@ -148,8 +146,7 @@ public class N5GameServerIf : MonoBehaviour
 			return;
 		}
 
-		var isContainBannedWords = CheckBanned( inputNickRecent );
-		if( isContainBannedWords == false )
+		if( CheckBanned( inputNickRecent ) == false )
 		{
 			N5SceneManager.Static.MessageBox( 
 				N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20004), null );
@@ -342,9 +339,7 @@ public class N5GameServerIf : MonoBehaviour
 		if( doneGameServerAuth == false )
 			return;
 		
-		var str = inStep;
-		
-		Connect.Instance.UpdateTutorialStep( userIdxRecent, str.ToString(),
+		Connect.Instance.UpdateTutorialStep( userIdxRecent, inStep.ToString(),
 		(resp) =>
 		{
 
@@ -774,8 +769,7 @@ public class N5GameServerIf : MonoBehaviour
 			{
 				if(tParse.Length > 1)
 				{
-					int idx = int.Parse(tParse);
-					haveKnight.Add(idx);
+					haveKnight.Add(int.Parse(tParse));
 				}
 			}
 		}
@@ -789,8 +783,7 @@ public class N5GameServerIf : MonoBehaviour
 			{
 				if(tParse.Length > 1)
 				{
-					int idx = int.Parse(tParse);
-					haveReserve.Add(idx);
+					haveReserve.Add(int.Parse(tParse));
 				}
 			}
 		}
