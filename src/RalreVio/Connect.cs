@@ -668,7 +668,7 @@ namespace RalreVio
       request.AddField("mixcode", mixcode);
       request.AddField("os", os);
       request.AddField("osvers", osvers);
-      request.AddField("time", System.Convert.ToInt64(time).ToString());
+      request.AddField("time", time.ToString());
       request.AddField("sign", sign);
 
       // Start the HTTP request
@@ -717,7 +717,7 @@ namespace RalreVio
       request.AddField("playerid", playerid);
       request.AddField("playerlevel", playerlevel);
       request.AddField("role", role);
-      request.AddField("time", System.Convert.ToInt64(time).ToString());
+      request.AddField("time", time.ToString());
       request.AddField("sign", sign);
 
       // Start the HTTP request
@@ -766,7 +766,7 @@ namespace RalreVio
       request.AddField("playerid", playerid);
       request.AddField("playerlevel", playerlevel);
       request.AddField("role", role);
-      request.AddField("time", System.Convert.ToInt64(time).ToString());
+      request.AddField("time", time.ToString());
       request.AddField("sign", sign);
 
       // Start the HTTP request
@@ -858,7 +858,7 @@ namespace RalreVio
       request.AddField("mixcode", mixcode); //난수
       request.AddField("os", os);
       request.AddField("osvers", osvers); //버전
-      request.AddField("time", System.Convert.ToInt64(time).ToString());
+      request.AddField("time", time.ToString());
       request.AddField("token", token);
 
       // Start the HTTP request
