@@ -10,9 +10,9 @@ using UnityEngine.UI;
 /// settings. Each dialog it opens is registered with N5SceneManager so the back key closes the most
 /// recently opened one first.
 /// </summary>
-public class N5Lobby : LsState<N5Lobby.af>
+public class N5Lobby : LsState<N5Lobby.State>
 {
-	public enum af { READY, END }
+	public enum State { READY, END }
 
     public GameObject prefabCanvasPlay;
     
