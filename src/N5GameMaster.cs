@@ -1372,7 +1372,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
 
 
-        textReviewMessage.text      = N5Data.Static.GetString(UiGrid.TITLE_REVIEW);
+        textReviewMessage.text      = N5Data.Static.GetString(UiStringTable.TITLE_REVIEW);
 
 
 

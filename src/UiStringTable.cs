@@ -1,7 +1,7 @@
 /// <summary>
 /// Ids of the string table (N5Data.GetString) for screen texts.
 /// </summary>
-public static class UiGrid
+public static class UiStringTable
 {
 	public const int TITLE_REVIEW = 10208;
 }
