@@ -51,12 +51,12 @@ public static class LsUtil
         Object.Destroy(objectSound, clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch)));
     }
 
-    public static void SetLayerReculsively(GameObject go, int layer)
+    public static void SetLayerRecursively(GameObject go, int layer)
     {
         go.layer = layer;
         foreach (Transform child in go.transform)
         {
-            SetLayerReculsively(child.gameObject, layer);
+            SetLayerRecursively(child.gameObject, layer);
         }
     }
 

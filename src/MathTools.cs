@@ -22,13 +22,13 @@ public static class LsMath
     /// </summary>
     public static bool IsEqualXY(Vector3 inR, Vector3 inL, float error = 0.0001f)
     {
-        return DistanceSqrt_XY(inR - inL) < error;
+        return DistanceSqr_XY(inR - inL) < error;
     }
 
     /// <summary>
     /// inPoint is a struct copy, so zeroing z does not change the caller's vector.
     /// </summary>
-    public static float DistanceSqrt_XY(Vector3 inPoint)
+    public static float DistanceSqr_XY(Vector3 inPoint)
     {
         inPoint.z = 0f;
         return Vector3.SqrMagnitude(inPoint);
@@ -39,10 +39,10 @@ public static class LsMath
     /// </summary>
     public static bool IsEqualXZ(Vector3 inR, Vector3 inL, float error = 0.0001f)
     {
-        return DistanceSqrt_XZ(inR - inL) < error;
+        return DistanceSqr_XZ(inR - inL) < error;
     }
 
-    public static float DistanceSqrt_XZ(Vector3 inPoint)
+    public static float DistanceSqr_XZ(Vector3 inPoint)
     {
         inPoint.y = 0f;
         return Vector3.SqrMagnitude(inPoint);
@@ -55,7 +55,7 @@ public static class LsMath
         return temp;
     }
 
-    public static Quaternion QuaternionFromLootAt(Vector3 inLookAt)
+    public static Quaternion QuaternionFromLookAt(Vector3 inLookAt)
     {
         return Quaternion.LookRotation(inLookAt, Vector3.up);
     }

@@ -102,7 +102,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         }
         
         // CAPTURE and RUN_AWAY moved the object to layer 20.
-        LsUtil.SetLayerReculsively(this.gameObject, LayerMask.NameToLayer("unit"));
+        LsUtil.SetLayerRecursively(this.gameObject, LayerMask.NameToLayer("unit"));
         SetNextState(ai.READY);
         NextState();
     }
