@@ -77,9 +77,9 @@ public static class LsMath
     {
         if (minValue > maxValue)//check value
         {
-            int deep = maxValue;
+            int temp = maxValue;
             maxValue = minValue;
-            minValue = deep;
+            minValue = temp;
         }
 
 

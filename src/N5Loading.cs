@@ -150,22 +150,22 @@ public class N5Loading : MonoBehaviour
 			// Polls until one callback fires. Only response state 0 counts as a tester; an error
 			// counts as not. yield break keeps the scene from loading while the quit dialog is
 			// shown.
-			bool isTeser = false;
+			bool isTester = false;
 			bool onCheckTester = true;
 			RalreVio.Connect.Instance.IsTester(delegate(RalreVio.Resp resp)
 			{
-				isTeser = resp.state == 0;
+				isTester = resp.state == 0;
 				onCheckTester = false;
 			}, delegate
 			{
-				isTeser = false;
+				isTester = false;
 				onCheckTester = false;
 			});
 			while (onCheckTester)
 			{
 				yield return null;
 			}
-			if (!isTeser)
+			if (!isTester)
 			{
 				N5SceneManager.Static.MessageBox(N5UIDialogMessage.Type.OK, true, N5Data.Static.GetString(eStringTable.ERROR_TITLE), N5Data.Static.GetString(20017), delegate
 				{

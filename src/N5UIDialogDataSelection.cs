@@ -45,12 +45,12 @@ public class N5UIDialogDataSelection : MonoBehaviour {
 	}
 
 	// Result
-	public void Initialize(UserInfo userInfo, DateTime sever, DateTime local) {
+	public void Initialize(UserInfo userInfo, DateTime server, DateTime local) {
 		textServerLevel.text = userInfo.Level.ToString();
 		textServerStage.text = userInfo.RecentWave.ToString();
 		textServerGem.text = userInfo.Gem.ToString();
 		textServerGold.text = userInfo.Gold.ToString();
-		textServerDate.text = sever.ToShortDateString();
+		textServerDate.text = server.ToShortDateString();
 		int power = 0;
 		foreach( int idx in userInfo.HaveKnight ) {
 			power += N5Data.Static.GetPowerFromKnightTable( idx );

@@ -44,7 +44,7 @@ public class N5UIDialogPlay : MonoBehaviour {
 		// 초기화 기다림.
 		yield return new WaitForSeconds(0.5f);
 
-		bool		buttonInteracterble = false;
+		bool		buttonInteractable = false;
 
 		while (true) {
 			
@@ -56,7 +56,7 @@ public class N5UIDialogPlay : MonoBehaviour {
 				buttonPlayWithAd.interactable = LsAdHelper.Static.IsThereAds();
 
 				// 버튼 체크 상태가  처음 바뀔때 마다 연출 해줌.
-				if( !buttonInteracterble && buttonPlayWithAd.interactable ) {
+				if( !buttonInteractable && buttonPlayWithAd.interactable ) {
 					buttonPlayWithAd.transform.localScale = Vector3.one * 1.25f;
 					TweenScale tweenScale = TweenScale.Begin( buttonPlayWithAd.gameObject, 0.25f, Vector3.one);
 					tweenScale.method = UITweener.Method.BounceIn;
@@ -70,7 +70,7 @@ public class N5UIDialogPlay : MonoBehaviour {
 				}
 			}
 			
-			buttonInteracterble = buttonPlayWithAd.interactable;
+			buttonInteractable = buttonPlayWithAd.interactable;
 			yield return new WaitForSeconds(1.0f);
 		}		
 	}
@@ -131,8 +131,8 @@ public class N5UIDialogPlay : MonoBehaviour {
 	public static int CalculateStartStage() {
 		// Rounds maxWave down to a multiple of the interval and adds one, e.g. maxWave 57 and
 		// interval 10 give 51, capped at stageMaxJump.
-		int attempWave =  N5Application.Static.saveData.maxWave / N5Config.Static.stageIntervalPlayWithAd * N5Config.Static.stageIntervalPlayWithAd + 1;
+		int attemptWave =  N5Application.Static.saveData.maxWave / N5Config.Static.stageIntervalPlayWithAd * N5Config.Static.stageIntervalPlayWithAd + 1;
 
-		return (attempWave > N5Config.Static.stageMaxJump ? N5Config.Static.stageMaxJump : attempWave);
+		return (attemptWave > N5Config.Static.stageMaxJump ? N5Config.Static.stageMaxJump : attemptWave);
 	}
 }
