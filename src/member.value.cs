@@ -318,33 +318,33 @@ public class N5UIPopup : MonoBehaviour
 	{
 		// Registration ignores duplicates, so enabling the same popup twice still leaves one
 		// entry.
-		if (!listActivae.Contains(inPopup))
+		if (!listActive.Contains(inPopup))
 		{
-			listActivae.Add(inPopup);
+			listActive.Add(inPopup);
 		}
 	}
 	public static void Unregister(N5UIPopup inPopup)
 	{
-		if (listActivae.Contains(inPopup))
+		if (listActive.Contains(inPopup))
 		{
-			listActivae.Remove(inPopup);
+			listActive.Remove(inPopup);
 		}
 	}
 	public static bool IsThereAny()
 	{
-		return listActivae.Count > 0;
+		return listActive.Count > 0;
 	}
 	public static void ClearAll()
 	{
 		// The loop iterates over a copy. Deactive triggers OnDisable, which removes the popup from
-		// listActivae, and changing the live list during foreach would throw.
-		foreach (N5UIPopup popup in new System.Collections.Generic.List<N5UIPopup> (listActivae))
+		// listActive, and changing the live list during foreach would throw.
+		foreach (N5UIPopup popup in new System.Collections.Generic.List<N5UIPopup> (listActive))
 		{
 			popup.Deactive();
 		}
 		// Clears the list anyway in case any entry was already inactive, because such an entry's
 		// OnDisable would not run again to unregister it.
-		listActivae.Clear();
+		listActive.Clear();
 	}
 	protected void Deactive()
 	{
@@ -358,7 +358,7 @@ public class N5UIPopup : MonoBehaviour
 	{
 		Unregister(this);
 	}
-	private static System.Collections.Generic.List<N5UIPopup> listActivae = new System.Collections.Generic.List<N5UIPopup> ();
+	private static System.Collections.Generic.List<N5UIPopup> listActive = new System.Collections.Generic.List<N5UIPopup> ();
     public N5UIPopup()
     {
     }
