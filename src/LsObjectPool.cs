@@ -117,7 +117,7 @@ public class LsObjectPool : MonoBehaviour
 			dicObjectActive.Add(inType, new List<GameObject>());
 		}
 		if (dicTypeRoot.ContainsKey(inType) == false) {
-			GameObject aGameObject = new GameObject(inType.ToString());
+			GameObject aGameObject = new GameObject(inType);
 			aGameObject.transform.parent = transform;
 			dicTypeRoot[inType] = aGameObject;
 		}
@@ -125,7 +125,7 @@ public class LsObjectPool : MonoBehaviour
 		List<GameObject> list = dicObject[inType];
 
 		for (int i = 0; i < inSize; i++) {
-			GameObject aObject = (GameObject)GameObject.Instantiate(dicPrefab[inType]);
+			GameObject aObject = GameObject.Instantiate(dicPrefab[inType]);
 
 			list.Add(aObject);
 			aObject.AddComponent<LsObjectLastAccessTime>();
@@ -160,7 +160,7 @@ public class LsObjectPool : MonoBehaviour
 			{
 				Debug.LogError("LsObjectPool.Take - " + inType);
 			}
-			aObject = (GameObject)GameObject.Instantiate(dicPrefab[inType]);
+			aObject = GameObject.Instantiate(dicPrefab[inType]);
 			aObject.AddComponent<LsObjectLastAccessTime>();
 			aObject.SetActive(false);
 			aObject.transform.SetParent(dicTypeRoot[inType].transform);

@@ -28,7 +28,7 @@ public class LsUICanvasFadein : MonoBehaviour
 
 		// Can't find component. Add component.
 		if (!canvasGroup)
-			canvasGroup = gameObject.AddComponent<CanvasGroup>() as CanvasGroup;
+			canvasGroup = gameObject.AddComponent<CanvasGroup>();
 
 		// If this function called twice, Re-Start corution.
 		StopAllCoroutines();

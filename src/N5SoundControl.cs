@@ -30,7 +30,7 @@ public class N5SoundControl : MonoBehaviour
 	/// Looks the AudioSource up again on each event; a missing source is skipped.
 	/// </summary>
 	void EVENT_FX_SOUND_PAUSE(bool isPause) {
-		audioSource = gameObject.gameObject.GetComponent<AudioSource>();
+		audioSource = gameObject.GetComponent<AudioSource>();
 		if (audioSource)
 			audioSource.enabled =!isPause;
 	}

@@ -100,7 +100,7 @@ public class N5UIDialogAttendance : MonoBehaviour {
 
 		// The fill-in of past days totals about two seconds at most, e.g. 28 toggles give about
 		// 0.071 seconds per day.
-		float interval = 2.0f / (float)arrayToggle.Length;
+		float interval = 2.0f / arrayToggle.Length;
 
 		for (int a = 0; a < arrayToggle.Length;++a) {
 			int dayCurrent = a + 1;

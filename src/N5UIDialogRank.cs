@@ -150,7 +150,7 @@ public class N5UIDialogRank : MonoBehaviour {
 				continue ;
 			}
 			
-			N5UIListItemRank new_item = GameObject.Instantiate(listItemTemplete) as N5UIListItemRank;
+			N5UIListItemRank new_item = GameObject.Instantiate(listItemTemplete);
 			new_item.transform.SetParent(transformContent, false);
 			new_item.Initialize(rank, list_item , inType , spriteRankIcon01 , spriteRankIcon02, spriteRankIcon03);
 			listItem.Add(new_item);
