@@ -256,8 +256,7 @@ public class N5Loading : MonoBehaviour
 
 	public void ON_CLICK_UPDATE_YES()
 	{
-		string market_url = N5Data.Static.GetConfig().market_url;
-		Application.OpenURL(market_url);
+		Application.OpenURL(N5Data.Static.GetConfig().market_url);
 		// updateDenied stays false on this path, so no second prompt follows.
 		canvasUpdate.SetActive(value: false);
 	}

@@ -248,8 +248,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
 
         // Always loads "S2_Play", whatever sceneCurrent holds.
         UnregisterCloseAll();
-        AsyncOperation async = SceneManager.LoadSceneAsync("S2_Play");
-        yield return async;
+        yield return SceneManager.LoadSceneAsync("S2_Play");
 
         objectFade.SetActive(false);
     }

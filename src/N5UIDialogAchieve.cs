@@ -132,8 +132,7 @@ public class N5UIDialogAchieve : MonoBehaviour
         {
             // Any reward other than gem or gold is treated as a knight, with rewardValue as the
             // knight-table id.
-            string iconName  = "Sprites/knight/" + N5Data.Static.GetIconFromKnightTable(rewardValue);
-            retSprite = Resources.Load<Sprite>(iconName);
+            retSprite = Resources.Load<Sprite>("Sprites/knight/" + N5Data.Static.GetIconFromKnightTable(rewardValue));
         }
 
         return retSprite;
@@ -221,9 +220,7 @@ public class N5UIDialogAchieve : MonoBehaviour
             listItem.transform.localScale = Vector3.one;
             listItem.transform.localPosition = Vector3.zero;
 
-            string desc              = LsUtil.StringFormat(aAchieve.desc, aAchieve.value);
-
-            listItem.textContent.text = desc;
+            listItem.textContent.text = LsUtil.StringFormat(aAchieve.desc, aAchieve.value);
 
             // Items at or below the claimed progress count as complete, and their count sets the
             // scroll focus.

@@ -22,9 +22,7 @@ public class N5UIDialogCoupon : MonoBehaviour {
 				buttonOK.interactable = false;
 				buttonClose.interactable = false;
 
-				string couponCode = inputField.text;
-
-				Connect.Instance.UseCoupon( N5GameServerIf.Static.userIdxRecent, couponCode, (Resp resp) => {
+				Connect.Instance.UseCoupon( N5GameServerIf.Static.userIdxRecent, inputField.text, (Resp resp) => {
 
 					buttonOK.interactable = true;
 					buttonClose.interactable = true;

@@ -20,7 +20,6 @@ public class N5UIShareRewardSwitch : MonoBehaviour
 	}
 	public void EVENT_OFF_SHARE_REWARD_SWITCH()
 	{
-		var shareReward = (N5GameServerIf.Static.userInfoReceived.ShareReward > 0);
-		gameObject.SetActive (shareReward);
+		gameObject.SetActive (N5GameServerIf.Static.userInfoReceived.ShareReward > 0);
 	}
 }

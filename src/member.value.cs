@@ -33,8 +33,7 @@ public class N5UIListItemKnight : MonoBehaviour
 	/// </summary>
 	public void Initialize(int inId, N5GameMaster inGM, bool isNew, bool satisfyLevel, bool satisfyLevelGold, string inPriceText, string inPriceSell)
 	{
-		string iconPath = "Sprites/knight/" + N5Data.Static.GetIconFromKnightTable(inId);
-		Sprite iconSprite = Resources.Load<Sprite>(iconPath);
+		Sprite iconSprite = Resources.Load<Sprite>("Sprites/knight/" + N5Data.Static.GetIconFromKnightTable(inId));
 		knightIcon.sprite = iconSprite;
 		knightIconTemp.sprite = iconSprite;
 		textPower.text = N5Data.Static.GetPowerFromKnightTable(inId).ToString();
