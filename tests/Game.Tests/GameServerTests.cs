@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// Login (J2), nickname (J3) and gems the server grants, through N5ChannelInterface and N5GameServerIf as the
+// Login, nickname and gems the server grants, through N5ChannelInterface and N5GameServerIf as the
 // global object joins them, against the game-server stand-in started in-process on a loopback port.
 public class GameServerTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// The knight manager, gacha and stores (J10 to J14) as the host starts the game: S2_Play's title screen
+// The knight manager, gacha and stores as the host starts the game: S2_Play's title screen
 // after signing in to the game-server stand-in (in-process on loopback) with a seeded account.
 public class KnightStoreTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// The enemy rows (issue 6) in S2_Play as the host builds it: offline to the title, Start, then the
+// The enemy rows in S2_Play as the host builds it: offline to the title, Start, then the
 // rows of wave 1 (stage.csv) as N5GameMaster spawns them; they are random, so the tests take them as they come.
 public class N5EnemyForceTests
 {

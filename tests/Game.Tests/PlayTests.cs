@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// The play jobs (J4 to J9) through S2_Play as the host builds it: signed in to the game-server stand-in
+// The play jobs through S2_Play as the host builds it: signed in to the game-server stand-in
 // in-process, Start on the title, then the player's own touches and buttons.
 public class PlayTests
 {
