@@ -10,9 +10,9 @@ using System.Collections.Generic;
 /// tile toward the wall, a block pushed past row 10 crashes into it, and the next stage's row
 /// comes in at row 0. The wave ends when its last stage is in and no block is left.
 /// </summary>
-public class N5EnemyForce : LsState<N5EnemyForce.ab>
+public class N5EnemyForce : LsState<N5EnemyForce.State>
 {
-    public enum ab { READY, SPAWN, TURN, MOVE, END }
+    public enum State { READY, SPAWN, TURN, MOVE, END }
 
     const int W = 6, H = 11;
     const float timeMove = 0.5f;
@@ -40,7 +40,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
     }
 
     // The princess has fallen: the rows stop, and no wave is cleared after her.
-    void EVENT_END_OF_GAME() { SetNextState(ab.END); }
+    void EVENT_END_OF_GAME() { SetNextState(State.END); }
 
     void OnDestroy()
     {
@@ -61,7 +61,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
         dicBoss.Clear();
         dicBossTurn.Clear();
         fired = false;
-        m_State = ab.READY;
+        m_State = State.READY;
     }
 
     public void FirstSpawn()
@@ -75,16 +75,16 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
     /// </summary>
     public void StartGame()
     {
-        if (m_State == ab.SPAWN)
+        if (m_State == State.SPAWN)
             return;
 
         StopAllCoroutines();
-        Goto(ab.TURN);
+        Goto(State.TURN);
     }
 
     public bool CanControlAim()
     {
-        return m_State == ab.TURN;
+        return m_State == State.TURN;
     }
 
     public N5UnitBlock GetMonster(int tileX, int tileZ)
@@ -305,14 +305,14 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
     /// </summary>
     bool CheckWaveEnd()
     {
-        if (m_State == ab.END || IsThereAnyMonster() || N5Data.Static.IsThereStageInWave(wave, nextStage))
+        if (m_State == State.END || IsThereAnyMonster() || N5Data.Static.IsThereStageInWave(wave, nextStage))
             return false;
 
         bool alreadyFinal = wave >= N5Data.Static.GetFinalWaveNumber();
         if (!alreadyFinal)
             wave++;
 
-        SetNextState(ab.END);
+        SetNextState(State.END);
         LsEventListener.Broadcast("EVENT_NEXT_WAVE", wave, alreadyFinal);
         return true;
     }
@@ -333,8 +333,8 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
     void EVENT_ATTACK_STATE_END()
     {
         fired = false;
-        if (m_State == ab.TURN)
-            SetNextState(ab.MOVE);
+        if (m_State == State.TURN)
+            SetNextState(State.MOVE);
     }
 
     /// <summary>
@@ -396,7 +396,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
     IEnumerator SPAWN_STATE()
     {
         SpawnWave();
-        Goto(ab.TURN);
+        Goto(State.TURN);
         yield break;
     }
 
@@ -411,12 +411,12 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
             duration = N5Config.Static.monsterMoveDuration;
 
         float time = duration;
-        while (m_State == ab.TURN) {
+        while (m_State == State.TURN) {
             if (!fired) {
                 time -= Time.deltaTime;
                 LsEventListener.Broadcast("EVENT_UI_SET_MOBMOVE_TIMER", time, duration);
                 if (time < 0f)
-                    SetNextState(ab.MOVE);
+                    SetNextState(State.MOVE);
             }
             yield return null;
         }
@@ -449,14 +449,14 @@ public class N5EnemyForce : LsState<N5EnemyForce.ab>
 
         LsEventListener.Broadcast("EVENT_MONSTER_APPROACH_WARNING", IsThereAny(0, W - 1, H - 1, H - 1));
 
-        if (m_State == ab.MOVE && !CheckWaveEnd())
-            SetNextState(ab.TURN);
+        if (m_State == State.MOVE && !CheckWaveEnd())
+            SetNextState(State.TURN);
         NextState();
     }
 
     IEnumerator END_STATE()
     {
-        while (m_State == ab.END)
+        while (m_State == State.END)
             yield return null;
 
         NextState();

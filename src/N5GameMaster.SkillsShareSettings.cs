@@ -11,7 +11,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 {
     private IEnumerator CoroutineCheckSkillButton()
     {
-        N5EnemyForce.ab preStateEnemy = N5EnemyForce.ab.END;
+        N5EnemyForce.State preStateEnemy = N5EnemyForce.State.END;
         N5UnitPlayer.State preStatePlayer = N5UnitPlayer.State.END;
 
         GameSaveData saveData = N5Application.Static.saveData;

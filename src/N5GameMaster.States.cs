@@ -519,7 +519,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		
 		LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
 		
-		enemyForce.SetNextState(N5EnemyForce.ab.SPAWN);
+		enemyForce.SetNextState(N5EnemyForce.State.SPAWN);
 		playerScript.SetNextState(N5UnitPlayer.State.IDLE);
 		SetNextState(Status.ON_GAME);
 		NextState();
