@@ -4,9 +4,9 @@ using UnityEngine;
 /// Aiming guide: a row of dots scrolls out from the arrow along the aim direction. It ends at
 /// lineLength or at the first wall or enemy hit, and an end marker sits at that point.
 /// </summary>
-public class N5GuideLine : LsState<N5GuideLine.ae>
+public class N5GuideLine : LsState<N5GuideLine.State>
 {
-	public enum ae
+	public enum State
 	{
 		DISABLE,
 		AIMMING,
@@ -79,7 +79,7 @@ public class N5GuideLine : LsState<N5GuideLine.ae>
 		// Stops coroutines from an earlier enable, so the state machine restarts in DISABLE with
 		// every dot hidden.
 		StopAllCoroutines();
-		Goto(ae.DISABLE);
+		Goto(State.DISABLE);
 	}
 
 	private void Update()
@@ -91,7 +91,7 @@ public class N5GuideLine : LsState<N5GuideLine.ae>
 		// The start point is taken once per Aiming call. Moving the arrow afterwards does not move
 		// the line until Aiming is called again.
 		startPosition = transformArrow.position;
-		SetNextState(ae.AIMMING);
+		SetNextState(State.AIMMING);
 	}
 
 	public void UpdateAimDirection(float inDegree)
@@ -125,7 +125,7 @@ public class N5GuideLine : LsState<N5GuideLine.ae>
 			arrayGameObjectDot[index].gameObject.SetActive(value: false);
 		}
 		endObject.SetActive(value: false);
-		while (m_State == ae.DISABLE)
+		while (m_State == State.DISABLE)
 		{
 			yield return null;
 		}
@@ -142,7 +142,7 @@ public class N5GuideLine : LsState<N5GuideLine.ae>
 		}
 		endObject.SetActive(value: true);
 		float radius = N5Config.Static.unitRadius;
-		while (m_State == ae.AIMMING)
+		while (m_State == State.AIMMING)
 		{
 			// A sphere of unit radius is cast rather than a thin ray, so the hit is where a
 			// unit-sized body would first touch.
