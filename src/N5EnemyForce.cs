@@ -263,7 +263,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
         block.InitHealth(hp);
         objectBlock.transform.position = TilePosition(x, z);
         objectBlock.SetActive(true);
-        block.Goto(N5UnitBlock.ah.ALIVE);
+        block.Goto(N5UnitBlock.State.ALIVE);
 
         tile[x, z] = block;
         return block;
@@ -436,8 +436,8 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
                 tile[x, z + 1] = block;
                 if (z + 1 < H)
                     iTween.MoveTo(block.gameObject, TilePosition(x, z + 1), timeMove);
-                else if (block.GetState() == N5UnitBlock.ah.ALIVE)
-                    block.SetNextState(N5UnitBlock.ah.CRASH_WALL);
+                else if (block.GetState() == N5UnitBlock.State.ALIVE)
+                    block.SetNextState(N5UnitBlock.State.CRASH_WALL);
             }
         }
 

@@ -7,9 +7,9 @@ using System.Collections;
 /// shows a damage digit; at 0 HP the block goes DEAD and asks N5EnemyForce to remove it; touching
 /// the wall (N5CollideWallNear) or being pushed past the last row sends it to CRASH_WALL.
 /// </summary>
-public class N5UnitBlock : N5Unit<N5UnitBlock.ah>
+public class N5UnitBlock : N5Unit<N5UnitBlock.State>
 {
-    public enum ah { READY, ALIVE, DEAD, CRASH_WALL }
+    public enum State { READY, ALIVE, DEAD, CRASH_WALL }
     public enum Type { NORMAL, LEADER, BOSS, GOLD }
     public enum DamagedBy { UNIT, SPEAR_TRAP, THUNDER, FIREBALL, BOMB }
 
@@ -46,21 +46,21 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.ah>
     /// </summary>
     public void Damage(int inDamage, DamagedBy inBy)
     {
-        if (m_State != ah.ALIVE)
+        if (m_State != State.ALIVE)
             return;
 
         health -= inDamage;
         if (health <= 0)
-            SetNextState(ah.DEAD);
+            SetNextState(State.DEAD);
     }
 
     protected void OnCollisionEnter(Collision inCollider)
     {
-        if (m_State != ah.ALIVE)
+        if (m_State != State.ALIVE)
             return;
 
         if (inCollider.gameObject.GetComponent<N5CollideWallNear>()) {
-            SetNextState(ah.CRASH_WALL);
+            SetNextState(State.CRASH_WALL);
             return;
         }
 
@@ -91,7 +91,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.ah>
 
     IEnumerator ALIVE_STATE()
     {
-        while (m_State == ah.ALIVE)
+        while (m_State == State.ALIVE)
             yield return null;
 
         NextState();
@@ -106,7 +106,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.ah>
         foreach (N5FxControl aFxControl in arrayFx)
             aFxControl.Stop();
 
-        while (m_State == ah.DEAD)
+        while (m_State == State.DEAD)
             yield return null;
 
         NextState();

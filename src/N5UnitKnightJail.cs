@@ -100,7 +100,7 @@ public class N5UnitKnightJail : N5UnitBlock {
     }
     
     private IEnumerator READY_STATE() {
-        while (m_State == ah.READY) {
+        while (m_State == State.READY) {
             yield return null;
         }
 
@@ -108,7 +108,7 @@ public class N5UnitKnightJail : N5UnitBlock {
     }
 
     private IEnumerator ALIVE_STATE() {
-        while (m_State == ah.ALIVE) {
+        while (m_State == State.ALIVE) {
             yield return null;
         }
 
@@ -131,7 +131,7 @@ public class N5UnitKnightJail : N5UnitBlock {
             aFxControl.Stop();
         }
 
-        while (m_State == ah.DEAD) {
+        while (m_State == State.DEAD) {
             yield return null;
         }
 

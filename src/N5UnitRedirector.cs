@@ -83,7 +83,7 @@ public class N5UnitRedirector : N5UnitBlock
 
     IEnumerator READY_STATE()
     {
-        while(m_State == ah.READY)
+        while(m_State == State.READY)
         {
             yield return null;
         }
@@ -93,7 +93,7 @@ public class N5UnitRedirector : N5UnitBlock
 
     IEnumerator ALIVE_STATE()
     {
-        while(m_State == ah.ALIVE)
+        while(m_State == State.ALIVE)
         {
             yield return null;
         }

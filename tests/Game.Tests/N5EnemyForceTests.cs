@@ -31,7 +31,7 @@ public class N5EnemyForceTests
         {
             List<N5UnitBlock> row = Row(z);
             Assert.InRange(row.Count, 1, 4);
-            Assert.All(row, b => Assert.Equal((N5UnitBlock.ah.ALIVE, 3 - z), (b.GetState(), b.GetLevel())));
+            Assert.All(row, b => Assert.Equal((N5UnitBlock.State.ALIVE, 3 - z), (b.GetState(), b.GetLevel())));
         }
         Assert.Empty(Enumerable.Range(3, 8).SelectMany(Row));
         Assert.Equal("3", master.textLine.text);
@@ -65,7 +65,7 @@ public class N5EnemyForceTests
         Until(() => PrincessHP < hp);
         PlayerLoop.RunFrames(3);
         Assert.Equal(hp - front.Count * N5Config.Static.damageMobNormal, PrincessHP);
-        Assert.All(front, b => Assert.Equal(N5UnitBlock.ah.CRASH_WALL, b.GetState()));
+        Assert.All(front, b => Assert.Equal(N5UnitBlock.State.CRASH_WALL, b.GetState()));
         Assert.All(front, b => Assert.DoesNotContain(b, Blocks()));
     }
 }

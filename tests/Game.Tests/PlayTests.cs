@@ -19,7 +19,7 @@ public class PlayTests
 
     static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
     static int Health(N5UnitBlock b) => Field<int>(b, "health");
-    static N5UnitBlock[] Blocks() => UnityEngine.Object.FindObjectsOfType<N5UnitBlock>().Where(b => b.GetState() == N5UnitBlock.ah.ALIVE).ToArray();
+    static N5UnitBlock[] Blocks() => UnityEngine.Object.FindObjectsOfType<N5UnitBlock>().Where(b => b.GetState() == N5UnitBlock.State.ALIVE).ToArray();
     static bool Ready() => Gm.GetState() == N5GameMaster.Status.ON_GAME && Gm.playerScript.GetState() == N5UnitPlayer.State.IDLE && Gm.enemyForce.CanControlAim() && !Gm.GetComponent<N5SpellManager>().OnSpell();
 
     // A player who has seen the tutorials up to the step (and came today) signs in from the first scene; optionally Start.
@@ -94,7 +94,7 @@ public class PlayTests
         for (int i = 0; i < 3; i++) Inven.AddUnitDirect(10001);
         N5UnitBlock[] blocks = Blocks();
         int[] health = blocks.Select(Health).ToArray();
-        Func<bool> hit = () => blocks.Select((b, i) => b.GetState() != N5UnitBlock.ah.ALIVE || Health(b) < health[i]).Any(h => h);
+        Func<bool> hit = () => blocks.Select((b, i) => b.GetState() != N5UnitBlock.State.ALIVE || Health(b) < health[i]).Any(h => h);
         Fire();
         // The four leave one after another, each flying up the field behind the one before it.
         var fired = Gm.playerScript.listUnitFired;
@@ -210,14 +210,14 @@ public class PlayTests
         Until(() => Gm.buttonSkill2.interactable);
         Gm.ON_CLICK_Skill2();
         Assert.Equal(15, Inven.haveGem);
-        Until(() => target.GetState() != N5UnitBlock.ah.ALIVE);
+        Until(() => target.GetState() != N5UnitBlock.State.ALIVE);
 
         // Meteor: every block on the field takes its power; a second one in the wave is refused for free.
         Until(Ready);
         N5UnitBlock[] blocks = Blocks();
         Gm.ON_CLICK_Skill1();
         Assert.Equal(10, Inven.haveGem);
-        Until(() => blocks.All(b => b.GetState() != N5UnitBlock.ah.ALIVE));
+        Until(() => blocks.All(b => b.GetState() != N5UnitBlock.State.ALIVE));
         Gm.ON_CLICK_Skill1();
         Assert.Equal(10, Inven.haveGem);
         Assert.False(Gm.storeGemRoot.activeSelf);
