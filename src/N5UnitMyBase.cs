@@ -3,11 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Player knight driven by the ai states. Each state runs as a NAME_STATE coroutine that loops
+/// Player knight driven by its states. Each state runs as a NAME_STATE coroutine that loops
 /// until m_State changes, then calls NextState.
 /// </summary>
-public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
-    public enum ai {
+public class N5UnitMyBase : N5Unit<N5UnitMyBase.State> {
+    public enum State {
         READY,
         FIRE,
         RETREAT,
@@ -103,7 +103,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         
         // CAPTURE and RUN_AWAY moved the object to layer 20.
         LsUtil.SetLayerRecursively(this.gameObject, LayerMask.NameToLayer("unit"));
-        SetNextState(ai.READY);
+        SetNextState(State.READY);
         NextState();
     }
 
@@ -112,7 +112,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         // state is set back to READY until contact ends.
         if (inCollider.gameObject.layer == 13) {
             LsEventListener.Broadcast("EVENT_UNIT_GROUNDED", this);
-            SetNextState(ai.READY);
+            SetNextState(State.READY);
         }
     }
     
@@ -128,7 +128,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         speedCurrent = (fireSpeed + fireSpeed * speedupRatio);
         rigidBodyCache.velocity = transformCache.forward * speedCurrent;
 
-        SetNextState(ai.FIRE);
+        SetNextState(State.FIRE);
     }
     
     public void Fire(Vector3 inDirection, float speedupRatio) {
@@ -140,7 +140,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         // then eases the speed toward speedCurrent.
         rigidBodyCache.velocity = inDirection * speedCurrent;
 
-        SetNextState(ai.FIRE);
+        SetNextState(State.FIRE);
     }
 
     /// <summary>
@@ -152,7 +152,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         speedCurrent = fireSpeed;
         retreatTarget = inTarget;
 
-        SetNextState(ai.CAPTURE);
+        SetNextState(State.CAPTURE);
     }
     
     public void RunAway(Vector3 inTarget) {
@@ -161,18 +161,18 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         speedCurrent = fireSpeed;
         runAwayTarget = inTarget;
 
-        SetNextState(ai.RUN_AWAY);
+        SetNextState(State.RUN_AWAY);
     }
 
     /// <summary>
     /// Ignored unless the unit is in FIRE.
     /// </summary>
     public void Redirect(Vector3 inDirection, Vector3 inPosition) {
-        if (m_State == ai.FIRE) {
+        if (m_State == State.FIRE) {
             this.directionRedirect = inDirection;
             this.positionRedirect = inPosition;
 
-            SetNextState(ai.REDIRECT);
+            SetNextState(State.REDIRECT);
         }
     }
     
@@ -259,7 +259,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
 
     public void Retreat(Vector3 inTarget) {
         retreatTarget = inTarget;
-        SetNextState(ai.RETREAT);
+        SetNextState(State.RETREAT);
     }
     
     public void SetPause(bool isPause) {
@@ -353,7 +353,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
     }
     
     protected IEnumerator READY_STATE() {
-        while (m_State == ai.READY) {
+        while (m_State == State.READY) {
             yield return null;
         }
         
@@ -416,7 +416,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         rigidBodyCache.velocity = transformCache.forward * fireSpeed * 1.25f;
         transformCache.position = startPosition;
         
-        while (m_State == ai.CAPTURE) {
+        while (m_State == State.CAPTURE) {
             if (!isPause) {
 
                 Vector3 velocityNormalized = rigidBodyCache.velocity.normalized;
@@ -503,7 +503,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         transformCache.position = startPosition;
 
         float timeAccum = 0f;
-        while (m_State == ai.RUN_AWAY) {
+        while (m_State == State.RUN_AWAY) {
             if (!isPause) {
 
                 Vector3 velocityNormalized = rigidBodyCache.velocity.normalized;
@@ -543,7 +543,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
     protected IEnumerator RETREAT_STATE() {
         Vector3 velocityPrev = Vector3.zero;
         
-        while (m_State == ai.RETREAT) {
+        while (m_State == State.RETREAT) {
             if (!isPause) {
                 // A zero velocity is replaced by the last nonzero one so the unit keeps moving.
                 if (rigidBodyCache.velocity != Vector3.zero) {
@@ -591,7 +591,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         
         Vector3 velocityPrev = Vector3.zero;
         
-        while (m_State == ai.FIRE) {
+        while (m_State == State.FIRE) {
             if (!isPause) {
                 if (rigidBodyCache.velocity != Vector3.zero) {
                     velocityPrev = rigidBodyCache.velocity;
@@ -632,7 +632,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
         
         float timeAccumulated = 0f;
         
-        while (m_State == ai.REDIRECT) {
+        while (m_State == State.REDIRECT) {
             // Zeroed on every step, paused or not, so collisions cannot move the unit meanwhile.
             rigidBodyCache.velocity = Vector3.zero;
             rigidBodyCache.angularVelocity = Vector3.zero;
@@ -645,7 +645,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.ai> {
                 // Checked before adding, so at 0.02 s per step the switch comes on the 14th
                 // unpaused step.
                 if (timeAccumulated > 0.25f) {
-                    SetNextState(ai.FIRE);
+                    SetNextState(State.FIRE);
                 }
                 
                 timeAccumulated += Time.fixedDeltaTime;
