@@ -12,7 +12,7 @@ public class N5EffectAutoDestruct : MonoBehaviour
         StartCoroutine("CoroutineDestruct");
     }
 
-    public void DestructQucikly()
+    public void DestructQuickly()
     {
         destructQuickly = true;
     }

@@ -36,7 +36,7 @@ public class N5FxControl : MonoBehaviour
     public static void PlayOnce(string prefabName, Vector3 position, float duration)
     {
         if (listAutoDestruct.Count >= N5Config.Static.maxPlayOnceEffect) {
-            listAutoDestruct[0].DestructQucikly();
+            listAutoDestruct[0].DestructQuickly();
             listAutoDestruct.RemoveAt(0);
         }
 

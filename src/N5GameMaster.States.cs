@@ -76,7 +76,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
             }
         }
 
-        if( enemyForce.CanControlAim() && playerScript.CanConrolAim() && onPressed && !aimStarted && !bossAlertRoot.activeSelf) { 
+        if( enemyForce.CanControlAim() && playerScript.CanControlAim() && onPressed && !aimStarted && !bossAlertRoot.activeSelf) { 
             if( playerScript.IsHitGround(movePosition)) {
                 bool startAim = playerScript.StartAim( movePosition);
 

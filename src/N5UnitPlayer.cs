@@ -308,7 +308,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
         return listUnitField.Count > 0;
     }
 
-    public bool CanConrolAim()
+    public bool CanControlAim()
     {
         return GetState() == State.IDLE;
     }
