@@ -337,7 +337,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
 		EVENT_REFRESH_UI();
 		
-		StartCoroutine("CoruotineEffectAddGem", N5Config.Static.storeGemNumberProductFree );
+		StartCoroutine("CoroutineEffectAddGem", N5Config.Static.storeGemNumberProductFree );
 		
 		needUpdateSkillButton = true;
 
@@ -831,7 +831,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		Debug.Log( "EVENT_STORE_BUY_GEM_AMOUNT - " + amount.ToString() );
 		
-		StartCoroutine( "CoruotineEffectAddGem", amount );
+		StartCoroutine( "CoroutineEffectAddGem", amount );
 		
 		// Gems are saved before the time stamp is written. Skill buttons are disabled until
 		// needUpdateSkillButton re-evaluates them with the new balance.
@@ -1013,7 +1013,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	{
 		if( inType == Reward_Type.GEM )
 		{
-			StartCoroutine( "CoruotineEffectAddGem", inValue );
+			StartCoroutine( "CoroutineEffectAddGem", inValue );
 				
 			N5Inven.Static.haveGem += inValue;
 		}

@@ -42,7 +42,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         // written.
         N5Inven.Static.haveGem += N5Config.Static.reviewRewardGem;
         N5Application.Static.Save();
-        StartCoroutine("CoruotineEffectAddGem", N5Config.Static.reviewRewardGem);
+        StartCoroutine("CoroutineEffectAddGem", N5Config.Static.reviewRewardGem);
         PlayEffectTextScaleByNGUITween(Vector3.one, textHaveGemInGame, 1.35f, 0.25f);
         EVENT_REFRESH_UI();
     }
@@ -108,7 +108,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         // The share reward is given once the chooser starts, whether or not anything is shared.
         N5Inven.Static.haveGem += N5Config.Static.dailyShareRewardGem;
         N5Application.Static.Save();
-        StartCoroutine("CoruotineEffectAddGem", N5Config.Static.dailyShareRewardGem);
+        StartCoroutine("CoroutineEffectAddGem", N5Config.Static.dailyShareRewardGem);
         PlayEffectTextScaleByNGUITween(Vector3.one, textHaveGemInGame, 1.35f, 0.25f);
         EVENT_REFRESH_UI();
     }

@@ -515,7 +515,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 			this.SetDigitWithScaling((long)N5Inven.Static.haveGem, this.textStoreGoldHaveGem);
 			this.SetDigitWithScaling(N5Inven.Static.haveGold, this.textStoreGoldHaveGold);
 			this.EVENT_REFRESH_UI();
-			base.StartCoroutine("CoruotineEffectAddGem", N5Config.Static.storeGemNumberProductFree);
+			base.StartCoroutine("CoroutineEffectAddGem", N5Config.Static.storeGemNumberProductFree);
 			N5Application.Static.saveData.SaveADDisplayTime();
 			this.buttonClearWatchAd.interactable = false;
 			UnityEngine.Analytics.Analytics.CustomEvent("AD_Played", new Dictionary<string, object>
@@ -539,7 +539,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 			this.SetDigitWithScaling((long)N5Inven.Static.haveGem, this.textStoreGoldHaveGem);
 			this.SetDigitWithScaling(N5Inven.Static.haveGold, this.textStoreGoldHaveGold);
 			this.EVENT_REFRESH_UI();
-			base.StartCoroutine("CoruotineEffectAddGem", N5Config.Static.storeGemNumberProductFree);
+			base.StartCoroutine("CoroutineEffectAddGem", N5Config.Static.storeGemNumberProductFree);
 			this.buttonClearWatchAd.interactable = false;
 			UnityEngine.Analytics.Analytics.CustomEvent("AD_Played", new Dictionary<string, object>
 			{

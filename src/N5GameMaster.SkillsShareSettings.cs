@@ -181,7 +181,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         }
     }
 
-    private IEnumerator CoroutineKnaightManageButton()
+    private IEnumerator CoroutineKnightManageButton()
     {
         while (true)
         {
@@ -691,7 +691,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         yield return null;
     }
 
-    private IEnumerator CoroutineShareWithSahreScreen(N5UIDialogShareScreen.Content inConent)
+    private IEnumerator CoroutineShareWithShareScreen(N5UIDialogShareScreen.Content inContent)
     {
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
@@ -709,7 +709,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
         dialogShareScreen.SetActive(true);
         var scriptShare = dialogShareScreen.GetComponent<N5UIDialogShareScreen>();
-        scriptShare.Initialize(inConent, false);
+        scriptShare.Initialize(inContent, false);
 
         yield return StartCoroutine("CoroutineCapture", imagePath);
 

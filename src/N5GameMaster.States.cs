@@ -6,9 +6,9 @@ using RalreVio;
 
 public partial class N5GameMaster : LsState<N5GameMaster.Status>
 {
-    public void EVENT_SHARING_WITH_SHARESCREEN(N5UIDialogShareScreen.Content inConent) {
-        StopCoroutine("CoroutineShareWithSahreScreen");
-        StartCoroutine("CoroutineShareWithSahreScreen", inConent);
+    public void EVENT_SHARING_WITH_SHARESCREEN(N5UIDialogShareScreen.Content inContent) {
+        StopCoroutine("CoroutineShareWithShareScreen");
+        StartCoroutine("CoroutineShareWithShareScreen", inContent);
     }
 
     public void EVENT_SHARING_SUCCESS() {
@@ -384,7 +384,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		LsEventListener.Broadcast("EVENT_STOP_SOUND_BGM", SOUND_BGM.BGM_1);
 		LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.STAGE_CLEAR);
 		StopCoroutine("CoroutineCheckSkillButton");
-		StopCoroutine("CoroutineKnaightManageButton");
+		StopCoroutine("CoroutineKnightManageButton");
 		
 #if UNITY_IOS
         if (!N5GameServerIf.Static.CanDailyShareReward()) {
@@ -457,7 +457,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		int amount = N5Data.Static.GetWaveReward(prevWaveNo);
 		textClearReward.text = amount.ToString();
 
-		StartCoroutine("CoruotineEffectAddGem", amount);
+		StartCoroutine("CoroutineEffectAddGem", amount);
 		N5Inven.Static.haveGem += amount;
 		
 		N5Application.Static.Save();
@@ -679,7 +679,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		gameStarted = true;
 
 		StartCoroutine("CoroutineCheckSkillButton");
-		StartCoroutine("CoroutineKnaightManageButton");
+		StartCoroutine("CoroutineKnightManageButton");
 
 		EVENT_PLAYER_STATE( N5UnitPlayer.State.IDLE);
 

@@ -23,7 +23,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		imageWarningMobApproach.gameObject.SetActive(false);
 		onMessage = false;
         StopCoroutine("CoroutineCheckSkillButton");
-        StopCoroutine("CoroutineKnaightManageButton");
+        StopCoroutine("CoroutineKnightManageButton");
 
         orbitCamera.enabled = false;
         
@@ -217,7 +217,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		}
 	}
 	
-	IEnumerator CoruotineEffectAddGem(int inAmount)
+	IEnumerator CoroutineEffectAddGem(int inAmount)
 	{
 		// Waits 0.25 s of real time instead of WaitForSeconds, so the gem effect still plays while
 		// Time.timeScale is 0 (for example during the level-up pause).
