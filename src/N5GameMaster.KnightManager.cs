@@ -400,7 +400,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         string iconPath = "Sprites/knight/"+N5Data.Static.GetIconFromKnightTable(resultId);
         Sprite knightSprite = Resources.Load<Sprite>(iconPath);
         imageGCKnight.sprite = knightSprite;
-        kinghtGetRecentID = resultId;
+        knightGetRecentID = resultId;
 
         N5SceneManager.Static.protectESC = false;
         N5SceneManager.Static.RegisterClose(ON_CLICK_KNIGHT_GC_CONFIRM);
@@ -433,11 +433,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
 
         // Only a positive recent id reopens the manager and highlights the knight that was drawn.
-        if(kinghtGetRecentID > 0)
+        if(knightGetRecentID > 0)
         {
             ON_CLICK_KNIGHT_CONFIRM();
             ON_CLICK_KNIGHT_MANAGE();
-            StartCoroutine("CoroutineSetRecentGCKnightSlot", kinghtGetRecentID);
+            StartCoroutine("CoroutineSetRecentGCKnightSlot", knightGetRecentID);
         }
     }
 
@@ -533,7 +533,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
         if(N5Data.Static.IsTypeFromKnightTable("sp", knightID))
         {
-            kinghtGetRecentID = knightID;
+            knightGetRecentID = knightID;
             StartCoroutine("CoroutineGetSpecialKnight", knightID);
 
             // GA
@@ -568,7 +568,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         string iconPath = "Sprites/knight/"+N5Data.Static.GetIconFromKnightTable(knightId);
         Sprite knightSprite = Resources.Load<Sprite>(iconPath);
         imageGetSpecialKnightIcon.sprite = knightSprite;
-        kinghtGetRecentID = knightId;
+        knightGetRecentID = knightId;
 
         N5SceneManager.Static.RegisterClose(ON_CLICK_KNIGHT_GET_SPECIAL_CONFIRM);
 

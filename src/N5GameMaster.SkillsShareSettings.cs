@@ -313,9 +313,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
             yield return null;
         }
 
-        foreach (var aThorwMark in listFireballMarkTemp)
+        foreach (var aThrowMark in listFireballMarkTemp)
         {
-            LsObjectPool.Static.Return(aThorwMark);
+            LsObjectPool.Static.Return(aThrowMark);
         }
     }
 
@@ -431,18 +431,18 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
     IEnumerator CoroutineLeaderboard(N5UIDialogRank.Type type)
     {
-        var selectdSuccess = false;
+        var selectedSuccess = false;
         var waitServerData = true;
         RalreVio.RankingInfo[] arrayInfo = null;
 
         var scriptRank = dialogRank.GetComponent<N5UIDialogRank>();
 
-        System.Action<string, System.Action<RalreVio.RankingInfo[]>, System.Action<RalreVio.Resp>> delegateScelection = null;
+        System.Action<string, System.Action<RalreVio.RankingInfo[]>, System.Action<RalreVio.Resp>> delegateSelection = null;
         bool needServerConnect = false;
         RalreVio.RankingInfo[] arrayRanking = null;
         if (type == N5UIDialogRank.Type.STAGE)
         {
-            delegateScelection = RalreVio.Connect.Instance.SelectRankingStage;
+            delegateSelection = RalreVio.Connect.Instance.SelectRankingStage;
             arrayRanking = scriptRank.arrayStage;
             // A null cache for the chosen tab means the server is queried. Otherwise the cached
             // array is reused.
@@ -450,13 +450,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         }
         else if (type == N5UIDialogRank.Type.LEVEL)
         {
-            delegateScelection = RalreVio.Connect.Instance.SelectRankingLevel;
+            delegateSelection = RalreVio.Connect.Instance.SelectRankingLevel;
             arrayRanking = scriptRank.arrayLevel;
             needServerConnect = (arrayRanking == null);
         }
         else
         {
-            delegateScelection = RalreVio.Connect.Instance.SelectRankingAttack;
+            delegateSelection = RalreVio.Connect.Instance.SelectRankingAttack;
             arrayRanking = scriptRank.arrayPower;
             needServerConnect = (arrayRanking == null);
         }
@@ -475,7 +475,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
             LsEventListener.Broadcast("EVENT_ENABLE_WAIT_MASK", true, string.Empty);
             try
             {
-                delegateScelection(N5GameServerIf.Static.userIdxRecent,
+                delegateSelection(N5GameServerIf.Static.userIdxRecent,
                     delegate (RalreVio.RankingInfo[] inArray)
                     {
                         // A copy is kept so later changes to the server array do not reach the
@@ -484,7 +484,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
                         arrayInfo = (RalreVio.RankingInfo[])inArray.Clone();
                         if (arrayInfo.Length > 0)
                         {
-                            selectdSuccess = true;
+                            selectedSuccess = true;
                         }
                         waitServerData = false;
                     },
@@ -513,11 +513,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         else
         {
             arrayInfo = (RalreVio.RankingInfo[])arrayRanking.Clone();
-            selectdSuccess = true;
+            selectedSuccess = true;
         }
 
 
-        if (selectdSuccess)
+        if (selectedSuccess)
         {
             scriptRank = dialogRank.GetComponent<N5UIDialogRank>();
             if (scriptRank)

@@ -58,7 +58,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
             if(_touch.phase == TouchPhase.Moved || _touch.phase == TouchPhase.Stationary) {
                 onPressed = true;
                 movePosition = _touch.position;
-                positionDelata = movePosition - movePositionPrev;
+                positionDelta = movePosition - movePositionPrev;
             }
 
             if(_touch.phase == TouchPhase.Ended) {
@@ -89,7 +89,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         }
 
         if( onPressed && aimStarted) {
-            if(positionDelata.sqrMagnitude < 2.0f) {
+            if(positionDelta.sqrMagnitude < 2.0f) {
                 lockAccum += Time.deltaTime;
             } else {
                 lockAccum = 0.0f;

@@ -35,7 +35,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
     public Texture[] arrayLevelFoothold;
 
-    int kinghtGetRecentID = -1;
+    int knightGetRecentID = -1;
 
 
 
@@ -109,7 +109,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 
     Vector3 releasePosition;
 
-    Vector3 positionDelata;
+    Vector3 positionDelta;
 
 
 

@@ -27,7 +27,7 @@ public class N5GuideLine : LsState<N5GuideLine.State>
 
 	private float[] arrayDistanceDot;
 
-	private float dotDistanceBetweein;
+	private float dotDistanceBetween;
 
 	public int numberOfDot = 10;
 
@@ -66,7 +66,7 @@ public class N5GuideLine : LsState<N5GuideLine.State>
 		endObject = Object.Instantiate(prefabDotEnd);
 		endObject.transform.SetParent(base.transform);
 		// Spacing between the dots' starting offsets. With the defaults this is 20 / 10 = 2 units.
-		dotDistanceBetweein = lineLength / (float)numberOfDot;
+		dotDistanceBetween = lineLength / (float)numberOfDot;
 		// The sphere cast below stops only on the wall, wall_far and enemy layers.
 		layerMask = 1 << LayerMask.NameToLayer("wall");
 		layerMask |= 1 << LayerMask.NameToLayer("wall_far");
@@ -138,7 +138,7 @@ public class N5GuideLine : LsState<N5GuideLine.State>
 		{
 			arrayTransformDot[index].gameObject.SetActive(value: true);
 			// Dots start at 0, d, 2d and so on, spread evenly along the line.
-			arrayDistanceDot[index] = index * dotDistanceBetweein;
+			arrayDistanceDot[index] = index * dotDistanceBetween;
 		}
 		endObject.SetActive(value: true);
 		float radius = N5Config.Static.unitRadius;

@@ -6,7 +6,7 @@ using System.Collections;
 /// </summary>
 public class N5SpellSpearTrap : N5Spell {
 	public GameObject	objectTrap;
-	int demageTileX;
+	int damageTileX;
 	N5EnemyForce enemyForce;
 	TweenPosition[] arrayTweenPosition;
 	Vector3[] arrayFirstPosition;
@@ -32,7 +32,7 @@ public class N5SpellSpearTrap : N5Spell {
 		pos.x = enemyForce.leftTop.position.x + (inTileX * 4f) + 2f;
 		objectTrap.transform.position = pos;
 		// Remembered so the jump and the damage hit the column the trap was placed on.
-		demageTileX = inTileX;
+		damageTileX = inTileX;
 	}
 	
 	IEnumerator READY_STATE() {
@@ -56,7 +56,7 @@ public class N5SpellSpearTrap : N5Spell {
 			arrayTweenPosition[i].transform.localPosition = arrayFirstPosition[i];
 		}
 
-		this.enemyForce.JumpBySpearTrap(demageTileX);
+		this.enemyForce.JumpBySpearTrap(damageTileX);
 
 		LsEventListener.Broadcast ("EVENT_PLAY_SOUND_FX", SOUND_FX.SPELL_TRAP);
 		// Damage is delayed 0.75 seconds to line up with the spear animation.
@@ -64,7 +64,7 @@ public class N5SpellSpearTrap : N5Spell {
 		int spearDamage = N5Data.Static.GetPowerFromLevelTable_Skill2(N5Inven.Static.princessLevel);
 		// Damage is at least 1, even when the level table gives zero or less.
 		spearDamage = (spearDamage < 1) ? 1:spearDamage;
-		this.enemyForce.DamageBySpearTrap( spearDamage, demageTileX);
+		this.enemyForce.DamageBySpearTrap( spearDamage, damageTileX);
 		yield return new WaitForSeconds(1f);
 		objectTrap.SetActive(false);
 		orbitCamera.enabled = true;

@@ -7,11 +7,11 @@ using System.Collections;
 public class N5SpellThunder : N5Spell {
 	public GameObject fireMeteor;	
 	public GameObject fireMeteorSub;	
-	N5EnemyForce	enemyForece;
+	N5EnemyForce	enemyForce;
 	public float	delayDamage = 1f;
 
 	void Awake() {
-		enemyForece = GetComponent<N5EnemyForce>();
+		enemyForce = GetComponent<N5EnemyForce>();
 	}
 	
 	IEnumerator READY_STATE() {
@@ -65,7 +65,7 @@ public class N5SpellThunder : N5Spell {
 		int thunderDamage = N5Data.Static.GetPowerFromLevelTable_Skill1(N5Inven.Static.princessLevel);
 		// Damage is at least 1, even when the level table gives zero or less.
 		thunderDamage = (thunderDamage < 1) ? 1:thunderDamage;
-		enemyForece.DamageAll( thunderDamage, N5UnitBlock.DamagedBy.THUNDER );
+		enemyForce.DamageAll( thunderDamage, N5UnitBlock.DamagedBy.THUNDER );
 		float timeAccum = 0;
 		// Holds the active state for duration seconds; an outside state change ends the wait
 		// early.

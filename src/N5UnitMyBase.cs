@@ -192,12 +192,12 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.State> {
         return this.speedCurrent;
     }
     
-    public void InitUnit(int inTableId, int inLevel, int colodID) {        
+    public void InitUnit(int inTableId, int inLevel, int colorID) {        
         Texture[] arrayTexture = arrayKnightTexture;
-        // An index past the end clamps to the last texture. With 4 textures, colodID 9 uses index
+        // An index past the end clamps to the last texture. With 4 textures, colorID 9 uses index
         // 3.
-        colodID = (colodID >= arrayTexture.Length) ? (arrayTexture.Length - 1) : colodID;
-        skMeshBody.material.mainTexture = arrayTexture[colodID];
+        colorID = (colorID >= arrayTexture.Length) ? (arrayTexture.Length - 1) : colorID;
+        skMeshBody.material.mainTexture = arrayTexture[colorID];
 
         // The level becomes the damage value.
         baseDamage = inLevel;
@@ -329,13 +329,13 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.State> {
     }
     
     IEnumerator CoroutineBlink() {
-        SkinnedMeshRenderer[] arrayRanderer = this.gameObject.GetComponentsInChildren<SkinnedMeshRenderer>();
+        SkinnedMeshRenderer[] arrayRenderer = this.gameObject.GetComponentsInChildren<SkinnedMeshRenderer>();
         int aCount = 0;
         
         while (true) {
             aCount++;
 
-            foreach (SkinnedMeshRenderer aRenderer in arrayRanderer) {
+            foreach (SkinnedMeshRenderer aRenderer in arrayRenderer) {
                 // Renderers are hidden every third frame (frames 3, 6, 9) and shown on the rest.
                 // This runs until stopped, and OnEnable re-enables the renderers.
                 if ((aCount % 3) == 0) {
@@ -385,9 +385,9 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.State> {
         RigidbodyConstraints oldConstraints = rigidBodyCache.constraints;
         rigidBodyCache.constraints = RigidbodyConstraints.None;
 
-        TweenPosition tweenPosostion = null;
-        tweenPosostion = TweenPosition.Begin(this.gameObject, 0.5f, targetPosition);
-        tweenPosostion.method = UITweener.Method.EaseOut;
+        TweenPosition tweenPosition = null;
+        tweenPosition = TweenPosition.Begin(this.gameObject, 0.5f, targetPosition);
+        tweenPosition.method = UITweener.Method.EaseOut;
         
         Hashtable itweenHash = LsUtiliTween.AddHash_scale(null, startScale* 1.75f);
         itweenHash = LsUtiliTween.AddHash_time(itweenHash, 0.5f);
@@ -399,8 +399,8 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.State> {
 
         yield return new WaitForSeconds(0.5f);
 
-        tweenPosostion = TweenPosition.Begin(this.gameObject, 0.5f, startPosition);
-        tweenPosostion.method = UITweener.Method.EaseIn;
+        tweenPosition = TweenPosition.Begin(this.gameObject, 0.5f, startPosition);
+        tweenPosition.method = UITweener.Method.EaseIn;
 
         Hashtable itweenHash2 = LsUtiliTween.AddHash_scale(null, startScale );
         itweenHash2 = LsUtiliTween.AddHash_time(itweenHash2, 0.5f);
@@ -474,9 +474,9 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.State> {
         RigidbodyConstraints oldConstraints = rigidBodyCache.constraints;
         rigidBodyCache.constraints = RigidbodyConstraints.None;
 
-        TweenPosition tweenPosostion = null;
-        tweenPosostion = TweenPosition.Begin(this.gameObject, 0.5f, targetPosition);
-        tweenPosostion.method = UITweener.Method.EaseOut;
+        TweenPosition tweenPosition = null;
+        tweenPosition = TweenPosition.Begin(this.gameObject, 0.5f, targetPosition);
+        tweenPosition.method = UITweener.Method.EaseOut;
 
         Hashtable itweenHash = LsUtiliTween.AddHash_scale(null, startScale* 1.75f);
         itweenHash = LsUtiliTween.AddHash_time(itweenHash, 0.5f);
@@ -487,8 +487,8 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.State> {
 
         yield return new WaitForSeconds(0.5f);
 
-        tweenPosostion = TweenPosition.Begin(this.gameObject, 0.5f, startPosition);
-        tweenPosostion.method = UITweener.Method.EaseIn;
+        tweenPosition = TweenPosition.Begin(this.gameObject, 0.5f, startPosition);
+        tweenPosition.method = UITweener.Method.EaseIn;
         
         Hashtable itweenHash2 = LsUtiliTween.AddHash_scale(null, startScale );
         itweenHash2 = LsUtiliTween.AddHash_time(itweenHash2, 0.5f);

@@ -361,7 +361,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
             float unitDamage = fortUnit.GetSkillValue_2(N5UnitMyBase.SkillType.BUFF_FORTRESS) * 0.01f;
 
             // unit count to up
-            int unitConut = 0;
+            int absorbedCount = 0;
 
             // unit damage to up
             int damageValue = 0;
@@ -387,9 +387,9 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
                 listUnitAll.Remove(aUnit);
                 LsObjectPool.Static.Return(aUnit.gameObject);
                 
-                ++unitConut;
+                ++absorbedCount;
 
-                if(unitConut >= unitCount) {
+                if(absorbedCount >= unitCount) {
                     break;
                 }
             }
@@ -819,7 +819,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
     private IEnumerator AIM_STATE()
     {
         // 에이밍 시작
-        float angelPrev = 0f;
+        float anglePrev = 0f;
 
         LsEventListener.Broadcast("EVENT_PLAYER_STATE", m_State);
         while(m_State == State.AIM) {
@@ -878,7 +878,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
 
 	            guideLine.UpdateAimDirection(angleBetween);
 
-                angelPrev = angleBetween;
+                anglePrev = angleBetween;
             }
             yield return null;
         }
