@@ -426,7 +426,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 			}
 			
 			textPricessHP.text = ((int)HpCurrent).ToString();
-			imagePricessHP.fillAmount = (float)HpCurrent / N5Data.Static.GetHpFromLevelTable( N5Inven.Static.princessLevel ); 
+			imagePricessHP.fillAmount = HpCurrent / N5Data.Static.GetHpFromLevelTable( N5Inven.Static.princessLevel ); 
 			
 			yield return null;
 		}

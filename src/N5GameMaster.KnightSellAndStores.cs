@@ -123,9 +123,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 				// confirmed. The Save calls above run before this addition.
 				int sellPriceGoldFromKnightTable = N5Data.Static.GetSellPriceGoldFromKnightTable(num);
 				N5Inven.Static.haveGold += sellPriceGoldFromKnightTable;
-				this.SetDigitWithScaling((long)N5Inven.Static.haveGold, this.textHaveGoldInGame);
+				this.SetDigitWithScaling(N5Inven.Static.haveGold, this.textHaveGoldInGame);
 				this.PlayEffectTextScaleByNGUITween(this.originalLocalScaleGold, this.textHaveGoldInGame, 1.25f, 0f);
-				this.SetDigitWithScaling((long)N5Inven.Static.haveGold, this.textKnightManageGoldHave);
+				this.SetDigitWithScaling(N5Inven.Static.haveGold, this.textKnightManageGoldHave);
 				this.PlayEffectTextScaleByNGUITween(this.originalLocalScaleGold, this.textKnightManageGoldHave, 1.25f, 0f);
 				this.AddDigitEffectNormal(this.textKnightManageGoldHave.transform, sellPriceGoldFromKnightTable, "+");
 				if (flag)

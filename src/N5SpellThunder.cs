@@ -24,20 +24,20 @@ public class N5SpellThunder : N5Spell {
 		// Meteors spawn around a point 5 units in front of the camera along world Z.
 		Vector3 electricSpawnPosition = Camera.main.transform.position + Vector3.forward * 5;
 
-		GameObject objectMeteor0 = Instantiate(fireMeteorSub, electricSpawnPosition + new Vector3(10f, 0, 10f) + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject objectMeteor0 = Instantiate(fireMeteorSub, electricSpawnPosition + new Vector3(10f, 0, 10f) + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		objectMeteor0.SetActive(false);
 		// One instantiation per frame spreads the spawn cost over several frames.
 		yield return null;
-		GameObject objectMeteor1 = Instantiate(fireMeteorSub, electricSpawnPosition + new Vector3(-10f, 0, 10f) + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject objectMeteor1 = Instantiate(fireMeteorSub, electricSpawnPosition + new Vector3(-10f, 0, 10f) + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		objectMeteor1.SetActive(false);
 		yield return null;
-		GameObject objectMeteor2 = Instantiate(fireMeteorSub, electricSpawnPosition + new Vector3(-10f, 0, -10f) + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject objectMeteor2 = Instantiate(fireMeteorSub, electricSpawnPosition + new Vector3(-10f, 0, -10f) + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		objectMeteor2.SetActive(false);
 		yield return null;
-		GameObject objectMeteor3 = Instantiate(fireMeteorSub, electricSpawnPosition + new Vector3(10f, 0, -10f) + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject objectMeteor3 = Instantiate(fireMeteorSub, electricSpawnPosition + new Vector3(10f, 0, -10f) + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		objectMeteor3.SetActive(false);
 		yield return null;
-		GameObject objectMeteor4 = Instantiate(fireMeteor, electricSpawnPosition + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject objectMeteor4 = Instantiate(fireMeteor, electricSpawnPosition + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		objectMeteor4.SetActive(false);
 		yield return null;
 		// Meteors are enabled 0.15 seconds apart, each with its own sound.
