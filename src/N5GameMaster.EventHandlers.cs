@@ -100,9 +100,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		tweener.PlayForward();
 		
 		string iconPath = "Sprites/knight/" + N5Data.Static.GetIconFromKnightTable( tableId );
-		Sprite knightSprite = Resources.Load<Sprite>( iconPath );
-		
-		knightArriveIcon.sprite = knightSprite;
+		knightArriveIcon.sprite = Resources.Load<Sprite>( iconPath );
 		knightArriveIcon.SetNativeSize();
 		
 		knightArrivePower.text = N5Data.Static.GetPowerFromKnightTable( tableId ).ToString();
@@ -194,8 +192,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		objectFlyto.SetActive( true );
 		objectFlyto.transform.SetParent( scoreRoot, false );
 		
-		N5UIFlyto scriptFlyto = objectFlyto.GetComponent<N5UIFlyto>();
-		scriptFlyto.Fly( textHave.transform.position, inFrom, 1f, 2f, CallbackFlytoAddUnit, unitTableID );
+		objectFlyto.GetComponent<N5UIFlyto>().Fly( textHave.transform.position, inFrom, 1f, 2f, CallbackFlytoAddUnit, unitTableID );
 	}
 	
 	void CallbackFlytoAddUnit( int inParam )

@@ -398,8 +398,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         N5Inven.Static.haveGem -= N5Config.Static.knightGCCost;
 
         string iconPath = "Sprites/knight/"+N5Data.Static.GetIconFromKnightTable(resultId);
-        Sprite knightSprite = Resources.Load<Sprite>(iconPath);
-        imageGCKnight.sprite = knightSprite;
+        imageGCKnight.sprite = Resources.Load<Sprite>(iconPath);
         knightGetRecentID = resultId;
 
         N5SceneManager.Static.protectESC = false;
@@ -566,8 +565,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         animGetSpecial.gameObject.SetActive(true);
 
         string iconPath = "Sprites/knight/"+N5Data.Static.GetIconFromKnightTable(knightId);
-        Sprite knightSprite = Resources.Load<Sprite>(iconPath);
-        imageGetSpecialKnightIcon.sprite = knightSprite;
+        imageGetSpecialKnightIcon.sprite = Resources.Load<Sprite>(iconPath);
         knightGetRecentID = knightId;
 
         N5SceneManager.Static.RegisterClose(ON_CLICK_KNIGHT_GET_SPECIAL_CONFIRM);
@@ -575,8 +573,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         int stringId = N5Data.Static.GetNameFromKnightTable(knightId);
         textGetSpecialName.text = N5Data.Static.GetString(stringId);
 
-        int knightDesc = N5Data.Static.GetPowerFromKnightTable(knightId);
-        textGetSpecialAttack.text = knightDesc.ToString();
+        textGetSpecialAttack.text = N5Data.Static.GetPowerFromKnightTable(knightId).ToString();
 
         if(textGetSpecialDesc)
         {
@@ -763,8 +760,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         textKnightSpecialDetailName.text = N5Data.Static.GetString(N5Data.Static.GetNameFromKnightTable(knightId));
         
         string iconPath = "Sprites/knight/"+N5Data.Static.GetIconFromKnightTable(knightId);
-        Sprite spIcon = Resources.Load<Sprite>(iconPath);
-        imageKnightSpecialDetail.sprite = spIcon;
+        imageKnightSpecialDetail.sprite = Resources.Load<Sprite>(iconPath);
 
         N5SceneManager.Static.RegisterClose(ON_CLICK_KNIGHT_SPECIAL_DETAIL_CLOSE);
     }

@@ -662,9 +662,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         {
             Debug.LogWarning(1);
             dialogShareScreen.SetActive(true);
-            var scriptShare = dialogShareScreen.GetComponent<N5UIDialogShareScreen>();
             // The share screen overlays the view before the capture, so it appears in the image.
-            scriptShare.Initialize(null, false);
+            dialogShareScreen.GetComponent<N5UIDialogShareScreen>().Initialize(null, false);
         }
 
         yield return null;
@@ -708,8 +707,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         yield return null;
 
         dialogShareScreen.SetActive(true);
-        var scriptShare = dialogShareScreen.GetComponent<N5UIDialogShareScreen>();
-        scriptShare.Initialize(inContent, false);
+        dialogShareScreen.GetComponent<N5UIDialogShareScreen>().Initialize(inContent, false);
 
         yield return StartCoroutine("CoroutineCapture", imagePath);
 

@@ -211,8 +211,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         
         if( needPopupAttendance) {
             dialogAttendance.SetActive(true);
-            N5UIDialogAttendance scriptAttendance = dialogAttendance.GetComponent<N5UIDialogAttendance>();
-            scriptAttendance.StartCoroutine( "CoroutineInitialize", N5GameServerIf.Static.userInfoReceived.DailyCount);
+            dialogAttendance.GetComponent<N5UIDialogAttendance>().StartCoroutine( "CoroutineInitialize", N5GameServerIf.Static.userInfoReceived.DailyCount);
             N5GameServerIf.Static.userInfoReceived.DailyCount = 0;
         }
         while (dialogAttendance.activeSelf || dialogReward.activeSelf) {
@@ -369,8 +368,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		iTween.ScaleFrom(imageGameStart.gameObject, itweenHashScale);
 		yield return new WaitForSeconds(1.0f);
 		
-		LsUIFadein uiFadeStart = imageGameStart.GetComponent<LsUIFadein>();
-		uiFadeStart.FadeoutDeactive();
+		imageGameStart.GetComponent<LsUIFadein>().FadeoutDeactive();
 		
 		NextState();
 	}
@@ -535,9 +533,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	
 	bool CheckAnyTouch() {
 		if( Input.touchCount == 1) {
-			Touch _touch = Input.touches[0];
-
-			return (_touch.phase == TouchPhase.Ended);
+			return (Input.touches[0].phase == TouchPhase.Ended);
 		}
 		return false;
 	}

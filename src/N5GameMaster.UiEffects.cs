@@ -146,8 +146,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		imageMobMoveTimer.fillAmount = 0.0f;
 
         // The coupon button is shown only when online and not in review state.
-        bool b = (Application.internetReachability != NetworkReachability.NotReachable) && !N5Data.Static.GetConfig().isReviewState;
-        buttonCoupon.gameObject.SetActive(b);
+        buttonCoupon.gameObject.SetActive((Application.internetReachability != NetworkReachability.NotReachable) && !N5Data.Static.GetConfig().isReviewState);
     }
 	#endregion
 	#endregion
@@ -558,8 +557,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
         onMessage = true;
         bossAlertRoot.SetActive(true);
 
-        var alertSprite = Resources.Load<Sprite>(imagePath);
-        imageBossAlert.sprite = alertSprite;
+        imageBossAlert.sprite = Resources.Load<Sprite>(imagePath);
         imageBossAlert.SetNativeSize();
 
         if(GetState() == Status.ON_GAME)

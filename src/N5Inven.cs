@@ -244,8 +244,7 @@ public class N5Inven : MonoBehaviour
 		int num = 0;
 		foreach (Unit item in listUnit)
 		{
-			int powerFromKnightTable = N5Data.Static.GetPowerFromKnightTable(item.tableID);
-			num += powerFromKnightTable;
+			num += N5Data.Static.GetPowerFromKnightTable(item.tableID);
 		}
 		return num;
 	}

@@ -25,8 +25,7 @@ public class N5SpellManager : MonoBehaviour {
 
 	void EVENT_SPELL_EFFECT(N5Spell.Type inType) {
 		if (dicSpell.ContainsKey (inType)) {
-			N5Spell spell = dicSpell[inType];
-			spell.StartSpell();
+			dicSpell[inType].StartSpell();
 		}
 	}
 
@@ -74,8 +73,7 @@ public class N5SpellManager : MonoBehaviour {
 			return false;
 
 		if (dicSpell.ContainsKey (inType)) {
-			N5Spell spell = dicSpell[inType];
-			return (spell.onActive == false);
+			return (dicSpell[inType].onActive == false);
 		}
 
 		return false;

@@ -1138,9 +1138,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
                 LsEventListener.Broadcast("EVENT_UNIT_SPEEDUP", true);
 
                 for(int aIndex = 0; aIndex < listUnitAll.Count; ++aIndex) {
-                    var myUnit = listUnitAll[aIndex];
-                    
-                    myUnit.IncreaseSpeed(N5Config.Static.speedIncreaseRatio);
+                    listUnitAll[aIndex].IncreaseSpeed(N5Config.Static.speedIncreaseRatio);
                 }
             }
 
