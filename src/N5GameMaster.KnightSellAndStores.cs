@@ -15,26 +15,25 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 	private void SellInKnightManager(int inId)
 	{
 		int maxKnightLevelTable = N5Data.Static.GetMaxKnightLevelTable(N5Inven.Static.princessLevel);
-		int num = inId;
-		if (num < 0)
+		if (inId < 0)
 		{
 			UnityEngine.Debug.LogError("ON_CLICK_KNIGHT_DELETE - Cannot Sell...");
 			return;
 		}
-		if (this.dicKnightHaveID.ContainsKey(num))
+		if (this.dicKnightHaveID.ContainsKey(inId))
 		{
 			// Pick the roster to sell from: the active roster while it still holds this knight,
 			// otherwise the reserve roster. The reserve dictionary is then indexed without a
 			// ContainsKey check, so every id in the active dictionary must also be a key in the
 			// reserve one.
-			Dictionary<int, int> dictionary = (this.dicKnightHaveID[num] <= 0) ? this.dicKnightHaveIDReserve : this.dicKnightHaveID;
-			int num2 = dictionary[num];
-			if (num2 > 0)
+			Dictionary<int, int> dicSellFrom = (this.dicKnightHaveID[inId] <= 0) ? this.dicKnightHaveIDReserve : this.dicKnightHaveID;
+			int countInRoster = dicSellFrom[inId];
+			if (countInRoster > 0)
 			{
-				dictionary[num] = num2 - 1;
-				bool flag = true;
+				dicSellFrom[inId] = countInRoster - 1;
+				bool repaintAll = true;
 				int totalInKnightManager = this.GetTotalInKnightManager();
-				if (dictionary == this.dicKnightHaveID)
+				if (dicSellFrom == this.dicKnightHaveID)
 				{
 					// Sort the owned ids so that "sp" knights come first and the rest follow by
 					// ascending power. The backward loop below therefore tries the strongest
@@ -45,12 +44,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 					// power is added here; the sold knight's power is subtracted further down.
 					for (int i = this.listKnightHaveID.Count - 1; i >= 0; i--)
 					{
-						int num3 = this.listKnightHaveID[i];
-						if (this.dicKnightHaveIDReserve[num3] > 0)
+						int knightId = this.listKnightHaveID[i];
+						if (this.dicKnightHaveIDReserve[knightId] > 0)
 						{
-							this.dicKnightHaveIDReserve[num3]--;
-							this.dicKnightHaveID[num3]++;
-							this.knightPowerOnManage += N5Data.Static.GetPowerFromKnightTable(num3);
+							this.dicKnightHaveIDReserve[knightId]--;
+							this.dicKnightHaveID[knightId]++;
+							this.knightPowerOnManage += N5Data.Static.GetPowerFromKnightTable(knightId);
 							break;
 						}
 					}
@@ -60,7 +59,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 					// over the modified list.
 					foreach (N5Inven.Unit item in unitList)
 					{
-						if (item.tableID == num)
+						if (item.tableID == inId)
 						{
 							unitList.Remove(item);
 							N5Application.Static.Save();
@@ -72,11 +71,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 				else
 				{
 					List<N5Inven.Unit> unitListReserve = N5Inven.Static.GetUnitListReserve();
-					foreach (N5Inven.Unit item2 in unitListReserve)
+					foreach (N5Inven.Unit item in unitListReserve)
 					{
-						if (item2.tableID == num)
+						if (item.tableID == inId)
 						{
-							unitListReserve.Remove(item2);
+							unitListReserve.Remove(item);
 							N5Application.Static.Save();
 							N5Application.Static.SaveGameRecent();
 							break;
@@ -86,14 +85,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 				// Drop the id from the ordered list only when neither roster holds a copy any
 				// more. ApplyKnightManageOperation rebuilds both inventories from this list, so a
 				// stale id would do no harm, but a missing one would lose its knights.
-				if (this.dicKnightHaveIDReserve[num] < 1 && this.dicKnightHaveID[num] < 1)
+				if (this.dicKnightHaveIDReserve[inId] < 1 && this.dicKnightHaveID[inId] < 1)
 				{
-					this.listKnightHaveID.Remove(num);
+					this.listKnightHaveID.Remove(inId);
 				}
 				// Measured before the sale. When only one knight was left in the manager, the
 				// final loop repaints every row with the third SetHave argument set to true.
-				flag = (totalInKnightManager <= 1);
-				this.dicListItemKnight[num].SetHave(this.dicKnightHaveID[num], this.dicKnightHaveIDReserve[num], false);
+				repaintAll = (totalInKnightManager <= 1);
+				this.dicListItemKnight[inId].SetHave(this.dicKnightHaveID[inId], this.dicKnightHaveIDReserve[inId], false);
 				foreach (int key in this.dicListItemKnight.Keys)
 				{
 					if (this.dicKnightHaveID.ContainsKey(key) || this.dicKnightHaveIDReserve.ContainsKey(key))
@@ -103,38 +102,38 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 				}
 				// The count goes down on the sale of a knight that is not "sp". Power goes down only
 				// for an active sale, because reserve knights were never counted in knightPowerOnManage.
-				if (!N5Data.Static.IsTypeFromKnightTable("sp", num))
+				if (!N5Data.Static.IsTypeFromKnightTable("sp", inId))
 				{
 					this.knightNumberOnManage--;
 				}
-				if (dictionary == this.dicKnightHaveID)
+				if (dicSellFrom == this.dicKnightHaveID)
 				{
-					this.knightPowerOnManage -= N5Data.Static.GetPowerFromKnightTable(num);
+					this.knightPowerOnManage -= N5Data.Static.GetPowerFromKnightTable(inId);
 				}
 				this.textKnightPower.text = this.knightPowerOnManage.ToString();
 				this.textKnightNumber.text = this.knightNumberOnManage.ToString();
 				this.PlayEffectTextScaleByNGUITween(Vector3.one, this.textKnightPower, 1.35f, 0f);
 				this.PlayEffectTextScaleByNGUITween(Vector3.one, this.textKnightNumber, 1.35f, 0f);
-				if (this.dicListItemKnight[num].textHave)
+				if (this.dicListItemKnight[inId].textHave)
 				{
-					this.PlayEffectTextScaleByNGUITween(Vector3.one, this.dicListItemKnight[num].textHave, 1.35f, 0f);
+					this.PlayEffectTextScaleByNGUITween(Vector3.one, this.dicListItemKnight[inId].textHave, 1.35f, 0f);
 				}
 				// Gold is credited to the inventory here, but it is saved only when the manager is
 				// confirmed. The Save calls above run before this addition.
-				int sellPriceGoldFromKnightTable = N5Data.Static.GetSellPriceGoldFromKnightTable(num);
+				int sellPriceGoldFromKnightTable = N5Data.Static.GetSellPriceGoldFromKnightTable(inId);
 				N5Inven.Static.haveGold += sellPriceGoldFromKnightTable;
 				this.SetDigitWithScaling(N5Inven.Static.haveGold, this.textHaveGoldInGame);
 				this.PlayEffectTextScaleByNGUITween(this.originalLocalScaleGold, this.textHaveGoldInGame, 1.25f, 0f);
 				this.SetDigitWithScaling(N5Inven.Static.haveGold, this.textKnightManageGoldHave);
 				this.PlayEffectTextScaleByNGUITween(this.originalLocalScaleGold, this.textKnightManageGoldHave, 1.25f, 0f);
 				this.AddDigitEffectNormal(this.textKnightManageGoldHave.transform, sellPriceGoldFromKnightTable, "+");
-				if (flag)
+				if (repaintAll)
 				{
-					foreach (int key2 in this.dicListItemKnight.Keys)
+					foreach (int key in this.dicListItemKnight.Keys)
 					{
-						if (this.dicKnightHaveID.ContainsKey(key2))
+						if (this.dicKnightHaveID.ContainsKey(key))
 						{
-							this.dicListItemKnight[key2].SetHave(this.dicKnightHaveID[key2], this.dicKnightHaveIDReserve[key2], true);
+							this.dicListItemKnight[key].SetHave(this.dicKnightHaveID[key], this.dicKnightHaveIDReserve[key], true);
 						}
 					}
 				}
@@ -146,11 +145,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		}
 		// Recheck the limit after the change. The totals turn red and the delete button stays
 		// enabled only while the knight count is over the maximum for the current princess level.
-		int totalInKnightManager2 = this.GetTotalInKnightManager();
+		int totalAfterSell = this.GetTotalInKnightManager();
 		Color color = new Color(1f, 0.973f, 0.824f);
-		this.textKnightNumberTotal.color = ((totalInKnightManager2 <= maxKnightLevelTable) ? color : Color.red);
-		this.textKnightNumber.color = ((totalInKnightManager2 <= maxKnightLevelTable) ? color : Color.red);
-		this.buttonKnightManageDelete.interactable = (totalInKnightManager2 > maxKnightLevelTable);
+		this.textKnightNumberTotal.color = ((totalAfterSell <= maxKnightLevelTable) ? color : Color.red);
+		this.textKnightNumber.color = ((totalAfterSell <= maxKnightLevelTable) ? color : Color.red);
+		this.buttonKnightManageDelete.interactable = (totalAfterSell > maxKnightLevelTable);
 	}
 
 	public void ON_CLICK_KNIGHT_MANAGE_GOLD()
@@ -192,13 +191,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.Status>
 		}
 		unitList = N5Inven.Static.GetUnitListReserve();
 		unitList.Clear();
-		foreach (int item2 in this.listKnightHaveID)
+		foreach (int item in this.listKnightHaveID)
 		{
-			if (this.dicKnightHaveIDReserve.ContainsKey(item2))
+			if (this.dicKnightHaveIDReserve.ContainsKey(item))
 			{
-				for (int j = 0; j < this.dicKnightHaveIDReserve[item2]; j++)
+				for (int j = 0; j < this.dicKnightHaveIDReserve[item]; j++)
 				{
-					N5Inven.Static.AddUnitReserveDirect(item2);
+					N5Inven.Static.AddUnitReserveDirect(item);
 				}
 			}
 		}

@@ -241,12 +241,12 @@ public class N5Inven : MonoBehaviour
 
 	public int GetAttackPower()
 	{
-		int num = 0;
+		int power = 0;
 		foreach (Unit item in listUnit)
 		{
-			num += N5Data.Static.GetPowerFromKnightTable(item.tableID);
+			power += N5Data.Static.GetPowerFromKnightTable(item.tableID);
 		}
-		return num;
+		return power;
 	}
 
 	public int GetKillPoint(int levelOfMob, N5UnitBlock.Type typeOfMob, int inStage, int inWave)
@@ -297,36 +297,36 @@ public class N5Inven : MonoBehaviour
 
 	public int GetHaveKnight()
 	{
-		int num = 0;
+		int count = 0;
 		foreach (Unit item in listUnit)
 		{
 			// Knights of type "sp" are left out of this count.
 			if (!N5Data.Static.IsTypeFromKnightTable("sp", item.tableID))
 			{
-				num++;
+				count++;
 			}
 		}
-		foreach (Unit item2 in listUnitReserve)
+		foreach (Unit item in listUnitReserve)
 		{
-			if (!N5Data.Static.IsTypeFromKnightTable("sp", item2.tableID))
+			if (!N5Data.Static.IsTypeFromKnightTable("sp", item.tableID))
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public int GetHaveKnightActive()
 	{
-		int num = 0;
+		int count = 0;
 		foreach (Unit item in listUnit)
 		{
 			if (!N5Data.Static.IsTypeFromKnightTable("sp", item.tableID))
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	private void Awake()
